@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// The current game mode (the normal map or an event map) and the PlayerPrefs prefix that keeps
+/// each mode's progress apart.
+/// </summary>
+public class Common : MonoBehaviour
+{
+    public enum EGAME_MODE
+    {
+        NORMAL,
+        HILL_EVENT,
+        TREE_EVENT,
+        COMPLETE_LEVELS_EVENT,
+        COLLECT_STARS_EVENT,
+        COLLECT_ITEM_EVENT,
+        COMPLETE_LEVELS_CHEST_EVENT,
+        COLLET_STARS_CHEST_EVENT,
+        START_WITH_BOOSTER,
+        TOP_SCORE_WEB_EVENT
+    }
+
+    public static Common instance;
+    public static EGAME_MODE GAME_MODE = EGAME_MODE.NORMAL;
+
+    public GAME_TYPE GameType
+    {
+        get { return GAME_MODE == EGAME_MODE.NORMAL ? GAME_TYPE.NORMAL : GAME_TYPE.EVENT; }
+    }
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public static string GetCurrentGameModePrefix()
+    {
+        return GetSpecificGameModePrefix(GAME_MODE);
+    }
+
+    /// <summary>
+    /// "" in NORMAL mode, so the unprefixed keys ("mlc") are the normal map's.
+    /// </summary>
+    public static string GetSpecificGameModePrefix(EGAME_MODE mode)
+    {
+        return mode == EGAME_MODE.NORMAL ? "" : "_" + mode.ToString();
+    }
+}

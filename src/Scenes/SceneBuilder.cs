@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Builds scene objects in code, as Unity's scene files would hold them: objects, UI children,
+/// buttons with their inspector listeners, and the managers every scene holds.
+/// </summary>
+public static class SceneBuilder
+{
+    public static GameObject Create(string name, Transform parent = null, bool active = true)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    public static T Create<T>(string name, Transform parent = null, bool active = true) where T : Component
+    {
+        return Create(name, parent, active).AddComponent<T>();
+    }
+
+    public static GameObject UI(string name, Transform parent, bool active = true)
+    {
+        GameObject go = Create(name, parent, active);
+        go.AddComponent<RectTransform>();
+        return go;
+    }
+
+    public static Text Text(string name, Transform parent, string text = "")
+    {
+        Text t = UI(name, parent).AddComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    public static Button Button(string name, Transform parent, UnityAction onClick = null)
+    {
+        GameObject go = UI(name, parent);
+        go.AddComponent<Image>();
+        Button b = go.AddComponent<Button>();
+        if (onClick != null) b.onClick.AddListener(onClick);
+        return b;
+    }
+
+    /// <summary>The camera and the managers every scene holds; StartManager comes last with Finish.</summary>
+    public static void Managers()
+    {
+        GameObject cam = Create("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>();
+
+        GameObject managers = Create("Managers");
+        ProjectSelector selector = managers.AddComponent<ProjectSelector>();
+        selector.CurrentGameType = GameSettings.CurrentGameType;
+        selector.ProjectId = 1;
+        selector.PackageIdAndroid = "com.puzzle.game";
+        managers.AddComponent<Common>();
+        managers.AddComponent<OverRideEvents>();
+        managers.AddComponent<Audio>();
+    }
+
+    public static void Finish()
+    {
+        Create<StartManager>("StartManager");
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// The scenes of the build settings, by name, for the host to register.
+/// </summary>
+public static class SceneSetups
+{
+    public const string Map = "Map";
+
+    public static void RegisterAll()
+    {
+        Engine.RegisterScene(Map, MapScene.Build);
+    }
+}

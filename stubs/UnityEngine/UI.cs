@@ -1,0 +1,120 @@
+// Stand-in for UnityEngine.Events, UnityEngine.UI and UnityEngine.SceneManagement: UI components keep their
+// values and raise their events; scenes are the setups registered with the host.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase { }
+
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction a) => calls.Add(a);
+        public void RemoveListener(UnityAction a) => calls.Remove(a);
+        public void RemoveAllListeners() => calls.Clear();
+        public int ListenerCount => calls.Count;
+        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> a) => calls.Add(a);
+        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
+        public void RemoveAllListeners() => calls.Clear();
+        public void Invoke(T0 v) { foreach (UnityAction<T0> a in calls.ToArray()) a(v); }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize = 14;
+    }
+
+    public class Image : Graphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite;
+        public Type type;
+        public bool preserveAspect;
+        float fill = 1;
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class InputField : Selectable
+    {
+        public class SubmitEvent : UnityEvent<string> { }
+        public class OnChangeEvent : UnityEvent<string> { }
+        string value = "";
+        public int characterLimit;
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public bool isFocused { get; private set; }
+        public string text
+        {
+            get => value;
+            set { string v = value ?? ""; if (v == this.value) return; this.value = v; onValueChanged.Invoke(v); }
+        }
+        public void Select() => isFocused = true;
+        public void ActivateInputField() => isFocused = true;
+        /// <summary>Host API: the player types a text and ends the edit.</summary>
+        public void EndEdit(string typed) { text = typed; isFocused = false; onEndEdit.Invoke(this.value); }
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        public RectTransform content, viewport;
+        public bool horizontal, vertical = true;
+        float h, v = 1;
+        public float horizontalNormalizedPosition { get => h; set => h = Mathf.Clamp01(value); }
+        public float verticalNormalizedPosition { get => v; set => v = Mathf.Clamp01(value); }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name;
+        public bool isLoaded => !string.IsNullOrEmpty(name);
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
+        /// <summary>Loads at the end of the frame, as Unity does.</summary>
+        public static void LoadScene(string name) => Engine.RequestScene(name);
+        public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A fresh engine, fresh saved data and the game's scenes for each test.</summary>
+public abstract class GameTest : IDisposable
+{
+    readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Engine.Reset();
+        Application.persistentDataPath = dataPath;
+        Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
+        GameSettings.CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
+        LevelsMapData.MapCameraPosition = null;
+        SceneSetups.RegisterAll();
+    }
+
+    protected static void LoadMap()
+    {
+        Engine.LoadScene(SceneSetups.Map);
+        Engine.Frame();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+    }
+}
