@@ -44,6 +44,18 @@ public static class SceneBuilder
         return b;
     }
 
+    /// <summary>A menu panel, inactive at load, with its named buttons.</summary>
+    public static T Panel<T>(string name, Transform parent, params string[] buttons) where T : MenuPanel
+    {
+        GameObject go = UI(name, parent, false);
+        go.transform.position = new Vector3(-5, 0, 0);
+        foreach (string b in buttons)
+        {
+            Button(b, go.transform);
+        }
+        return go.AddComponent<T>();
+    }
+
     /// <summary>The camera and the managers every scene holds; StartManager comes last with Finish.</summary>
     public static void Managers()
     {
@@ -57,9 +69,21 @@ public static class SceneBuilder
         selector.CurrentGameType = GameSettings.CurrentGameType;
         selector.ProjectId = 1;
         selector.PackageIdAndroid = "com.puzzle.game";
+        selector.AdmobAppID = "ca-app-pub-0000000000000000~0000000000";
+        selector.AdmobBanner = "ca-app-pub-0000000000000000/0000000001";
+        selector.AdmobInterstital = "ca-app-pub-0000000000000000/0000000002";
+        selector.AdmobReward = "ca-app-pub-0000000000000000/0000000003";
         managers.AddComponent<Common>();
         managers.AddComponent<OverRideEvents>();
         managers.AddComponent<Audio>();
+
+        if (AdsManager.instance == null)
+        {
+            GameObject ads = Create("Ads");
+            ads.AddComponent<AdsManager>();
+            ads.AddComponent<AdmobAdsImp>();
+            ads.AddComponent<ApplovinAdsImp>();
+        }
     }
 
     public static void Finish()
