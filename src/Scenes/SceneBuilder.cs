@@ -79,10 +79,12 @@ public static class SceneBuilder
 
         if (AdsManager.instance == null)
         {
-            GameObject ads = Create("Ads");
-            ads.AddComponent<AdsManager>();
-            ads.AddComponent<AdmobAdsImp>();
-            ads.AddComponent<ApplovinAdsImp>();
+            GameObject services = Create("Services");
+            services.AddComponent<AdsManager>();
+            services.AddComponent<AdmobAdsImp>();
+            services.AddComponent<ApplovinAdsImp>();
+            services.AddComponent<AnalyticsHandler>();
+            services.AddComponent<IAPMobile>();
         }
     }
 

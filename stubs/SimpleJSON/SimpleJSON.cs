@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace SimpleJSON
 {
-    public class JSONNode
+    public partial class JSONNode
     {
         public virtual string Value { get => ""; set { } }
         public virtual int Count => 0;
@@ -51,14 +51,14 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONData : JSONNode
+    public partial class JSONData : JSONNode
     {
         string data;
         public JSONData(string s) { data = s; }
         public override string Value { get => data; set => data = value; }
     }
 
-    public class JSONClass : JSONNode
+    public partial class JSONClass : JSONNode
     {
         readonly List<KeyValuePair<string, JSONNode>> items = new List<KeyValuePair<string, JSONNode>>();
         public override int Count => items.Count;
@@ -77,7 +77,7 @@ namespace SimpleJSON
         public override string ToString() => "{" + string.Join(",", items.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value)) + "}";
     }
 
-    public class JSONArray : JSONNode
+    public partial class JSONArray : JSONNode
     {
         readonly List<JSONNode> items = new List<JSONNode>();
         public override int Count => items.Count;
@@ -90,7 +90,7 @@ namespace SimpleJSON
         public override string ToString() => "[" + string.Join(",", items) + "]";
     }
 
-    public static class JSON
+    public static partial class JSON
     {
         public static JSONNode Parse(string text) => JSONNode.Parse(text);
     }

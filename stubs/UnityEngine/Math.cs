@@ -148,7 +148,7 @@ namespace UnityEngine
         public Vector3 extents => size * 0.5f;
     }
 
-    public static class Mathf
+    public static partial class Mathf
     {
         public const float PI = (float)Math.PI;
         public static float Sin(float f) => (float)Math.Sin(f);
@@ -170,7 +170,7 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     }
 
-    public static class Random
+    public static partial class Random
     {
         static System.Random rnd = new System.Random();
         public static void InitState(int seed) { rnd = new System.Random(seed); }

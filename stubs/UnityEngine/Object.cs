@@ -14,7 +14,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { }
 
-    public class Object
+    public partial class Object
     {
         string objName = "";
         [NonSerialized] internal bool destroyed;
@@ -52,7 +52,7 @@ namespace UnityEngine
                 .SelectMany(g => g.components).OfType<T>().Where(Alive).ToArray();
     }
 
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
@@ -135,7 +135,7 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => Alive(g) && g.activeInHierarchy && g.tag == tag);
     }
 
-    public class Component : Object
+    public partial class Component : Object
     {
         [NonSerialized] internal GameObject go;
         public GameObject gameObject => go;
@@ -173,7 +173,7 @@ namespace UnityEngine
         public void SendMessage(string method, object value) => go.SendMessage(method, value);
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         bool isEnabled = true;
         public bool enabled
@@ -184,7 +184,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy;
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, started, onEnabled;
 

@@ -8,7 +8,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public static class Debug
+    public static partial class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
@@ -16,7 +16,7 @@ namespace UnityEngine
         public static void LogException(Exception e) => Engine.LogException(e);
     }
 
-    public static class Application
+    public static partial class Application
     {
         static string persistent;
         public static string persistentDataPath
@@ -31,7 +31,7 @@ namespace UnityEngine
         public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL " + url); }
     }
 
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         static Dictionary<string, JsonElement> values;
         static bool dirty;
@@ -69,13 +69,13 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         public string text { get; }
         public TextAsset(string text) { this.text = text; }
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
         public static Object Load(string path) => LoadText(path);
@@ -102,14 +102,14 @@ namespace UnityEngine
         }
     }
 
-    public class Texture2D : Object
+    public partial class Texture2D : Object
     {
         public int width, height;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     /// <summary>Blank art: a name and a size in pixels (100 pixels a unit).</summary>
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
         public Rect rect;
         public float pixelsPerUnit = 100;
@@ -121,7 +121,7 @@ namespace UnityEngine
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         public Color color = Color.white;
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
@@ -132,13 +132,13 @@ namespace UnityEngine
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public class Font : Object
+    public partial class Font : Object
     {
         public readonly HashSet<char> cached = new HashSet<char>();
         public void RequestCharactersInTexture(string chars) { foreach (char c in chars) cached.Add(c); }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
@@ -150,7 +150,7 @@ namespace UnityEngine
     }
 
     public enum SpriteDrawMode { Simple, Sliced, Tiled }
-    public class SpriteRenderer : Renderer
+    public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
@@ -168,9 +168,9 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
+    public partial class MeshRenderer : Renderer { }
 
-    public class TextMesh : Component
+    public partial class TextMesh : Component
     {
         public string text = "";
         public Color color = Color.white;
@@ -179,7 +179,7 @@ namespace UnityEngine
         public FontStyle fontStyle;
     }
 
-    public class ParticleSystem : Component
+    public partial class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
         public void Play() => Play(true);
@@ -190,12 +190,12 @@ namespace UnityEngine
         public void Clear(bool withChildren) { }
     }
 
-    public class TrailRenderer : Renderer { public void Clear() { } }
+    public partial class TrailRenderer : Renderer { public void Clear() { } }
 
-    public class AudioClip : Object { }
+    public partial class AudioClip : Object { }
 
     /// <summary>No sound device: records what it was asked to play.</summary>
-    public class AudioSource : Behaviour
+    public partial class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1;
@@ -208,13 +208,13 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null && !mute) Played.Add(c.name); }
     }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width = 1080, height = 1920;
     }
 
     /// <summary>Orthographic camera over a 1080x1920 screen.</summary>
-    public class Camera : Behaviour
+    public partial class Camera : Behaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 5;
@@ -251,7 +251,7 @@ namespace UnityEngine
     }
 
     /// <summary>Pointer state set by the host; the down and up flags hold for one frame.</summary>
-    public static class Input
+    public static partial class Input
     {
         static Vector3 position, next;
         static bool pressed, wasPressed, nextPressed;

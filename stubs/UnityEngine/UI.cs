@@ -8,9 +8,9 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase { }
+    public abstract partial class UnityEventBase { }
 
-    public class UnityEvent : UnityEventBase
+    public partial class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
@@ -20,7 +20,7 @@ namespace UnityEngine.Events
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
-    public class UnityEvent<T0> : UnityEventBase
+    public partial class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
@@ -34,21 +34,21 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public class Graphic : MonoBehaviour
+    public partial class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public class Text : Graphic
+    public partial class Text : Graphic
     {
         public string text = "";
         public Font font;
         public int fontSize = 14;
     }
 
-    public class Image : Graphic
+    public partial class Image : Graphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
@@ -58,21 +58,21 @@ namespace UnityEngine.UI
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 
-    public class Selectable : MonoBehaviour
+    public partial class Selectable : MonoBehaviour
     {
         public bool interactable = true;
     }
 
-    public class Button : Selectable
+    public partial class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        public partial class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class InputField : Selectable
+    public partial class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
+        public partial class SubmitEvent : UnityEvent<string> { }
+        public partial class OnChangeEvent : UnityEvent<string> { }
         string value = "";
         public int characterLimit;
         public SubmitEvent onEndEdit = new SubmitEvent();
@@ -89,7 +89,7 @@ namespace UnityEngine.UI
         public void EndEdit(string typed) { text = typed; isFocused = false; onEndEdit.Invoke(this.value); }
     }
 
-    public class ScrollRect : MonoBehaviour
+    public partial class ScrollRect : MonoBehaviour
     {
         public RectTransform content, viewport;
         public bool horizontal, vertical = true;
@@ -109,7 +109,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode { Single, Additive }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
