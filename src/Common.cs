@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The current game mode (the normal map or an event map) and the PlayerPrefs prefix that keeps
@@ -23,6 +24,9 @@ public class Common : MonoBehaviour
     public static Common instance;
     public static EGAME_MODE GAME_MODE = EGAME_MODE.NORMAL;
 
+    public bool HeartsActive = true;
+    public Text CoinsText;
+
     public GAME_TYPE GameType
     {
         get { return GAME_MODE == EGAME_MODE.NORMAL ? GAME_TYPE.NORMAL : GAME_TYPE.EVENT; }
@@ -31,6 +35,31 @@ public class Common : MonoBehaviour
     void Awake()
     {
         instance = this;
+    }
+
+    void Start()
+    {
+        RefreshCurrency(0, false);
+    }
+
+    public static bool IsHeartsActive()
+    {
+        return instance != null && instance.HeartsActive;
+    }
+
+    /// <summary>
+    /// Shows the saved coins; with addToSaved the delta is first added to them.
+    /// </summary>
+    public void RefreshCurrency(int delta, bool addToSaved)
+    {
+        if (addToSaved)
+        {
+            PlayerPrefs.SetInt(Keys.Currency, PlayerPrefs.GetInt(Keys.Currency) + delta);
+        }
+        if (CoinsText != null)
+        {
+            CoinsText.text = PlayerPrefs.GetInt(Keys.Currency).ToString();
+        }
     }
 
     public static string GetCurrentGameModePrefix()

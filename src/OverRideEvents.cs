@@ -16,4 +16,16 @@ public class OverRideEvents : MonoBehaviour
     {
         return SceneSetups.Map;
     }
+
+    /// <summary>PlayerPrefs key of start-of-level booster n (1..3).</summary>
+    public string GetBoostKey(int n)
+    {
+        return Keys.StartGameBoost + n;
+    }
+
+    /// <summary>PlayerPrefs key of in-game booster n (1..3).</summary>
+    public string GetBoostPKey(int n)
+    {
+        return Keys.PressedBoost + n;
+    }
 }
