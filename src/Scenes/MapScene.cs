@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The map scene: the managers, the canvas with the event map buttons, the menu panels and the buttons that open them, and the start manager.
@@ -7,13 +8,15 @@ public static class MapScene
 {
     public static void Build()
     {
-        SceneBuilder.Managers();
+        GameObject managers = SceneBuilder.Managers();
         if (LevelsMapData.MapCameraPosition.HasValue)
         {
             Camera.main.transform.position = LevelsMapData.MapCameraPosition.Value;
         }
 
         Transform canvas = SceneBuilder.UI("Canvas", null).transform;
+        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1920);
+        canvas.localScale = Vector3.one * (10f / 1920);
         EventTreeMapButton tree = SceneBuilder.Create<EventTreeMapButton>("EventTreeMapButton", canvas);
         SceneBuilder.Button("Button - Tree", tree.transform, tree.OnClick);
         SceneBuilder.Button("Button - Hill", tree.transform, tree.OnClickHill);
@@ -25,8 +28,21 @@ public static class MapScene
             "Button - Exit", "Button - Share", "Button - leaderboard", "Button - achievements", "Button - MuteMusic", "Button - MuteSound");
         ExitGamePanel exitMenu = SceneBuilder.Panel<ExitGamePanel>("ExitGamePanel", canvas,
             "Button - Exit", "Button - MoreGames", "Button - ExitGame", "Button - RateUs");
-        SceneBuilder.Button("Button - Settings", canvas, mapMenu.Show);
-        SceneBuilder.Button("Button - ExitMenu", canvas, exitMenu.Show);
+        ShopPanels.Build(canvas);
+        managers.GetComponent<Common>().CoinsText = SceneBuilder.Text("Text - Coins", canvas);
+
+        MapUIPositioner positioner = SceneBuilder.Create<MapUIPositioner>("MapUIPositioner", canvas);
+        Button coins = SceneBuilder.Button("Button - Coins", canvas, () => { if (IAPPanel.CanShow()) IAPPanel.instance.Show(); });
+        Button offer = SceneBuilder.Button("Button - SpecialOffer", canvas);
+        offer.onClick.AddListener(() => IAPPanel.instance.OnClickSpecialOfferShow(offer.gameObject));
+        positioner.SpecialOfferButton = offer.gameObject;
+        positioner.Buttons = new[]
+        {
+            SceneBuilder.Button("Button - Settings", canvas, mapMenu.Show).transform,
+            coins.transform,
+            offer.transform,
+            SceneBuilder.Button("Button - ExitMenu", canvas, exitMenu.Show).transform
+        };
 
         SceneBuilder.Finish();
     }

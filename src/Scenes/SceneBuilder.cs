@@ -57,7 +57,7 @@ public static class SceneBuilder
     }
 
     /// <summary>The camera and the managers every scene holds; StartManager comes last with Finish.</summary>
-    public static void Managers()
+    public static GameObject Managers()
     {
         GameObject cam = Create("Main Camera");
         cam.tag = "MainCamera";
@@ -86,6 +86,7 @@ public static class SceneBuilder
             services.AddComponent<AnalyticsHandler>();
             services.AddComponent<IAPMobile>();
         }
+        return managers;
     }
 
     public static void Finish()

@@ -426,16 +426,24 @@ namespace UnityEngine
 
         // ---- host input and inspection ----
 
-        /// <summary>Invokes onClick of the active, interactable Button on an object of that name; false if there is none.</summary>
+        /// <summary>Whether the object is named so, or its path ends so ("Item2/Button - ItemBack").</summary>
+        static bool Named(GameObject g, string name)
+        {
+            string path = g.name;
+            for (Transform t = g.transform.parent; t is not null && path.Length <= name.Length; t = t.parent) path = t.name + "/" + path;
+            return g.name == name || path.EndsWith("/" + name) || path == name;
+        }
+
+        /// <summary>Invokes onClick of the active, interactable Button on an object of that name (or path end); false if there is none.</summary>
         public static bool Click(string name)
         {
-            UI.Button b = Object.FindObjectsOfType<UI.Button>().FirstOrDefault(x => x.name == name && x.enabled && x.interactable);
+            UI.Button b = Object.FindObjectsOfType<UI.Button>().FirstOrDefault(x => Named(x.gameObject, name) && x.enabled && x.interactable);
             if (b == null) return false;
             b.onClick.Invoke();
             return true;
         }
 
-        public static GameObject FindActive(string name) => objects.FirstOrDefault(g => Object.Alive(g) && g.activeInHierarchy && g.name == name);
+        public static GameObject FindActive(string name) => objects.FirstOrDefault(g => Object.Alive(g) && g.activeInHierarchy && Named(g, name));
 
         /// <summary>Presses, holds and releases the pointer over the world position of the named object.</summary>
         public static bool Tap(string name)

@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         GameSettings.CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
         LevelsMapData.MapCameraPosition = null;
         SceneSetups.RegisterAll();
+        Billing.AppStore.AnswerPaidForTest(false);
     }
 
     protected static void LoadMap()
