@@ -9,10 +9,19 @@ static class Host
 {
     static int Main(string[] args)
     {
-        if (args.Length > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(args[0], true);
+        List<string> options = new List<string>(args);
+        GameServer.LeagueServer server = null;
+        if (!options.Remove("--no-server"))
+        {
+            try { server = new GameServer.LeagueServer(AnalyticsHandler.DatabaseURL); }
+            catch (Exception e) { Console.WriteLine("game server not started: " + e.Message); }
+        }
+        if (options.Count > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(options[0], true);
 
+        Engine.RealTime = true;
         SceneSetups.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
+        Engine.Frame(); // the splash frame before the first scene
         Engine.LoadScene(SceneSetups.Map);
         Engine.Frame();
 
@@ -29,6 +38,12 @@ static class Host
                 case "click": ok = Engine.Click(Unquote(rest)); Engine.Frame(); break;
                 case "tap": ok = Engine.Tap(Unquote(rest)); break;
                 case "drag": ok = names.Count == 2 && Engine.Drag(names[0], names[1]); break;
+                case "type":
+                    UnityEngine.UI.InputField field = names.Count == 2 ? Engine.FindActive(names[0])?.GetComponent<UnityEngine.UI.InputField>() : null;
+                    ok = field != null;
+                    if (ok) field.EndEdit(names[1]);
+                    Engine.Frame();
+                    break;
                 case "frames": Engine.Frames(int.Parse(rest)); break;
                 case "wait": Engine.RunSeconds(float.Parse(rest)); break;
                 case "dump": Console.Write(Engine.Dump()); break;
@@ -38,6 +53,7 @@ static class Host
             if (!ok) Console.WriteLine("nothing active named " + rest);
         }
         PlayerPrefs.Save();
+        server?.Dispose();
         return 0;
     }
 

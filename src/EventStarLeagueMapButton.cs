@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// League button on the map: spinner while syncing, rank and time left once data is in, and star
 /// gain animation.
 /// </summary>
-public class EventStarLeagueMapButton : MonoBehaviour
+public class EventStarLeagueMapButton : MonoBehaviour, IManageStart
 {
     public static EventStarLeagueMapButton instance;
     [SerializeField]
@@ -29,7 +29,12 @@ public class EventStarLeagueMapButton : MonoBehaviour
     private float lastUpdate = 0;
 
     public int test;
-    public void ManagedStart()
+    public int Priority()
+    {
+        return 1;
+    }
+
+    public void ManageStart()
     {
         instance = this;
         EventStarLeague.TryRefresh();

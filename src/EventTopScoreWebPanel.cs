@@ -31,6 +31,7 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
 
     public void ManageStart()
     {
+        prizeButton.onClick.AddListener(OnClickCollectReward);
     }
 
     public int Priority()

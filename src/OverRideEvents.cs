@@ -7,6 +7,12 @@ public class OverRideEvents : MonoBehaviour
 {
     public static OverRideEvents instance;
 
+    static readonly string[] BoostNames = { "Brush", "Hammer", "Wand" };
+    static readonly string[] BoostPNames = { "Missile", "Bomb", "Disco" };
+
+    public Sprite[] BoostSprites;
+    public Sprite[] BoostPSprites;
+
     void Awake()
     {
         instance = this;
@@ -27,5 +33,27 @@ public class OverRideEvents : MonoBehaviour
     public string GetBoostPKey(int n)
     {
         return Keys.PressedBoost + n;
+    }
+
+    public string GetBoostName(int n)
+    {
+        return BoostNames[n - 1];
+    }
+
+    public string GetBoostPName(int n)
+    {
+        return BoostPNames[n - 1];
+    }
+
+    /// <summary>This game's sprite of start-of-level booster n, or the fallback.</summary>
+    public Sprite GetBoostSprite(int n, Sprite fallback)
+    {
+        return n <= BoostSprites.Length ? BoostSprites[n - 1] : fallback;
+    }
+
+    /// <summary>This game's sprite of in-game booster n, or the fallback.</summary>
+    public Sprite GetBoostPSprite(int n, Sprite fallback)
+    {
+        return n <= BoostPSprites.Length ? BoostPSprites[n - 1] : fallback;
     }
 }

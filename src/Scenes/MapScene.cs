@@ -29,6 +29,7 @@ public static class MapScene
         ExitGamePanel exitMenu = SceneBuilder.Panel<ExitGamePanel>("ExitGamePanel", canvas,
             "Button - Exit", "Button - MoreGames", "Button - ExitGame", "Button - RateUs");
         ShopPanels.Build(canvas);
+        EventPanels.Build(canvas);
         managers.GetComponent<Common>().CoinsText = SceneBuilder.Text("Text - Coins", canvas);
 
         MapUIPositioner positioner = SceneBuilder.Create<MapUIPositioner>("MapUIPositioner", canvas);

@@ -44,6 +44,24 @@ public static class SceneBuilder
         return b;
     }
 
+    /// <summary>Sets a serialized field, private ones included, as Unity's inspector does.</summary>
+    public static void Inspector(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    public static Sprite Art(string name)
+    {
+        return Resources.Load<Sprite>("Art/" + name);
+    }
+
+    public static Image Image(string name, Transform parent, string sprite = null)
+    {
+        Image image = UI(name, parent).AddComponent<Image>();
+        image.sprite = sprite == null ? null : Art(sprite);
+        return image;
+    }
+
     /// <summary>A menu panel, inactive at load, with its named buttons.</summary>
     public static T Panel<T>(string name, Transform parent, params string[] buttons) where T : MenuPanel
     {
@@ -76,6 +94,14 @@ public static class SceneBuilder
         managers.AddComponent<Common>();
         managers.AddComponent<OverRideEvents>();
         managers.AddComponent<Audio>();
+        SpritesRef sprites = managers.AddComponent<SpritesRef>();
+        sprites.LeagueTrophySprites = new[] { Art("trophy1"), Art("trophy2"), Art("trophy3"), Art("trophy4") };
+        sprites.InGameBoostSprits = new[] { Art("missile"), Art("bomb"), Art("disco") };
+        ReferanceHandler references = managers.AddComponent<ReferanceHandler>();
+        references.Coin = Art("coin");
+        references.EventLevelButtonActive = Art("event_level");
+        references.BottonBarBoostSprits = new[] { Art("brush"), Art("hammer"), Art("wand") };
+        references.InGameBoostSprits = sprites.InGameBoostSprits;
 
         if (AdsManager.instance == null)
         {

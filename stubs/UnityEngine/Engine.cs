@@ -80,14 +80,14 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action setup) => scenes[name] = setup;
         public static bool HasScene(string name) => scenes.ContainsKey(name);
 
-        /// <summary>Destroys every object, DontDestroyOnLoad ones included, and resets the clock.</summary>
+        /// <summary>Destroys every object, DontDestroyOnLoad ones included; the clock goes on, as in one run of the player.</summary>
         public static void Reset()
         {
             foreach (GameObject g in objects.ToArray()) if (g.transform.parent is null) DestroyNow(g);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); wakeQueue.Clear(); Errors.Clear();
             while (mainThread.TryDequeue(out _)) { }
             pendingScene = null; activeScene = ""; QuitRequested = false;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = 0; Time.timeScale = 1; Time.frameCount = 0;
+            Time.timeScale = 1;
             Input.Release();
             SetCulture();
         }
@@ -117,8 +117,19 @@ namespace UnityEngine
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static void RunSeconds(float seconds) { float end = Time.unscaledTime + seconds; while (Time.unscaledTime < end - 1e-4f) Frame(); }
 
+        /// <summary>Host option: frames keep to real time (60 a second), as a device runs them.</summary>
+        public static bool RealTime;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double nextFrameAt;
+
         public static void Frame()
         {
+            if (RealTime)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (nextFrameAt > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrameAt - now));
+                nextFrameAt = Math.Max(nextFrameAt, now) + 1.0 / 60;
+            }
             Time.frameCount++;
             Time.unscaledDeltaTime = 1f / 60f; Time.deltaTime = Time.timeScale / 60f;
             Time.time += Time.deltaTime; Time.unscaledTime += Time.unscaledDeltaTime; Time.realtimeSinceStartup += Time.unscaledDeltaTime;

@@ -21,8 +21,10 @@ public abstract class GameTest : IDisposable
         Billing.AppStore.AnswerPaidForTest(false);
     }
 
+    /// <summary>A boot frame (Unity's splash), then the map scene, as the example starts.</summary>
     protected static void LoadMap()
     {
+        Engine.Frame();
         Engine.LoadScene(SceneSetups.Map);
         Engine.Frame();
     }
