@@ -9,11 +9,13 @@ static class Host
 {
     static int Main(string[] args)
     {
-        if (args.Length > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(args[0], true);
+        int level = Array.IndexOf(args, "--level");
+        if (args.Length > 0 && level != 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(args[0], true);
 
         SceneSetups.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
-        Engine.LoadScene(SceneSetups.Map);
+        if (level >= 0) StartLevel(int.Parse(args[level + 1]));
+        else Engine.LoadScene(SceneSetups.Map);
         Engine.Frame();
 
         string line;
@@ -39,6 +41,15 @@ static class Host
         }
         PlayerPrefs.Save();
         return 0;
+    }
+
+    /// <summary>Starts MatchThreeTwo level n as the map does: the level's statics, then its scene.</summary>
+    static void StartLevel(int n)
+    {
+        MatchThreeTwo.GameHandler.LevelJson = SimpleJSON.JSONNode.Parse(Resources.Load<TextAsset>("Levels/MatchThreeTwo/" + n).text).AsObject;
+        MatchThreeTwo.GameHandler.LevelNumber = MatchThreeTwo.GameHandler.FileLevel = n;
+        MatchThreeTwo.GameHandler.RepeatCount = 0;
+        Engine.LoadScene(MatchThreeTwoScene.Name);
     }
 
     static string Unquote(string s) => s.Trim().Trim('"');

@@ -74,4 +74,12 @@ public class Common : MonoBehaviour
     {
         return mode == EGAME_MODE.NORMAL ? "" : "_" + mode.ToString();
     }
+
+    /// <summary>
+    /// In-game tutorials show on the normal map only.
+    /// </summary>
+    public static bool CanShowTutorial()
+    {
+        return GAME_MODE == EGAME_MODE.NORMAL;
+    }
 }

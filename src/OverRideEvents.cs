@@ -28,4 +28,12 @@ public class OverRideEvents : MonoBehaviour
     {
         return Keys.PressedBoost + n;
     }
+
+    /// <summary>
+    /// How hard a level is meant to be: 2 every tenth level, 1 every other fifth, else 0.
+    /// </summary>
+    public int GetHardLevelIndex(int level)
+    {
+        return level % 10 == 0 ? 2 : level % 5 == 0 ? 1 : 0;
+    }
 }

@@ -40,6 +40,16 @@ public class ReferanceHandler : MonoBehaviour
     public Sprite[] InGameBoostSprits;
     public GameObject CurveSprite;
     public GameObject CreationEffect;
+    public GameObject ItemExplodePartical;
+    public GameObject TwoBombsEffect;
+    public GameObject RocketEffect;
+    public GameObject BoostsNearEffect;
+    public GameObject EndGameBoostCreationEffect;
+    public GameObject EndGameBoostTrailEffect;
+    public Sprite HorizontalItemSymble;
+    public Sprite VeticalItemSymble;
+    public Color[] TileColors;
+    public Color BoarderColor;
 
     /// <summary>
     /// Each list keeps every instance ever made for that prefab; an inactive one is free to hand

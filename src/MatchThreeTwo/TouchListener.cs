@@ -65,7 +65,8 @@ namespace MatchThreeTwo
             touchDown = mousePosition;
             touchDownTile = GetTileFromTouch(mousePosition);
             // Sends the pressed tile at once so selection starts on press.
-            OnMouseMoved(mousePosition);
+            lastMousePosition = mousePosition;
+            GameHandler.instance.OnTouchDownTile(touchDownTile);
         }
 
         void OnMouseMoved(Vector3 mousePosition)
@@ -94,7 +95,7 @@ namespace MatchThreeTwo
                 }
             }
 
-            GameHandler.instance.OnTouchDownTile(targetTile);
+            GameHandler.instance.OnTouchMoveTile(targetTile);
         }
 
         void OnMouseUp(Vector3 mousePosition)

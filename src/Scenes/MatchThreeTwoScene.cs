@@ -1,0 +1,135 @@
+using System.Reflection;
+using MatchThreeTwo;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The MatchThreeTwo game scene: the managers and game config, the prefabs and colours the game
+/// reads, the canvas with the board, the game's handlers, its panels and the start manager.
+/// </summary>
+public static class MatchThreeTwoScene
+{
+    public const string Name = "MatchThreeTwo";
+
+    public static void Build()
+    {
+        SceneBuilder.Managers();
+        Camera.main.gameObject.AddComponent<ShockWaveCamera>();
+        SceneBuilder.Create<MathThreeTwoGameConfig>("GameConfig").SetUpConfig();
+
+        Transform prefabs = SceneBuilder.Create("Prefabs", null, false).transform;
+        GameObject emptyImage = Sprite("EmptyImage", prefabs, "Border");
+        Tile tile = Sprite("Tile", prefabs, "Tile").AddComponent<Tile>();
+        tile.TileImage = tile.GetComponent<SpriteRenderer>();
+        tile.edgeTexture = new Texture2D(900, 900);
+
+        ReferanceHandler refs = SceneBuilder.Create<ReferanceHandler>("ReferanceHandler");
+        refs.ScoreText = SceneBuilder.Create("ScoreText", prefabs);
+        refs.ScoreText.AddComponent<TextMesh>();
+        refs.ScoreText.AddComponent<MeshRenderer>();
+        refs.TextColor = new[] { Color.yellow, Color.white, Color.cyan };
+        refs.TileColors = new[] { new Color(0.2f, 0.3f, 0.5f), new Color(0.3f, 0.4f, 0.6f) };
+        refs.BoarderColor = Color.white;
+        refs.ItemExplodePartical = Sprite("ItemExplodePartical", prefabs, "Explode");
+        refs.ItemExplodePartical.AddComponent<ParticleSystem>();
+        refs.ItemExplodePartical.AddComponent<ExplodeEffect>();
+        refs.TwoBombsEffect = Sprite("TwoBombsEffect", prefabs, "TwoBombs");
+        refs.RocketEffect = Sprite("RocketEffect", prefabs, "Stripe");
+        refs.RocketEffect.AddComponent<StripesEffect>();
+        refs.BoostsNearEffect = SceneBuilder.Create("BoostsNearEffect", prefabs);
+        refs.BoostsNearEffect.AddComponent<ParticleSystem>();
+        refs.EndGameBoostCreationEffect = Sprite("EndGameBoostCreationEffect", prefabs, "Sparkle");
+        refs.EndGameBoostTrailEffect = SceneBuilder.Create("EndGameBoostTrailEffect", prefabs);
+        refs.EndGameBoostTrailEffect.AddComponent<CurveLerp>();
+        refs.EndGameBoostTrailEffect.AddComponent<TrailRenderer>();
+        Sprite("Main - Sprite", refs.EndGameBoostTrailEffect.transform, null);
+        Sprite("Front - Sprite", refs.EndGameBoostTrailEffect.transform, null);
+        refs.HorizontalItemSymble = Resources.Load<UnityEngine.Sprite>("MatchThree2/HorizontalSymble");
+        refs.VeticalItemSymble = Resources.Load<UnityEngine.Sprite>("MatchThree2/VerticalSymble");
+
+        Transform canvas = SceneBuilder.UI("Canvas", null).transform;
+        ((RectTransform)canvas).sizeDelta = new Vector2(Screen.width, Screen.height);
+        canvas.localScale = Vector3.one * (2 * Camera.main.orthographicSize / Screen.height);
+        Board board = SceneBuilder.Create<Board>("Board");
+        board.BoardParent = (RectTransform)SceneBuilder.UI("BoardParent", canvas).transform;
+        board.BoardParent.sizeDelta = new Vector2(1000, 1000);
+        board.BoardParent.localPosition = new Vector3(0, -60, 0);
+        board.EmptyImage = emptyImage;
+        board.TilePrefab = tile.gameObject;
+
+        GameHandler game = SceneBuilder.Create<GameHandler>("GameHandler");
+        Set(game, "ShuffleMessage", SceneBuilder.Text("ShuffleMessage", canvas, "Shuffle!").gameObject);
+        Set(game, "tutorialFinger", Sprite("TutorialFinger", null, "Finger"));
+        game.EndGameItemsParticels = SceneBuilder.Create("EndGameItemsParticels", canvas);
+        game.EndGameItemsParticels.AddComponent<ParticleSystem>();
+        game.TapToSkipEndGameBoostButton = SceneBuilder.Button("Button - TapToSkip", canvas, () => GameHandler.instance.TapToSkipEndGameBoostOnClick()).gameObject;
+        foreach (GameObject hidden in new[] { Get(game, "ShuffleMessage"), Get(game, "tutorialFinger"), game.EndGameItemsParticels, game.TapToSkipEndGameBoostButton })
+        {
+            hidden.SetActive(false);
+        }
+        game.cheerText = SceneBuilder.Create<CheerText>("CheerText");
+        game.cheerText.Text = SceneBuilder.Create("Text - Cheer", game.cheerText.transform, false).AddComponent<TextMesh>();
+        SceneBuilder.Create<TouchListener>("TouchListener");
+        SceneBuilder.Create<LevelObjectives>("LevelObjectives");
+        SceneBuilder.Create<BoostsHandler>("BoostsHandler");
+        BoostCombineEffect combine = SceneBuilder.Create<BoostCombineEffect>("BoostCombineEffect");
+        combine.Flash = Sprite("Flash", combine.transform, "Flash").GetComponent<SpriteRenderer>();
+        combine.Flash.gameObject.SetActive(false);
+
+        GameOverPanel gameOver = SceneBuilder.Panel<GameOverPanel>("GameOverPanel", canvas, "Button - Map", "Button - Retry");
+        Texts(gameOver.transform, "Text - Title", "Text - Score", "Text - Moves", "Reward");
+        for (int i = 1; i <= 3; i++)
+        {
+            SceneBuilder.UI("Star" + i, gameOver.transform).AddComponent<Image>();
+        }
+        FireworksController fireworks = SceneBuilder.Create<FireworksController>("Fireworks", gameOver.transform, false);
+        fireworks.effectDuration = 0.5f;
+        fireworks.Effects = new[] { Sprite("Firework1", fireworks.transform, "Firework"), Sprite("Firework2", fireworks.transform, "Firework") };
+        NoMovesPanel noMoves = SceneBuilder.Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
+        Texts(noMoves.transform, "Text - Price", "Text - Level");
+        SceneBuilder.Text("Text - Title", SceneBuilder.Panel<UIStartObjectivesPanel>("UIStartObjectivesPanel", canvas).transform, "Objectives");
+        SceneBuilder.Text("Text - Tutorial", SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit").transform,
+            "Drag a piece onto a neighbour to swap them: three or more of a colour in a line clear.");
+        PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
+        pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());
+        SceneBuilder.Button("Button - Pause", canvas, () => PauseGamePanel.instance.OnClickMenu());
+        SceneBuilder.Text("Text - Message", SceneBuilder.UI("BeforeBoostsMessage", canvas, false).AddComponent<BeforeBoostsMessage>().transform, "Bonus!");
+
+        SceneBuilder.Finish();
+    }
+
+    /// <summary>
+    /// A blank sprite object; art null leaves the sprite empty.
+    /// </summary>
+    static GameObject Sprite(string name, Transform parent, string art)
+    {
+        GameObject go = SceneBuilder.Create(name, parent);
+        SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
+        if (art != null)
+        {
+            renderer.sprite = Resources.Load<UnityEngine.Sprite>("MatchThree2/" + art);
+        }
+        return go;
+    }
+
+    static void Texts(Transform parent, params string[] names)
+    {
+        foreach (string name in names)
+        {
+            SceneBuilder.Text(name, parent);
+        }
+    }
+
+    /// <summary>
+    /// Sets a private inspector field.
+    /// </summary>
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    static GameObject Get(object target, string field)
+    {
+        return (GameObject)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+}
