@@ -16,13 +16,17 @@ static class Host
             try { server = new GameServer.LeagueServer(AnalyticsHandler.DatabaseURL); }
             catch (Exception e) { Console.WriteLine("game server not started: " + e.Message); }
         }
+        int level = options.IndexOf("--level");
+        string levelNumber = level >= 0 ? options[level + 1] : null;
+        if (level >= 0) options.RemoveRange(level, 2);
         if (options.Count > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(options[0], true);
 
         Engine.RealTime = true;
         SceneSetups.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
         Engine.Frame(); // the splash frame before the first scene
-        Engine.LoadScene(SceneSetups.Map);
+        if (levelNumber != null) StartLevel(int.Parse(levelNumber));
+        else Engine.LoadScene(SceneSetups.Map);
         Engine.Frame();
 
         string line;
@@ -55,6 +59,15 @@ static class Host
         PlayerPrefs.Save();
         server?.Dispose();
         return 0;
+    }
+
+    /// <summary>Starts MatchThreeTwo level n as the map does: the level's statics, then its scene.</summary>
+    static void StartLevel(int n)
+    {
+        MatchThreeTwo.GameHandler.LevelJson = SimpleJSON.JSONNode.Parse(Resources.Load<TextAsset>("Levels/MatchThreeTwo/" + n).text).AsObject;
+        MatchThreeTwo.GameHandler.LevelNumber = MatchThreeTwo.GameHandler.FileLevel = n;
+        MatchThreeTwo.GameHandler.RepeatCount = 0;
+        Engine.LoadScene(MatchThreeTwoScene.Name);
     }
 
     static string Unquote(string s) => s.Trim().Trim('"');

@@ -56,4 +56,12 @@ public class OverRideEvents : MonoBehaviour
     {
         return n <= BoostPSprites.Length ? BoostPSprites[n - 1] : fallback;
     }
+
+    /// <summary>
+    /// How hard a level is meant to be: 2 every tenth level, 1 every other fifth, else 0.
+    /// </summary>
+    public int GetHardLevelIndex(int level)
+    {
+        return level % 10 == 0 ? 2 : level % 5 == 0 ? 1 : 0;
+    }
 }

@@ -9,6 +9,11 @@ public static class MapScene
     public static void Build()
     {
         GameObject managers = SceneBuilder.Managers();
+        ReferanceHandler references = managers.AddComponent<ReferanceHandler>();
+        references.Coin = SceneBuilder.Art("coin");
+        references.EventLevelButtonActive = SceneBuilder.Art("event_level");
+        references.BottonBarBoostSprits = new[] { SceneBuilder.Art("brush"), SceneBuilder.Art("hammer"), SceneBuilder.Art("wand") };
+        references.InGameBoostSprits = managers.GetComponent<SpritesRef>().InGameBoostSprits;
         if (LevelsMapData.MapCameraPosition.HasValue)
         {
             Camera.main.transform.position = LevelsMapData.MapCameraPosition.Value;

@@ -97,11 +97,6 @@ public static class SceneBuilder
         SpritesRef sprites = managers.AddComponent<SpritesRef>();
         sprites.LeagueTrophySprites = new[] { Art("trophy1"), Art("trophy2"), Art("trophy3"), Art("trophy4") };
         sprites.InGameBoostSprits = new[] { Art("missile"), Art("bomb"), Art("disco") };
-        ReferanceHandler references = managers.AddComponent<ReferanceHandler>();
-        references.Coin = Art("coin");
-        references.EventLevelButtonActive = Art("event_level");
-        references.BottonBarBoostSprits = new[] { Art("brush"), Art("hammer"), Art("wand") };
-        references.InGameBoostSprits = sprites.InGameBoostSprits;
 
         if (AdsManager.instance == null)
         {
