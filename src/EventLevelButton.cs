@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One level slot of an event: shows the level and the stars won on it, and starts it when tapped.
+/// One level slot of an event: shows the level and the stars won in that slot, and starts the
+/// level when tapped.
 /// </summary>
 public class EventLevelButton : MonoBehaviour
 {
@@ -21,11 +22,18 @@ public class EventLevelButton : MonoBehaviour
         LevelId = levelId;
         Background.sprite = background ?? ReferanceHandler.instance.EventLevelButtonActive;
         LevelText.text = title ?? levelId.ToString();
-        StarsText.text = getStars(levelId).ToString();
+        StarsText.text = getStars(slot).ToString();
         Button.onClick.RemoveAllListeners();
-        if (onClick != null)
+        Button.onClick.AddListener(() =>
         {
-            Button.onClick.AddListener(() => onClick());
-        }
+            if (onClick != null)
+            {
+                onClick();
+            }
+            else
+            {
+                LevelsSelector.StartLevel(slot, levelId);
+            }
+        });
     }
 }

@@ -27,6 +27,7 @@ public static class MapScene
         SceneBuilder.Button("Button - Hill", tree.transform, tree.OnClickHill);
 
         SceneBuilder.Create<MapDrag>("Map");
+        Levels();
         SceneBuilder.Create<RateUsPanel>("RateUsPanel");
 
         MapMenuPanel mapMenu = SceneBuilder.Panel<MapMenuPanel>("MapMenuPanel", canvas,
@@ -51,5 +52,31 @@ public static class MapScene
         };
 
         SceneBuilder.Finish();
+    }
+
+    /// <summary>A button for each level file of the build's game, and the avatar, on the level path.</summary>
+    static void Levels()
+    {
+        Transform levels = SceneBuilder.Create("Levels").transform;
+        for (int n = 1; Resources.Load<TextAsset>("Levels/" + GameSettings.CurrentGameType + "/" + n) != null; n++)
+        {
+            GameObject go = SceneBuilder.UI("Level " + n, levels);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            LevelButton level = go.AddComponent<LevelButton>();
+            level.LevelNumber = n;
+            level.Label = SceneBuilder.Text("Text - Level", go.transform);
+            level.Stars = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                level.Stars[i] = SceneBuilder.Image("Star" + (i + 1), go.transform, "star").gameObject;
+            }
+        }
+        levels.gameObject.AddComponent<MapPositioner>();
+
+        LevelAvatar avatar = SceneBuilder.Create<LevelAvatar>("LevelAvatar", levels);
+        avatar.UpDownParent = SceneBuilder.Create("UpDown", avatar.transform).transform;
+        avatar.UpDownParent.gameObject.AddComponent<SpriteRenderer>().sprite = SceneBuilder.Art("avatar");
+        SceneBuilder.Create<ParticleSystem>("Nova", avatar.transform);
     }
 }
