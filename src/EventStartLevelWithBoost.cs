@@ -51,6 +51,8 @@ public class EventStartLevelWithBoost : MonoBehaviour
         // (levelNumber + 1).
         string prog = LanguageManager.YOU_NEED_MORE.Replace("$1", (LevelsSelector.DISTANCE_FROM_FIRST_CROWN - (levelNumber + 1)).ToString());
         PrizesShower.instance.SetCrowndDelta(prog);
+        PlayerPrefs.SetInt("startBOOSTProg", Mathf.Min(3, GetProgress() + 1));
+        BottomBarPop.AddedCrownProgress = true;
     }
 
     public static int GetProgress()

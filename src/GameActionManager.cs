@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the map's start-up actions one at a time, each once no panel is in view: a league reward
-/// waiting to be shown is one.
+/// waiting to be shown is one. The crown progress pops up as the map starts.
 /// </summary>
 public class GameActionManager : MonoBehaviour
 {
@@ -15,6 +15,7 @@ public class GameActionManager : MonoBehaviour
         actions.Clear();
         actions.Add(() => EventStarLeague.LastLeagueResult != null && EventStarLeaguePanel.instance.TryShowLastReward(true));
         Next();
+        BottomBarPop.instance.Show();
     }
 
     void Update()

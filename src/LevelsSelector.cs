@@ -9,6 +9,8 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class LevelsSelector
 {
+    public const int DISTANCE_FROM_FIRST_CROWN = 10;
+
     public static string GameSceneName()
     {
         return ProjectSelector.instance.CurrentGameType.ToString();

@@ -35,6 +35,7 @@ public static class MapScene
         ExitGamePanel exitMenu = SceneBuilder.Panel<ExitGamePanel>("ExitGamePanel", canvas,
             "Button - Exit", "Button - MoreGames", "Button - ExitGame", "Button - RateUs");
         ShopPanels.Build(canvas);
+        Crowns(canvas);
         EventPanels.Build(canvas);
         managers.GetComponent<Common>().CoinsText = SceneBuilder.Text("Text - Coins", canvas);
 
@@ -78,5 +79,27 @@ public static class MapScene
         avatar.UpDownParent = SceneBuilder.Create("UpDown", avatar.transform).transform;
         avatar.UpDownParent.gameObject.AddComponent<SpriteRenderer>().sprite = SceneBuilder.Art("avatar");
         SceneBuilder.Create<ParticleSystem>("Nova", avatar.transform);
+    }
+
+    /// <summary>The crown event: its bottom-bar popup, its panel and the map button that opens it.</summary>
+    static void Crowns(Transform canvas)
+    {
+        Transform pop = SceneBuilder.UI("BottomBarPop", canvas, false).transform;
+        pop.gameObject.AddComponent<BottomBarPop>();
+        for (int i = 1; i <= 3; i++)
+        {
+            SceneBuilder.Image("ingame" + i, pop);
+        }
+        Transform crowns = SceneBuilder.UI("CrownParent", pop).transform;
+        foreach (string c in new[] { "A", "B", "C" })
+        {
+            SceneBuilder.Image("CrownIcon" + c, crowns, "crown");
+            SceneBuilder.Image("CrownBoost" + c, crowns, "crown_boost");
+        }
+        SceneBuilder.Image("CrownBar_fill", crowns, "bar").type = Image.Type.Filled;
+
+        CrownPanel panel = SceneBuilder.Panel<CrownPanel>("CrownPanel", canvas, "Button - Exit");
+        SceneBuilder.Text("Text - Crowns", panel.transform);
+        SceneBuilder.Button("Button - Crown", canvas, EventStartLevelWithBoost.OnClickedEventButton);
     }
 }

@@ -78,6 +78,7 @@ public static class MatchThreeTwoScene
 
         GameOverPanel gameOver = SceneBuilder.Panel<GameOverPanel>("GameOverPanel", canvas, "Button - Map", "Button - Retry");
         Texts(gameOver.transform, "Text - Title", "Text - Score", "Text - Moves", "Reward");
+        SceneBuilder.CrownDelta(gameOver.transform);
         for (int i = 1; i <= 3; i++)
         {
             SceneBuilder.UI("Star" + i, gameOver.transform).AddComponent<Image>();

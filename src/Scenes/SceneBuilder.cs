@@ -74,6 +74,12 @@ public static class SceneBuilder
         return go.AddComponent<T>();
     }
 
+    /// <summary>The win panel's crown event line.</summary>
+    public static void CrownDelta(Transform gameOverPanel)
+    {
+        gameOverPanel.gameObject.AddComponent<PrizesShower>().CrownDeltaText = Text("Text - CrownDelta", gameOverPanel);
+    }
+
     /// <summary>The camera and the managers every scene holds; StartManager comes last with Finish.</summary>
     public static GameObject Managers()
     {

@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+
+public class CrownTests : Match3Test
+{
+    [Fact]
+    public void AFirstWinRaisesTheCrownsWhichTheMapShowsAndALossResets()
+    {
+        LoadMap();
+        StartLevel(Level(OneMove, 2, Objective(10001, 3)));
+        Drag(3, 0, 2, 0, 12);
+
+        Assert.Equal(1, EventStartLevelWithBoost.GetProgress());
+        Assert.Equal("7 more levels to the crown!", PrizesShower.instance.CrownDeltaText.text);
+
+        Engine.Click("Button - Map");
+        Engine.Frames(3);
+        Assert.True(BottomBarPop.instance.gameObject.activeSelf);
+        Assert.False(BottomBarPop.AddedCrownProgress);
+        Engine.RunSeconds(6);
+        Assert.False(BottomBarPop.instance.gameObject.activeSelf);
+        Engine.Click("Button - Crown");
+        Engine.RunSeconds(1);
+        Assert.Equal("1/3", Engine.FindActive("Text - Crowns").GetComponent<UnityEngine.UI.Text>().text);
+
+        StartLevel(Level(OneMove, 1, Objective(10004, 50)));
+        Drag(3, 0, 2, 0);
+        Engine.Click("NoMovesPanel/Button - Exit");
+        Engine.RunSeconds(1);
+        Assert.Equal(0, EventStartLevelWithBoost.GetProgress());
+    }
+}
