@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace MatchThreeTwo
@@ -12,6 +13,7 @@ namespace MatchThreeTwo
         public const int SortingOrder = 10;
         public PlayObjectBaseLogic objectLogic;
         public SpriteRenderer MainSprite;
+        readonly List<CounterByReferance> held = new List<CounterByReferance>();
 
         public void OnCreate(PlayObjectBaseLogic logic)
         {
@@ -55,26 +57,51 @@ namespace MatchThreeTwo
 
         public IEnumerator Appear(CounterByReferance counter)
         {
-            counter.counter++;
+            Hold(counter);
             Vector3 scale = transform.localScale;
             yield return Animate(0.2f, t => transform.localScale = scale * t);
-            counter.counter--;
+            Release(counter);
         }
 
         public IEnumerator Pulse(float size, CounterByReferance counter)
         {
-            counter.counter++;
+            Hold(counter);
             Vector3 scale = transform.localScale;
             yield return Animate(0.2f, t => transform.localScale = scale * (1 + (size - 1) * Mathf.Sin(t * Mathf.PI)));
-            counter.counter--;
+            Release(counter);
         }
 
         public IEnumerator MoveTo(Vector3 worldPosition, float duration, CounterByReferance counter)
         {
-            counter.counter++;
+            Hold(counter);
             Vector3 from = transform.position;
             yield return Animate(duration, t => transform.position = Vector3.Lerp(from, new Vector3(worldPosition.x, worldPosition.y, from.z), t));
-            counter.counter--;
+            Release(counter);
+        }
+
+        void Hold(CounterByReferance counter)
+        {
+            counter.counter++;
+            held.Add(counter);
+        }
+
+        void Release(CounterByReferance counter)
+        {
+            if (held.Remove(counter))
+            {
+                counter.counter--;
+            }
+        }
+
+        /// <summary>
+        /// A graphic destroyed mid-animation lets go of what waits for it.
+        /// </summary>
+        void OnDestroy()
+        {
+            foreach (CounterByReferance counter in held.ToArray())
+            {
+                Release(counter);
+            }
         }
 
         IEnumerator Animate(float duration, System.Action<float> step)

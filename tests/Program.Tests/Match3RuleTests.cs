@@ -19,7 +19,7 @@ public class Match3RuleTests : Match3Test
     [Fact]
     public void MatchShapesOfThreeFourAndFiveMakeTheirBoosts()
     {
-        StartLevel(Level(Pattern, 20, Objective(1, 99)));
+        StartLevel(Level(Pattern, 20, Objective(1, 999)));
 
         Assert.Null(Shape(0, 4, 1, 4, 3, 4));
         MatchResult three = Shape(1, 4, 0, 4, 2, 4);
@@ -44,7 +44,7 @@ public class Match3RuleTests : Match3Test
     [Fact]
     public void PiecesFallPastHolesAndNewOnesFillTheTopAfterAMatch()
     {
-        StartLevel(Level((x, y) => x == 1 && y == 4 ? 0 : OneMove(x, y), 20, Objective(1, 99)));
+        StartLevel(Level((x, y) => x == 1 && y == 4 ? 0 : OneMove(x, y), 20, Objective(1, 999)));
         PlayObjectBaseLogic overHole = Piece(1, 5), top = Piece(1, 8);
 
         Drag(3, 0, 2, 0);
@@ -85,7 +85,7 @@ public class Match3RuleTests : Match3Test
     [Fact]
     public void StarsComeAtThirtySeventyAndHundredTwentyPercentOfTheTarget()
     {
-        StartLevel(Level(OneMove, 20, Objective(1, 99)));
+        StartLevel(Level(OneMove, 20, Objective(1, 999)));
         GameHandler game = GameHandler.instance;
         game.TargetScore = 1000;
 
@@ -101,7 +101,7 @@ public class Match3RuleTests : Match3Test
     [Fact]
     public void EachRepeatOfALevelTakesTwoMovesOff()
     {
-        StartLevel(Level(OneMove, 20, Objective(1, 99)), 2, 3);
+        StartLevel(Level(OneMove, 20, Objective(1, 999)), 2, 3);
 
         Assert.Equal(14, GameHandler.instance.MaxMoves);
         Assert.Equal("14", GameHandler.instance.MovesText.text);

@@ -18,6 +18,7 @@ public abstract class Match3Test : GameTest
 
     protected static void StartLevel(string json, int n = 2, int repeat = 0)
     {
+        UnityEngine.Random.InitState(0);
         GameHandler.LevelJson = JSONNode.Parse(json).AsObject;
         GameHandler.LevelNumber = GameHandler.FileLevel = n;
         GameHandler.RepeatCount = repeat;
@@ -50,10 +51,18 @@ public abstract class Match3Test : GameTest
 
     protected static PlayObjectBaseLogic Piece(int x, int y) => At(x, y).GetMainObject();
 
-    protected static void Drag(int x1, int y1, int x2, int y2, float seconds = 3)
+    protected static void Drag(int x1, int y1, int x2, int y2)
     {
         Engine.Drag("Tile_" + x1 + "_" + y1, "Tile_" + x2 + "_" + y2);
-        Engine.RunSeconds(seconds);
+        Settle();
+    }
+
+    /// <summary>Runs until the player may act again or a panel is up (at most 60 s).</summary>
+    protected static void Settle()
+    {
+        Engine.RunSeconds(1);
+        for (int i = 0; i < 3600 && !GameHandler.instance.CanClick && MenuPanel.CurrentlyIn == null; i++) Engine.Frame();
+        Engine.RunSeconds(1);
     }
 
     /// <summary>Every tile that exists holds a main piece whose graphic stands on it.</summary>

@@ -59,7 +59,7 @@ public class MatchThreeTests : Match3Test
     {
         StartLevel(Level(OneMove, 2, Objective(10001, 3)));
 
-        Drag(3, 0, 2, 0, 12);
+        Drag(3, 0, 2, 0);
 
         Assert.True(LevelObjectives.instance.DidWin());
         Assert.True(GameOverPanel.instnace.gameObject.activeSelf);
@@ -133,6 +133,21 @@ public class MatchThreeTests : Match3Test
 
         Assert.Equal(1, swaps);
         Assert.Equal(1, Game.MovesUsed);
+    }
+
+    [Fact]
+    public void TheFirstLevelShowsItsTutorialOnceInsteadOfTheObjectives()
+    {
+        StartLevel(1);
+        Assert.True(TutorialInGamePanel.instance.gameObject.activeSelf);
+        Assert.False(UIStartObjectivesPanel.instance.gameObject.activeSelf);
+        Assert.True(GameObject.Find("TutorialFinger").activeSelf);
+        Engine.Click("Button - Exit");
+        Engine.RunSeconds(1);
+        Assert.Null(MenuPanel.CurrentlyIn);
+
+        StartLevel(1);
+        Assert.False(TutorialInGamePanel.instance.gameObject.activeSelf);
     }
 
     static GameHandler Game => GameHandler.instance;
