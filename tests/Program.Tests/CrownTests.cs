@@ -8,7 +8,7 @@ public class CrownTests : Match3Test
     {
         LoadMap();
         StartLevel(Level(OneMove, 2, Objective(10001, 3)));
-        Drag(3, 0, 2, 0, 12);
+        Drag(3, 0, 2, 0);
 
         Assert.Equal(1, EventStartLevelWithBoost.GetProgress());
         Assert.Equal("7 more levels to the crown!", PrizesShower.instance.CrownDeltaText.text);

@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
         Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
         GameSettings.CurrentGameType = ProjectSelector.GameType.MatchThreeTwo;
         LevelsMapData.MapCameraPosition = null;
+        BottomBarPop.AddedCrownProgress = false;
         SceneSetups.RegisterAll();
         Billing.AppStore.AnswerPaidForTest(false);
     }
