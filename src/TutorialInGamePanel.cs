@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The how-to-play panel, shown over the first level once, while tutorials may show; showed
-/// tells the game it is up.
+/// The how-to-play panel, shown over the first level once, while tutorials may show, with the hand
+/// animation playing the move; showed tells the game it is up.
 /// </summary>
 public class TutorialInGamePanel : MenuPanel, IManageStart
 {
@@ -26,6 +26,15 @@ public class TutorialInGamePanel : MenuPanel, IManageStart
             PlayerPrefs.SetInt(Keys.TutorialSeenType + level, 1);
             showed = true;
             Show();
+        }
+    }
+
+    public override void OnFinishEnter()
+    {
+        TutorialAnimManager anim = GetComponentInChildren<TutorialAnimManager>();
+        if (anim != null)
+        {
+            anim.RunAnim();
         }
     }
 }

@@ -89,7 +89,9 @@ public static class MatchThreeTwoScene
         NoMovesPanel noMoves = SceneBuilder.Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
         Texts(noMoves.transform, "Text - Price", "Text - Level");
         SceneBuilder.Text("Text - Title", SceneBuilder.Panel<UIStartObjectivesPanel>("UIStartObjectivesPanel", canvas).transform, "Objectives");
-        SceneBuilder.Text("Text - Tutorial", SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit").transform,
+        TutorialInGamePanel tutorial = SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit");
+        SceneBuilder.TutorialHand(tutorial.transform);
+        SceneBuilder.Text("Text - Tutorial", tutorial.transform,
             "Drag a piece onto a neighbour to swap them: three or more of a colour in a line clear.");
         PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
         pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());

@@ -80,6 +80,40 @@ public static class SceneBuilder
         gameOverPanel.gameObject.AddComponent<PrizesShower>().CrownDeltaText = Text("Text - CrownDelta", gameOverPanel);
     }
 
+    /// <summary>
+    /// The how-to-play hand: a 3x3 grid of "x,y" cells where the finger drags the blue cube at 2,0
+    /// up over the red one, the three reds in the bottom row clear with a tick, and the finger leaves.
+    /// </summary>
+    public static void TutorialHand(Transform panel)
+    {
+        Transform holder = UI("Tutorial", panel).transform;
+        Image("Finger", holder, "finger");
+        TutorialAnimManager grid = Create<TutorialAnimManager>("Grid", holder);
+        string[] colours = { "red", "red", "blue", "green", "yellow", "red", "yellow", "green", "yellow" };
+        TutorialAnimItem[] cells = new TutorialAnimItem[9];
+        for (int i = 0; i < 9; i++)
+        {
+            int x = i % 3, y = i / 3;
+            cells[i] = Image(x + "," + y, grid.transform, colours[i]).gameObject.AddComponent<TutorialAnimItem>();
+            cells[i].transform.localPosition = new Vector3(x - 1, y - 1, 0) * 150;
+            cells[i].PhaseID = 2;
+        }
+        TutorialAnimItem mover = cells[2];
+        mover.PhaseID = 0;
+        mover.FingerMove = true;
+        mover.MoveUp = true;
+        mover.FingerSwipe = true;
+        foreach (TutorialAnimItem red in new[] { cells[0], cells[1], cells[5] })
+        {
+            red.PhaseID = 1;
+            red.SetOff = true;
+        }
+        cells[1].V = true;
+        Image("V", cells[1].transform, "tick").gameObject.SetActive(false);
+        cells[4].PhaseID = 2;
+        cells[4].FingerExit = true;
+    }
+
     /// <summary>The camera and the managers every scene holds; StartManager comes last with Finish.</summary>
     public static GameObject Managers()
     {

@@ -1,0 +1,29 @@
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : Match3Test
+{
+    [Fact]
+    public void TheFirstLevelPlaysTheHandAnimationOnce()
+    {
+        StartLevel(1);
+        Transform grid = TutorialInGamePanel.instance.transform.Find("Tutorial/Grid");
+        TutorialAnimItem[] cells = grid.GetComponentsInChildren<TutorialAnimItem>(true);
+        // Cells in the order the scene lays them: x + 3y.
+        Transform blue = cells[2].transform, red = cells[5].transform;
+        Assert.True(TutorialInGamePanel.instance.showed);
+        Assert.True(grid.parent.Find("Finger").gameObject.activeSelf);
+
+        // The loop restarts from the first layout, so watch one pass: swap, then clear with a tick.
+        for (int i = 0; i < 300 && !red.gameObject.activeSelf; i++) Engine.Frame();
+        for (int i = 0; i < 300 && red.gameObject.activeSelf; i++) Engine.Frame();
+        Assert.Equal("2,1", blue.name);
+        Assert.Equal("2,0", red.name);
+        Assert.True(Vector3.Distance(new Vector3(150, 0, 0), blue.localPosition) < 1e-2f);
+        Assert.True(grid.Find("V").gameObject.activeSelf);
+        Assert.Empty(Engine.Errors);
+
+        StartLevel(1);
+        Assert.False(TutorialInGamePanel.instance.showed);
+    }
+}
