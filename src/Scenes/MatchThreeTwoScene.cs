@@ -33,6 +33,13 @@ public static class MatchThreeTwoScene
         refs.ItemExplodePartical = Sprite("ItemExplodePartical", prefabs, "Explode");
         refs.ItemExplodePartical.AddComponent<ParticleSystem>();
         refs.ItemExplodePartical.AddComponent<ExplodeEffect>();
+        refs.ExplodeEffect = refs.ItemExplodePartical;
+        refs.BubbleExplode = Sprite("BubbleExplode", prefabs, "Explode");
+        refs.Balls = new UnityEngine.Sprite[6];
+        for (int i = 0; i < refs.Balls.Length; i++)
+        {
+            refs.Balls[i] = Resources.Load<UnityEngine.Sprite>("MatchThree2/Ball" + i);
+        }
         refs.TwoBombsEffect = Sprite("TwoBombsEffect", prefabs, "TwoBombs");
         refs.RocketEffect = Sprite("RocketEffect", prefabs, "Stripe");
         refs.RocketEffect.AddComponent<StripesEffect>();
@@ -88,6 +95,11 @@ public static class MatchThreeTwoScene
         fireworks.Effects = new[] { Sprite("Firework1", fireworks.transform, "Firework"), Sprite("Firework2", fireworks.transform, "Firework") };
         NoMovesPanel noMoves = SceneBuilder.Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
         Texts(noMoves.transform, "Text - Price", "Text - Level");
+        Transform balls = SceneBuilder.UI("Balls", noMoves.transform).transform;
+        foreach (string side in new[] { "top", "right", "left", "bottom" })
+        {
+            SceneBuilder.Image("front", SceneBuilder.Image(side, balls).transform);
+        }
         SceneBuilder.Text("Text - Title", SceneBuilder.Panel<UIStartObjectivesPanel>("UIStartObjectivesPanel", canvas).transform, "Objectives");
         TutorialInGamePanel tutorial = SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit");
         SceneBuilder.TutorialHand(tutorial.transform);

@@ -26,4 +26,16 @@ public class TutorialTests : Match3Test
         StartLevel(1);
         Assert.False(TutorialInGamePanel.instance.showed);
     }
+
+    [Fact]
+    public void ReferencesWarmTheEffectPoolAndDressTheNoMovesBalls()
+    {
+        StartLevel(1);
+        Assert.Equal("Ball4", NoMovesPanel.instnace.transform.Find("Balls/top").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.False(NoMovesPanel.instnace.transform.Find("Balls/left/front").gameObject.activeSelf);
+        // Sixty warmed objects stand ready, so the next pops take one from the pool.
+        GameObject first = ReferanceHandler.Get(ReferanceHandler.instance.ExplodeEffect);
+        Assert.Equal(30, System.Linq.Enumerable.Count(Object.FindObjectsOfType<ExplodeEffect>(true), e => e.name.StartsWith("ItemExplodePartical(Clone)")));
+        Assert.Contains("(Clone)", first.name);
+    }
 }
