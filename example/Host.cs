@@ -1,5 +1,5 @@
-// The host's part, in Unity's place: registers the scenes, loads the map scene, runs frames and reads
-// the player's input from standard input, one command a line.
+// The host's part, in Unity's place: registers the scenes, loads the map scene (or the one named by
+// --scene NAME), runs frames and reads the player's input from standard input, one command a line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,11 +9,12 @@ static class Host
 {
     static int Main(string[] args)
     {
-        if (args.Length > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(args[0], true);
+        int sceneArg = Array.IndexOf(args, "--scene");
+        if (args.Length > 0 && sceneArg != 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(args[0], true);
 
         SceneSetups.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
-        Engine.LoadScene(SceneSetups.Map);
+        Engine.LoadScene(sceneArg >= 0 ? args[sceneArg + 1] : SceneSetups.Map);
         Engine.Frame();
 
         string line;

@@ -1533,9 +1533,7 @@ namespace BubbleShooter
                     !list.Contains(center.Neighbors[i]))
                 {
                     list.Add(center.Neighbors[i]);
-                    // The recursion continues through the lock search, so beyond the first ring of
-                    // neighbours the group grows through lock cells, not same-main-type cells.
-                    SearchRecrusiveLock(list, center.Neighbors[i]);
+                    SearchRecrusiveSameMain(list, center.Neighbors[i]);
                 }
             }
         }
@@ -1547,8 +1545,7 @@ namespace BubbleShooter
                     !list.Contains(center.Neighbors[i]))
                 {
                     list.Add(center.Neighbors[i]);
-                    // Same as above: beyond the first ring, only lock cells extend the group.
-                    SearchRecrusiveLock(list, center.Neighbors[i]);
+                    SearchRecrusiveSameFront(list, center.Neighbors[i]);
                 }
             }
         }
@@ -1863,9 +1860,8 @@ namespace BubbleShooter
             }
             else
             {
-                // Level n uses recipe n-1, so the run stops once n reaches the recipe count. At
-                // that point the last recipe is never generated.
-                if (GetLevelsData().Count == n)
+                // Level n uses recipe n-1, so the run stops once n passes the recipe count.
+                if (GetLevelsData().Count < n)
                 {
                     Debug.Log("list is over");
                     return;

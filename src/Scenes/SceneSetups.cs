@@ -10,5 +10,6 @@ public static class SceneSetups
     public static void RegisterAll()
     {
         Engine.RegisterScene(Map, MapScene.Build);
+        Engine.RegisterScene(BloackBlastLevelBuilderScene.Name, BloackBlastLevelBuilderScene.Build);
     }
 }

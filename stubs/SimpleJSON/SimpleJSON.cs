@@ -74,7 +74,7 @@ namespace SimpleJSON
         }
         public override void Add(string key, JSONNode item) => this[key] = item;
         public IEnumerable<string> Keys => items.Select(p => p.Key);
-        public override string ToString() => "{" + string.Join(",", items.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value)) + "}";
+        public override string ToString() => "{" + string.Join(",", items.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value.ToString())) + "}";
     }
 
     public partial class JSONArray : JSONNode

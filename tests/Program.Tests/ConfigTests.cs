@@ -1,0 +1,81 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ConfigTests : GameTest
+{
+    string root;
+
+    void LoadBuilder()
+    {
+        Engine.LoadScene("BloackBlastLevelBuilder");
+        Engine.Frame();
+        root = SaveAndReadFromFile.GetRootProjectPath();
+    }
+
+    static T Add<T>() where T : BaseGameConfig => new GameObject(typeof(T).Name).AddComponent<T>();
+
+    static string Saved(BaseGameConfig config)
+    {
+        config.SaveConfig();
+        config.LoadConfig();
+        return File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "game_config.txt"));
+    }
+
+    [Fact]
+    public void SetUpConfigReadsTheShippedKeys()
+    {
+        LoadBuilder();
+        BaseGameConfig.instance.SetUpConfig();
+        MathThreeTwoGameConfig match = Add<MathThreeTwoGameConfig>();
+        match.BoosterType = 5;
+        match.BorderType = 5;
+        match.SetUpConfig();
+        BlockBlastTwoGameConfig blast = Add<BlockBlastTwoGameConfig>();
+        blast.ColorDestroyArmGraphicID = 5;
+        blast.SetUpConfig();
+
+        Assert.Equal(0, match.BoosterType);
+        Assert.Equal(1, match.BorderType);
+        Assert.Equal(1f, match.TileColorMultiply);
+        Assert.Equal(0, blast.ColorDestroyArmGraphicID);
+    }
+
+    [Fact]
+    public void SaveWritesTheProjectsConfigAndLoadCopiesItToResources()
+    {
+        LoadBuilder();
+        Assert.Equal("{}", Saved(BaseGameConfig.instance));
+        Assert.Equal("{}", File.ReadAllText(root + "ProjectsData/1game_config.txt"));
+
+        MathThreeTwoGameConfig match = Add<MathThreeTwoGameConfig>();
+        match.BoosterType = 2;
+        match.BorderType = 3;
+        match.TileColorMultiply = 0.75f;
+        Assert.Equal("{\"bt\":\"2\",\"br\":\"3\",\"tcm\":\"0.75\"}", Saved(match));
+
+        BlockBlastTwoGameConfig blast = Add<BlockBlastTwoGameConfig>();
+        blast.ColorDestroyArmGraphicID = 4;
+        Assert.Equal("{\"cdagi\":\"4\"}", Saved(blast));
+    }
+
+    [Fact]
+    public void ReplaceAssetsCopiesTheChosenTexture()
+    {
+        LoadBuilder();
+        MathThreeTwoGameConfig match = Add<MathThreeTwoGameConfig>();
+        match.BorderType = 3;
+        Directory.CreateDirectory(root + "boards_tiles");
+        File.WriteAllText(root + "boards_tiles/3.png", "border 3");
+        BlockBlastTwoGameConfig blast = Add<BlockBlastTwoGameConfig>();
+        blast.ColorDestroyArmGraphicID = 2;
+        Directory.CreateDirectory(root + "blockblasttwo/color_destroy_arm");
+        File.WriteAllText(root + "blockblasttwo/color_destroy_arm/color_arm2.png", "arm 2");
+
+        match.ReplaceAssetsConfig();
+        blast.ReplaceAssetsConfig();
+
+        Assert.Equal("border 3", File.ReadAllText(Application.dataPath + "/MatchThree2/Textures/border.png"));
+        Assert.Equal("arm 2", File.ReadAllText(Application.dataPath + "/BlockBlast2/Textures/color_arm.png"));
+    }
+}
