@@ -44,9 +44,9 @@ public class BuilderTests : GameTest
     {
         LoadBuilder();
         generator.elementAId = 231;
-        generator.elementAPrecent = 10;
+        generator.elementAPrecent = 30;
         generator.createBoosts = true;
-        generator.boostsPrecent = 5;
+        generator.boostsPrecent = 10;
 
         Assert.True(Engine.Click("Button - Random"));
 
@@ -54,7 +54,8 @@ public class BuilderTests : GameTest
         Assert.Equal("35", handler.MovesInputField.text);
         Assert.True(handler.isObjectsValid(false));
         List<LevelBuilderGridCell> top = Cells().Where(c => c.IndexY <= 5).ToList();
-        Assert.True(top.Count(c => c.MainType >= 2 && c.MainType <= 5) > 50);
+        Assert.True(top.Count(c => c.MainType != 0) > 40, "top " + top.Count(c => c.MainType != 0));
+        Assert.All(top.Where(c => c.MainType >= 1 && c.MainType <= 6), c => Assert.InRange(c.MainType, 2, 5));
         Assert.All(top, c => Assert.Equal(c.MainType != 0, Mirror(c).MainType != 0));
         Assert.Contains(Cells(), c => c.FrontType == 50);
         Assert.Contains(Cells(), c => c.MainType >= 231 && c.MainType <= 235);
