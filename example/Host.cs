@@ -1,5 +1,5 @@
-// The host's part, in Unity's place: registers the scenes, loads the map scene, runs frames and reads
-// the player's input from standard input, one command a line.
+// The host's part, in Unity's place: registers the scenes, loads the map scene (or the one named by
+// --scene NAME), runs frames and reads the player's input from standard input, one command a line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +16,9 @@ static class Host
             try { server = new GameServer.LeagueServer(AnalyticsHandler.DatabaseURL); }
             catch (Exception e) { Console.WriteLine("game server not started: " + e.Message); }
         }
+        int sceneArg = options.IndexOf("--scene");
+        string sceneName = sceneArg >= 0 ? options[sceneArg + 1] : SceneSetups.Map;
+        if (sceneArg >= 0) options.RemoveRange(sceneArg, 2);
         int level = options.IndexOf("--level");
         string levelNumber = level >= 0 ? options[level + 1] : null;
         if (level >= 0) options.RemoveRange(level, 2);
@@ -26,7 +29,7 @@ static class Host
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
         Engine.Frame(); // the splash frame before the first scene
         if (levelNumber != null) StartLevel(int.Parse(levelNumber));
-        else Engine.LoadScene(SceneSetups.Map);
+        else Engine.LoadScene(sceneName);
         Engine.Frame();
 
         string line;

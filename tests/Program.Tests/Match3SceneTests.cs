@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests : Match3Test
+public class Match3SceneTests : Match3Test
 {
     [Fact]
     public void TheFirstLevelPlaysTheHandAnimationOnce()
@@ -37,5 +37,13 @@ public class TutorialTests : Match3Test
         GameObject first = ReferanceHandler.Get(ReferanceHandler.instance.ExplodeEffect);
         Assert.Equal(30, System.Linq.Enumerable.Count(Object.FindObjectsOfType<ExplodeEffect>(true), e => e.name.StartsWith("ItemExplodePartical(Clone)")));
         Assert.Contains("(Clone)", first.name);
+    }
+
+    [Fact]
+    public void TheConfigsTileColourTintsTheBoardsCheckerboard()
+    {
+        StartLevel(1);
+        Assert.Equal(0.9f, MatchThreeTwo.Board.instance.BoardTiles[2][2].TileImage.color.r, 3);
+        Assert.Equal(1f, MatchThreeTwo.Board.instance.BoardTiles[2][3].TileImage.color.r, 3);
     }
 }
