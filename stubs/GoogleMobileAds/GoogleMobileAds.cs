@@ -40,7 +40,9 @@ namespace GoogleMobileAds.Api
     public abstract class AdBase
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
+#pragma warning disable CS0067 // no network here, so no load fails
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+#pragma warning restore CS0067
         protected bool loaded;
         public bool IsLoaded() => loaded;
         protected void Load() { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }

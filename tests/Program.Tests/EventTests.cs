@@ -117,6 +117,14 @@ public class EventTests : GameTest
         Assert.False(chest.interactable);
         Engine.Click("Button - ClosePrize");
         Assert.False(PrizePanel.instance.gameObject.activeSelf);
+
+        // A holder starts its level, keyed by its slot in the event's progress.
+        Engine.Click("Holder2");
+        Engine.RunSeconds(1);
+        Engine.Click("LoseHeartPanel/Button - Act");
+        Engine.Frame();
+        Assert.Equal(2, MatchThreeTwo.GameHandler.LevelNumber);
+        Assert.Equal(RandomLevelsNumbers.GetLevelsNumbers(5, day * 5, 1)[1], MatchThreeTwo.GameHandler.FileLevel);
     }
 
     [Fact]
