@@ -37,18 +37,18 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
+#pragma warning disable CS0067 // no network and no device here: no load fails and nobody leaves the app
     public abstract class AdBase
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
-#pragma warning disable CS0067 // no network here, so no load fails
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-#pragma warning restore CS0067
         protected bool loaded;
         public bool IsLoaded() => loaded;
         protected void Load() { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
         protected void Open() => OnAdOpening?.Invoke(this, EventArgs.Empty);
         protected void Close() => OnAdClosed?.Invoke(this, EventArgs.Empty);
     }
+#pragma warning restore CS0067
 
     public class BannerView : AdBase
     {

@@ -371,7 +371,7 @@ namespace UnityEngine
                     yield return f;
         }
         static IEnumerable<FieldInfo> SerializedFields(Type t) =>
-            AllFields(t).Where(f => !f.IsNotSerialized && (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField))));
+            AllFields(t).Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField))));
 
         internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
