@@ -84,4 +84,16 @@ public class GameOverPanel : MenuPanel, IManageStart
         Audio.instance.playSound("Click");
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
+
+    /// <summary>
+    /// A win of the block-blast game.
+    /// </summary>
+    public void SetUp(BlockBlastTwo.GameOverData data)
+    {
+        SetUp(data.win, data.reward, data.score, data.movesUsed, data.trysToWin);
+        for (int i = 0; i < stars.Length; i++)
+        {
+            stars[i].SetActive(i < BlockBlastTwo.GameHandler.instance.GetStarsCount());
+        }
+    }
 }

@@ -50,6 +50,13 @@ public static class LevelsSelector
         MatchThreeTwo.GameHandler.LevelNumber = levelNumber;
         MatchThreeTwo.GameHandler.FileLevel = fileLevel;
         MatchThreeTwo.GameHandler.RepeatCount = repeatCount;
+        if (ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.BlockBlastTwo)
+        {
+            BlockBlastTwo.GameHandler.LevelJson = json;
+            BlockBlastTwo.GameHandler.LevelNumber = levelNumber;
+            BlockBlastTwo.GameHandler.FileLevel = fileLevel;
+            BlockBlastTwo.GameHandler.RepeatCount = repeatCount;
+        }
 
         LevelsMapData.BeforeSceneChange();
         SceneManager.LoadScene(GameSceneName());

@@ -58,6 +58,10 @@ public class NoMovesPanel : MenuPanel, IManageStart
         {
             MatchThreeTwo.GameHandler.instance.OnMoreMoves(MovesToAdd);
         }
+        if (ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.BlockBlastTwo)
+        {
+            BlockBlastTwo.GameHandler.instance.OnMoreMoves(MovesToAdd);
+        }
     }
 
     void OnClickGiveUp()
@@ -71,6 +75,10 @@ public class NoMovesPanel : MenuPanel, IManageStart
         if (ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.MatchThreeTwo)
         {
             MatchThreeTwo.GameHandler.instance.OnGameLose();
+        }
+        if (ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.BlockBlastTwo)
+        {
+            BlockBlastTwo.GameHandler.instance.OnGameLose();
         }
     }
 }

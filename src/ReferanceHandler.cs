@@ -50,6 +50,9 @@ public class ReferanceHandler : MonoBehaviour
     public Sprite VeticalItemSymble;
     public Color[] TileColors;
     public Color BoarderColor;
+    public GameObject expBig;
+    public GameObject HorizontalRocketEffect;
+    public GameObject VerticalRocketEffect;
 
     /// <summary>
     /// Each list keeps every instance ever made for that prefab; an inactive one is free to hand

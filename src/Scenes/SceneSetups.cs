@@ -11,5 +11,6 @@ public static class SceneSetups
     {
         Engine.RegisterScene(Map, MapScene.Build);
         Engine.RegisterScene(MatchThreeTwoScene.Name, MatchThreeTwoScene.Build);
+        Engine.RegisterScene(BlockBlastTwoScene.Name, BlockBlastTwoScene.Build);
     }
 }
