@@ -21,7 +21,7 @@ public class BlockBlastTests : BlockBlastTest
         Assert.Equal(1, GameHandler.LevelNumber);
         Assert.Equal(20, Game.MaxMoves);
         Assert.Equal("20", Game.MovesText.text);
-        Assert.Equal("20", GameObject.Find("Objective1/Text - Count").GetComponent<TextMesh>().text);
+        Assert.Equal("15", GameObject.Find("Objective1/Text - Count").GetComponent<TextMesh>().text);
         Assert.True(BoardIsFull());
         Assert.True(Game.CanClick);
         Assert.Empty(Engine.Errors);
@@ -111,6 +111,8 @@ public class BlockBlastTests : BlockBlastTest
         Assert.Equal("Level complete!", Label("GameOverPanel/Text - Title"));
         Assert.Equal(Game.ScoreMade.ToString(), Label("GameOverPanel/Text - Score"));
         Assert.Equal("1", Label("GameOverPanel/Text - Moves"));
+        Assert.True(Game.GetStarsCount() > 0);
+        Assert.True(GameOverPanel.instnace.transform.Find("Star1").gameObject.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt("mlc"));
         Assert.Equal(Game.GetStarsCount(), PlayerPrefs.GetInt("lsta2"));
         Assert.Equal(Game.ScoreMade, PlayerPrefs.GetInt("lsco2"));
