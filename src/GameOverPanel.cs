@@ -85,9 +85,6 @@ public class GameOverPanel : MenuPanel, IManageStart
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
 
-    /// <summary>
-    /// A win of the block-blast game.
-    /// </summary>
     public void SetUp(BlockBlastTwo.GameOverData data)
     {
         SetUp(data.win, data.reward, data.score, data.movesUsed, data.trysToWin);

@@ -22,11 +22,6 @@ namespace BlockBlastTwo
             instance = this;
         }
 
-        /// <summary>
-        /// Every tile exists before any is set up, since a tile looks up its neighbours. A piece
-        /// value above 10000 is a cube of colour value - 10000; a cube or colour bomb of another
-        /// value gets a random colour.
-        /// </summary>
         public void Create()
         {
             BoardTiles = new List<List<Tile>>();
@@ -63,10 +58,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// Puts a new piece on the tile; with withUI its graphic is made at once, else when it
-        /// first moves or shows its creation.
-        /// </summary>
         public PlayObjectBaseLogic CommonCreateNewPlayObject(Tile tile, PlayObjectBaseLogic.PlayObjectType type, PlayObjectBaseLogic.PlayObjectColor color, bool withUI, bool overrideGlobalColor, int layer, bool hidden)
         {
             PlayObjectBaseLogic piece = new PlayObjectBaseLogic(type, color);
@@ -79,9 +70,6 @@ namespace BlockBlastTwo
             return piece;
         }
 
-        /// <summary>
-        /// Null outside the board; with onlyExisting also null for holes.
-        /// </summary>
         public static Tile GetTile(int x, int y, bool onlyExisting = true)
         {
             if (instance == null || x < 0 || y < 0 || x >= instance.BoardTiles.Count || y >= instance.BoardTiles[x].Count)
@@ -107,25 +95,16 @@ namespace BlockBlastTwo
             return Where(t => true);
         }
 
-        /// <summary>
-        /// The square of tiles within radius of the tile; radius 1 gives 3x3.
-        /// </summary>
         public List<Tile> GetAroundTiles(Tile center, int radius)
         {
             return Where(t => Mathf.Abs(t.GetX() - center.GetX()) <= radius && Mathf.Abs(t.GetY() - center.GetY()) <= radius);
         }
 
-        /// <summary>
-        /// The columns x - halfWidth to x + halfWidth.
-        /// </summary>
         public List<Tile> GetRowX(int x, int halfWidth)
         {
             return Where(t => Mathf.Abs(t.GetX() - x) <= halfWidth);
         }
 
-        /// <summary>
-        /// The rows y - halfWidth to y + halfWidth.
-        /// </summary>
         public List<Tile> GetRowY(int y, int halfWidth)
         {
             return Where(t => Mathf.Abs(t.GetY() - y) <= halfWidth);
@@ -146,18 +125,12 @@ namespace BlockBlastTwo
             return Where(t => t.GetMainObject() != null && t.GetMainObject().GetIsBoost());
         }
 
-        /// <summary>
-        /// True when a new cube stands next to a toy or a boost; the new cubes then keep their colours.
-        /// </summary>
         public bool ManipulateFallingTiles(List<PlayObjectBaseLogic> newCubes)
         {
             return newCubes.Exists(c => c.CurrentTile.Neighbors.Exists(n => n.GetMainObject() != null
                 && (n.GetMainObject().GetIsBoost() || n.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.TOY)));
         }
 
-        /// <summary>
-        /// A tile's side in the board's local units.
-        /// </summary>
         public float GetTileSize()
         {
             return BoardParent.sizeDelta.x / Size;

@@ -32,9 +32,6 @@ namespace BlockBlastTwo
             return PlayerPrefs.GetInt(OverRideEvents.instance.GetBoostPKey((int)type));
         }
 
-        /// <summary>
-        /// Arms the booster if any are left, or disarms it when it is armed already.
-        /// </summary>
         public void OnClickBoost(BoostType type)
         {
             if (!GameHandler.instance.CanClick || MenuPanel.CurrentlyIn != null)
@@ -46,10 +43,6 @@ namespace BlockBlastTwo
             BottomPanel.instance.Refresh();
         }
 
-        /// <summary>
-        /// A colour bomb made here takes the tapped cube's colour; a tap on a boost fires it as it
-        /// is.
-        /// </summary>
         public void UseBoost(Tile tile)
         {
             BoostType type = BoostActive;

@@ -37,9 +37,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// The bar's upper edge in world space.
-        /// </summary>
         public float GetWorldTopY()
         {
             Vector3[] corners = new Vector3[4];

@@ -72,10 +72,6 @@ namespace BlockBlastTwo
             return AnalizedObjectives.TrueForAll(o => o.IsCompleted());
         }
 
-        /// <summary>
-        /// While fewer toys are on the board than an objective still needs, a new piece sometimes
-        /// is one; null means a normal cube.
-        /// </summary>
         public MainAndSub GetObjectiveObjectToCreate()
         {
             foreach (ObjectiveCalculater objective in AnalizedObjectives)
@@ -115,9 +111,6 @@ namespace BlockBlastTwo
             return Left <= 0;
         }
 
-        /// <summary>
-        /// A colour objective counts cubes of its colour; any other counts pieces of its type.
-        /// </summary>
         public bool Counts(PlayObjectBaseLogic piece)
         {
             return piece.MainType == MainType && (SubType == PlayObjectBaseLogic.PlayObjectColor.NON || piece.SubType == SubType);

@@ -54,10 +54,6 @@ namespace BlockBlastTwo
             return MainType != PlayObjectType.TOY;
         }
 
-        /// <summary>
-        /// The tiles a hit on this piece reaches, its own included; a boost in a combination reaches
-        /// only its own.
-        /// </summary>
         public List<Tile> GetHitableTiles()
         {
             if (CurrentTile == null)
@@ -86,9 +82,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// A hit breaks the piece, a boost with its effect unless a combination took it.
-        /// </summary>
         public void OnHit(HitTreeData data)
         {
             if (GetIsBoost() && !effectDisabled && !GameHandler.instance.OnlyLogic)
@@ -130,10 +123,6 @@ namespace BlockBlastTwo
             return MainType == PlayObjectType.NORMAL_CUBE ? 20 : GetIsBoost() ? 50 : 100;
         }
 
-        /// <summary>
-        /// With removeNow the piece leaves at once, scoring nothing; else it stays until hit and
-        /// then goes without its boost effect. noEffect skips the break effect.
-        /// </summary>
         public void DestroySelfDisableEffect(bool removeNow, bool noEffect)
         {
             if (removeNow)
@@ -165,9 +154,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// Leaves the old tile, then enters the new one; the tiles report the change.
-        /// </summary>
         public void SetTile(Tile tile)
         {
             Tile old = CurrentTile;
@@ -182,10 +168,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// A toy on the bottom row is collected once the board settles; its tile then refills in
-        /// another pass.
-        /// </summary>
         bool CollectAtBottom(CounterByReferance counter, bool ignoreCreationAndMove, List<Tile> tiles)
         {
             if (CurrentTile == null || !CurrentTile.IsBottomSpot)
@@ -197,10 +179,6 @@ namespace BlockBlastTwo
             return true;
         }
 
-        /// <summary>
-        /// Animates the fall to the tile the piece now stands on; a new piece comes in from above
-        /// its column, behind the ones made before it.
-        /// </summary>
         public void OnMoveDownFinish(List<Vector2Int> path, int genKey, bool isNew, CounterByReferance counter)
         {
             if (GameHandler.instance.OnlyLogic)
@@ -231,10 +209,6 @@ namespace BlockBlastTwo
             return ui;
         }
 
-        /// <summary>
-        /// Shows the piece appearing on its tile; a boost made by a colour bomb shows the bolt from
-        /// it.
-        /// </summary>
         public void OnShowCreationEffect(CounterByReferance counter)
         {
             if (GameHandler.instance.OnlyLogic)
@@ -277,10 +251,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// A cube shows the boost its group would make: a missile from 5, a bomb from 7, a colour
-        /// bomb from 9.
-        /// </summary>
         public void OnChangeCubeSign(int groupSize)
         {
             if (ui == null || MainType != PlayObjectType.NORMAL_CUBE)

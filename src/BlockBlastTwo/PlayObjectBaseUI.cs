@@ -22,9 +22,6 @@ namespace BlockBlastTwo
             objectLogic = logic;
         }
 
-        /// <summary>
-        /// Sizes the graphic to a tile and puts it on its tile.
-        /// </summary>
         public void Init()
         {
             transform.localScale = Vector3.one * Board.instance.GetTileSize() * 0.9f;
@@ -58,17 +55,11 @@ namespace BlockBlastTwo
             MainSprite.sprite = Resources.Load<Sprite>("BlockBlast2/" + name);
         }
 
-        /// <summary>
-        /// A hinted piece draws over the others while it pulses.
-        /// </summary>
         public void OnShowAsHint(bool show)
         {
             MainSprite.sortingOrder = show ? SortingOrder + 5 : SortingOrder;
         }
 
-        /// <summary>
-        /// Falls to its place, faster for a longer way; a newer move of the piece stops it.
-        /// </summary>
         public IEnumerator FallTo(Vector3 from, Vector3 to, CounterByReferance counter)
         {
             int index = ++MoveDownIndexCounter;
@@ -107,9 +98,6 @@ namespace BlockBlastTwo
             return Hold(counter, Animate(duration, t => transform.position = Vector3.Lerp(from, new Vector3(worldPosition.x, worldPosition.y, from.z), t)));
         }
 
-        /// <summary>
-        /// Holds the counter while the animation runs, and to its end even if the piece goes first.
-        /// </summary>
         IEnumerator Hold(CounterByReferance counter, IEnumerator animation)
         {
             counter.counter++;
@@ -137,9 +125,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// Takes the graphic off the board, with the break effect unless noEffect.
-        /// </summary>
         public void Remove(bool noEffect)
         {
             if (!noEffect)

@@ -33,11 +33,6 @@ namespace BlockBlastTwo
             tileData = data;
         }
 
-        /// <summary>
-        /// Neighbours are right, left, up, down. The tile is filled from the first tile above it
-        /// past any holes; with none it is a creation spot, where new pieces enter. With no tile
-        /// below it is a bottom spot.
-        /// </summary>
         public void Init()
         {
             TileImage.enabled = IsExist();
@@ -87,9 +82,6 @@ namespace BlockBlastTwo
             return GetMainObject() == null;
         }
 
-        /// <summary>
-        /// BlockBlastTwo has no piece that locks a tile.
-        /// </summary>
         public bool IsJail()
         {
             return false;
@@ -160,10 +152,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// Keeps the earliest hit: the first one is always taken, and later ones replace it only if
-        /// their delay is shorter. True means this data was stored.
-        /// </summary>
         public bool SetDirectHitData(HitTreeData data, float delay)
         {
             if (pendingHitData == null || delay < pendingDelay)
@@ -175,9 +163,6 @@ namespace BlockBlastTwo
             return false;
         }
 
-        /// <summary>
-        /// Hits the pieces after the stored delay, holding the counter until then.
-        /// </summary>
         public void ActHitTilesData(CounterByReferance counter)
         {
             counter.counter++;
@@ -211,10 +196,6 @@ namespace BlockBlastTwo
             action();
         }
 
-        /// <summary>
-        /// How many objective pieces one hit here would take; a piece is counted once per
-        /// FakeHitCount.
-        /// </summary>
         public int GetIsProgressObjectiveCompletion()
         {
             int progress = 0;

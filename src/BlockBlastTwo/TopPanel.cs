@@ -36,9 +36,6 @@ namespace BlockBlastTwo
             return System.Array.Find(GetComponentsInChildren<Transform>(true), t => t.name == name);
         }
 
-        /// <summary>
-        /// Maps rawFill 0..1 onto fillBarStart..FillBarEnd.
-        /// </summary>
         public void SetScoreBarFill(float rawFill)
         {
             ScoreBar.fillAmount = fillBarStart + (FillBarEnd - fillBarStart) * rawFill;

@@ -25,9 +25,6 @@ namespace BlockBlastTwo
             }
         }
 
-        /// <summary>
-        /// The tile whose centre is nearest, or null when it is over 0.6 tile widths away.
-        /// </summary>
         public static Tile GetTileFromTouch(Vector3 position)
         {
             Tile nearest = null;

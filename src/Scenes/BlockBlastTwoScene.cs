@@ -84,9 +84,6 @@ public static class BlockBlastTwoScene
         SceneBuilder.Finish();
     }
 
-    /// <summary>
-    /// A blank sprite object named after its art.
-    /// </summary>
     static GameObject Sprite(string name, Transform parent, string art)
     {
         GameObject go = SceneBuilder.Create(name, parent);
@@ -94,9 +91,6 @@ public static class BlockBlastTwoScene
         return go;
     }
 
-    /// <summary>
-    /// A sprite object set on a private inspector field of the game.
-    /// </summary>
     static GameObject Hidden(GameHandler game, string field, string art)
     {
         GameObject go = Sprite(art, null, art);

@@ -8,7 +8,6 @@ using Type = BlockBlastTwo.PlayObjectBaseLogic.PlayObjectType;
 
 public class BlockBlastRuleTests : BlockBlastTest
 {
-    /// <summary>Purple columns of 4, 5, 7 and 9 cubes at x = 0, 2, 4 and 6, from the bottom.</summary>
     static int Columns(int x, int y) => (x == 0 && y < 4) || (x == 2 && y < 5) || (x == 4 && y < 7) || x == 6 ? Purple : Pattern(x, y);
 
     [Fact]
@@ -31,10 +30,6 @@ public class BlockBlastRuleTests : BlockBlastTest
         Assert.True(BoardIsFull());
     }
 
-    /// <summary>
-    /// A boost at (4,4), another beside it at (5,4) unless none; the cells the tap on (4,4) must
-    /// clear, where colour holds the cells of the colour bomb's colour.
-    /// </summary>
     [Theory]
     [InlineData(2, 0)]
     [InlineData(3, 0)]

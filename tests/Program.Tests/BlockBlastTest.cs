@@ -16,10 +16,8 @@ public abstract class BlockBlastTest : GameTest
         GameSettings.CurrentGameType = ProjectSelector.GameType.BlockBlastTwo;
     }
 
-    /// <summary>A board with no two touching cubes of a colour: colour ((x + 2y) % 4) + 1.</summary>
     protected static int Pattern(int x, int y) => (x + 2 * y) % 4 + 1;
 
-    /// <summary>The pattern with purple (a colour that never spawns) on the given cells, as x, y pairs.</summary>
     protected static Func<int, int, int> With(params int[] cells) => (x, y) =>
     {
         for (int i = 0; i < cells.Length; i += 2) if (cells[i] == x && cells[i + 1] == y) return Purple;
@@ -36,9 +34,6 @@ public abstract class BlockBlastTest : GameTest
         Engine.RunSeconds(3);
     }
 
-    /// <summary>
-    /// Level JSON: cell gives a colour 1..5, 0 for a hole, or a piece type as -type.
-    /// </summary>
     protected static string Level(Func<int, int, int> cell, int moves, string objectives)
     {
         StringBuilder board = new StringBuilder();
@@ -69,7 +64,6 @@ public abstract class BlockBlastTest : GameTest
         Engine.RunSeconds(seconds);
     }
 
-    /// <summary>The cells of the pieces destroyed from now on.</summary>
     protected static List<(int, int)> RecordHits()
     {
         List<(int, int)> hits = new List<(int, int)>();
@@ -77,7 +71,6 @@ public abstract class BlockBlastTest : GameTest
         return hits;
     }
 
-    /// <summary>Every tile that exists holds a piece whose graphic stands on it.</summary>
     protected static bool BoardIsFull()
     {
         foreach (Tile tile in Board.instance.GetAllTiles())
