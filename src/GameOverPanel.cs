@@ -84,4 +84,13 @@ public class GameOverPanel : MenuPanel, IManageStart
         Audio.instance.playSound("Click");
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
+
+    public void SetUp(BlockBlastTwo.GameOverData data)
+    {
+        SetUp(data.win, data.reward, data.score, data.movesUsed, data.trysToWin);
+        for (int i = 0; i < stars.Length; i++)
+        {
+            stars[i].SetActive(i < BlockBlastTwo.GameHandler.instance.GetStarsCount());
+        }
+    }
 }
