@@ -62,18 +62,7 @@ public static class BlockBlastTwoScene
         combine.Flash = Sprite("Flash", combine.transform, "Flash").GetComponent<SpriteRenderer>();
         combine.Flash.gameObject.SetActive(false);
 
-        GameOverPanel gameOver = SceneBuilder.Panel<GameOverPanel>("GameOverPanel", canvas, "Button - Map", "Button - Retry");
-        Texts(gameOver.transform, "Text - Title", "Text - Score", "Text - Moves", "Reward");
-        SceneBuilder.CrownDelta(gameOver.transform);
-        for (int i = 1; i <= 3; i++)
-        {
-            SceneBuilder.UI("Star" + i, gameOver.transform).AddComponent<Image>();
-        }
-        FireworksController fireworks = SceneBuilder.Create<FireworksController>("Fireworks", gameOver.transform, false);
-        fireworks.effectDuration = 0.5f;
-        fireworks.Effects = new[] { Sprite("Firework1", fireworks.transform, "Firework"), Sprite("Firework2", fireworks.transform, "Firework") };
-        NoMovesPanel noMoves = SceneBuilder.Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
-        Texts(noMoves.transform, "Text - Price", "Text - Level");
+        SceneBuilder.ResultPanels(canvas, "BlockBlast2");
         SceneBuilder.Text("Text - Title", SceneBuilder.Panel<UIStartObjectivesPanel>("UIStartObjectivesPanel", canvas).transform, "Objectives");
         SceneBuilder.Text("Text - Tutorial", SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit").transform,
             "Tap two or more touching cubes of a colour to clear them.");
@@ -97,13 +86,5 @@ public static class BlockBlastTwoScene
         GameObject go = Sprite(art, null, art);
         SceneBuilder.Inspector(game, field, go);
         return go;
-    }
-
-    static void Texts(Transform parent, params string[] names)
-    {
-        foreach (string name in names)
-        {
-            SceneBuilder.Text(name, parent);
-        }
     }
 }

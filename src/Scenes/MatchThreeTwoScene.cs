@@ -83,18 +83,7 @@ public static class MatchThreeTwoScene
         combine.Flash = Sprite("Flash", combine.transform, "Flash").GetComponent<SpriteRenderer>();
         combine.Flash.gameObject.SetActive(false);
 
-        GameOverPanel gameOver = SceneBuilder.Panel<GameOverPanel>("GameOverPanel", canvas, "Button - Map", "Button - Retry");
-        Texts(gameOver.transform, "Text - Title", "Text - Score", "Text - Moves", "Reward");
-        SceneBuilder.CrownDelta(gameOver.transform);
-        for (int i = 1; i <= 3; i++)
-        {
-            SceneBuilder.UI("Star" + i, gameOver.transform).AddComponent<Image>();
-        }
-        FireworksController fireworks = SceneBuilder.Create<FireworksController>("Fireworks", gameOver.transform, false);
-        fireworks.effectDuration = 0.5f;
-        fireworks.Effects = new[] { Sprite("Firework1", fireworks.transform, "Firework"), Sprite("Firework2", fireworks.transform, "Firework") };
-        NoMovesPanel noMoves = SceneBuilder.Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
-        Texts(noMoves.transform, "Text - Price", "Text - Level");
+        NoMovesPanel noMoves = SceneBuilder.ResultPanels(canvas, "MatchThree2");
         Transform balls = SceneBuilder.UI("Balls", noMoves.transform).transform;
         foreach (string side in new[] { "top", "right", "left", "bottom" })
         {
@@ -125,14 +114,6 @@ public static class MatchThreeTwoScene
             renderer.sprite = Resources.Load<UnityEngine.Sprite>("MatchThree2/" + art);
         }
         return go;
-    }
-
-    static void Texts(Transform parent, params string[] names)
-    {
-        foreach (string name in names)
-        {
-            SceneBuilder.Text(name, parent);
-        }
     }
 
     /// <summary>

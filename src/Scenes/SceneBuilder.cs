@@ -74,10 +74,34 @@ public static class SceneBuilder
         return go.AddComponent<T>();
     }
 
-    /// <summary>The win panel's crown event line.</summary>
-    public static void CrownDelta(Transform gameOverPanel)
+    /// <summary>
+    /// The panels both games share: the result panel with its texts, stars, crown event line and
+    /// fireworks (art from the game's folder), and the no-moves panel, which is returned.
+    /// </summary>
+    public static NoMovesPanel ResultPanels(Transform canvas, string artFolder)
     {
-        gameOverPanel.gameObject.AddComponent<PrizesShower>().CrownDeltaText = Text("Text - CrownDelta", gameOverPanel);
+        GameOverPanel gameOver = Panel<GameOverPanel>("GameOverPanel", canvas, "Button - Map", "Button - Retry");
+        foreach (string name in new[] { "Text - Title", "Text - Score", "Text - Moves", "Reward" })
+        {
+            Text(name, gameOver.transform);
+        }
+        gameOver.gameObject.AddComponent<PrizesShower>().CrownDeltaText = Text("Text - CrownDelta", gameOver.transform);
+        for (int i = 1; i <= 3; i++)
+        {
+            UI("Star" + i, gameOver.transform).AddComponent<Image>();
+        }
+        FireworksController fireworks = Create<FireworksController>("Fireworks", gameOver.transform, false);
+        fireworks.effectDuration = 0.5f;
+        fireworks.Effects = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            fireworks.Effects[i] = Create("Firework" + (i + 1), fireworks.transform);
+            fireworks.Effects[i].AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(artFolder + "/Firework");
+        }
+        NoMovesPanel noMoves = Panel<NoMovesPanel>("NoMovesPanel", canvas, "Button - Buy", "Button - Exit");
+        Text("Text - Price", noMoves.transform);
+        Text("Text - Level", noMoves.transform);
+        return noMoves;
     }
 
     /// <summary>
