@@ -4,11 +4,20 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the map's start-up actions one at a time, each once no panel is in view: a league reward
-/// waiting to be shown is one. The crown progress pops up as the map starts.
+/// waiting to be shown is one, the top-score panel when a top-score level returns to the map another.
+/// The crown progress pops up as the map starts.
 /// </summary>
 public class GameActionManager : MonoBehaviour
 {
     static readonly List<Func<bool>> actions = new List<Func<bool>>();
+
+    bool topScoreLevelLeft;
+
+    void Awake()
+    {
+        topScoreLevelLeft = Common.GAME_MODE == Common.EGAME_MODE.TOP_SCORE_WEB_EVENT;
+        if (topScoreLevelLeft) Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
+    }
 
     void Start()
     {
@@ -16,6 +25,7 @@ public class GameActionManager : MonoBehaviour
         actions.Add(() => EventStarLeague.LastLeagueResult != null && EventStarLeaguePanel.instance.TryShowLastReward(true));
         Next();
         BottomBarPop.instance.Show();
+        if (topScoreLevelLeft) actions.Insert(0, () => { FindObjectsOfType<EventTopScoreWebPanel>(true)[0].OnClickOpenPanel(); return true; });
     }
 
     void Update()

@@ -86,7 +86,7 @@ public class LevelAvatar : MonoBehaviour
 		nova.Stop(true);
 		nova.Clear();
         // Flies from the last completed level's button to the next one.
-        int maxLevel = PlayerPrefs.GetInt(Keys.MaxLevelCompleded);
+        int maxLevel = PlayerPrefs.GetInt(Keys.MaxLevelCompleded + Common.GetCurrentGameModePrefix());
         
         LevelButton maxLevelBtn = MapPositioner.instance.GetLevelButton(maxLevel + 1);
 

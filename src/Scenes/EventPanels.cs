@@ -109,9 +109,14 @@ public static class EventPanels
         SceneBuilder.Inspector(panel, "outOfSyncPanel", SceneBuilder.Text("OutOfSync", go.transform, "Connecting...").gameObject);
         SceneBuilder.Inspector(panel, "Counter", SceneBuilder.Text("Text - Day", go.transform));
         SceneBuilder.Inspector(panel, "darkChest", SceneBuilder.Image("Chest - Dark", go.transform, "chest_dark").gameObject);
-        SceneBuilder.Inspector(panel, "animChest", SceneBuilder.Image("Chest - Open", go.transform, "chest").gameObject);
-        SceneBuilder.Inspector(panel, "finger", SceneBuilder.Image("Finger", go.transform, "finger").gameObject);
-        SceneBuilder.Inspector(panel, "prizeButton", SceneBuilder.Button("Button - Chest", go.transform));
+        GameObject animChest = SceneBuilder.Image("Chest - Open", go.transform, "chest").gameObject, finger = SceneBuilder.Image("Finger", go.transform, "finger").gameObject;
+        animChest.SetActive(false);
+        finger.SetActive(false);
+        SceneBuilder.Inspector(panel, "animChest", animChest);
+        SceneBuilder.Inspector(panel, "finger", finger);
+        Button chest = SceneBuilder.Button("Button - Chest", go.transform);
+        chest.interactable = false;
+        SceneBuilder.Inspector(panel, "prizeButton", chest);
         SceneBuilder.Button("Button - CloseTopScore", go.transform, panel.OnClickClosePanel);
         for (int i = 1; i <= 5; i++)
         {

@@ -450,7 +450,7 @@ namespace UnityEngine
         {
             UI.Button b = Object.FindObjectsOfType<UI.Button>().FirstOrDefault(x => Named(x.gameObject, name) && x.enabled && x.interactable);
             if (b == null) return false;
-            b.onClick.Invoke();
+            Guard(b.onClick.Invoke);
             return true;
         }
 

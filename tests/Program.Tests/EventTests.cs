@@ -128,6 +128,22 @@ public class EventTests : GameTest
     }
 
     [Fact]
+    public void AMapLoadedAfterATopScoreLevelReopensItsPanelOverNormalProgress()
+    {
+        Common.GAME_MODE = Common.EGAME_MODE.TOP_SCORE_WEB_EVENT;
+        PlayerPrefs.SetInt("mlc_TOP_SCORE_WEB_EVENT", 1);
+        LoadMap();
+        Engine.Frame();
+        Assert.True(Engine.FindActive("EventTopScoreWebPanel") != null);
+        Assert.Equal(Common.EGAME_MODE.TOP_SCORE_WEB_EVENT, Common.GAME_MODE);
+        Assert.True(Engine.FindActive("Level 6").GetComponent<Button>().interactable);
+
+        Engine.Click("Button - CloseTopScore");
+        Assert.Equal(Common.EGAME_MODE.NORMAL, Common.GAME_MODE);
+        Assert.Null(Engine.FindActive("EventTopScoreWebPanel"));
+    }
+
+    [Fact]
     public void ANewDayResetsTopScoreProgress()
     {
         Common.GAME_MODE = Common.EGAME_MODE.TOP_SCORE_WEB_EVENT;
@@ -153,6 +169,8 @@ public class EventTests : GameTest
         Engine.Click("Button - TopScore");
         Engine.RunSeconds(1);
         Assert.Equal(0, EventStarLeague.CurrentDataIndex);
+        Assert.True(Engine.FindActive("Chest - Dark") != null);
+        Assert.False(Engine.Click("Button - Chest"));
 
         server = new GameServer.LeagueServer(url, () => now);
         WaitFor(() => EventStarLeague.CurrentDataIndex > 0);

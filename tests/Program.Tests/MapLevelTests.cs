@@ -51,6 +51,22 @@ public class MapLevelTests : GameTest
     }
 
     [Fact]
+    public void ATreeMapWinFliesTheAvatarOnInTheTreesProgress()
+    {
+        PlayerPrefs.SetInt("mlc", 5);
+        Common.GAME_MODE = Common.EGAME_MODE.TREE_EVENT;
+        LoadMap();
+        LevelsMapData.BeforeSceneChange();
+        PlayerPrefs.SetInt("mlc_TREE_EVENT", 1);
+        SceneManager.LoadScene(SceneSetups.Map);
+        Engine.RunSeconds(3);
+        Assert.True(Open(2));
+        Assert.False(Open(3));
+        Assert.True(Vector3.Distance(MapPositioner.instance.GetLevelButton(2).transform.position, LevelAvatar.instance.transform.position) < 0.01f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void LossesOnTheLevelBecomeItsRepeatCount()
     {
         PlayerPrefs.SetInt("looslvl", 1);
