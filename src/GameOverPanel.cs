@@ -82,7 +82,7 @@ public class GameOverPanel : MenuPanel, IManageStart
     void OnClickRetry()
     {
         Audio.instance.playSound("Click");
-        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        LevelsSelector.StartLevel(MatchThreeTwo.GameHandler.LevelNumber, MatchThreeTwo.GameHandler.FileLevel, this);
     }
 
     public void SetUp(BlockBlastTwo.GameOverData data)

@@ -27,14 +27,14 @@ public static class LevelsSelector
     }
 
     /// <summary>
-    /// levelNumber keys the saved progress of the current mode; fileLevel names the level file.
+    /// levelNumber keys the saved progress of the current mode; fileLevel names the level file; closing the prompt reopens panel.
     /// </summary>
-    public static void StartLevel(int levelNumber, int fileLevel)
+    public static void StartLevel(int levelNumber, int fileLevel, MenuPanel panel = null)
     {
         Action start = () => Load(levelNumber, fileLevel);
         if (Common.IsHeartsActive())
         {
-            LoseHeartPanel.instance.ShowWitchAction(start, "Play", null, true);
+            LoseHeartPanel.instance.ShowWitchAction(start, "Play", panel, true);
         }
         else
         {

@@ -69,6 +69,7 @@ public static class BlockBlastTwoScene
         PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
         pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());
         SceneBuilder.Button("Button - Pause", canvas, () => GameHandler.instance.OnClickPause());
+        ShopPanels.Build(canvas);
         SceneBuilder.Text("Text - Message", SceneBuilder.UI("BeforeBoostsMessage", canvas, false).AddComponent<BeforeBoostsMessage>().transform, "Bonus!");
 
         SceneBuilder.Finish();

@@ -97,6 +97,7 @@ public static class MatchThreeTwoScene
         PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
         pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());
         SceneBuilder.Button("Button - Pause", canvas, () => PauseGamePanel.instance.OnClickMenu());
+        ShopPanels.Build(canvas);
         SceneBuilder.Text("Text - Message", SceneBuilder.UI("BeforeBoostsMessage", canvas, false).AddComponent<BeforeBoostsMessage>().transform, "Bonus!");
 
         SceneBuilder.Finish();

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The coin shop, the hearts panels, the special offer and the coin displays, as the map scene holds them.
+/// The coin shop, the hearts panels, the special offer and the coin displays, as the map and game scenes hold them.
 /// </summary>
 public static class ShopPanels
 {

@@ -28,6 +28,23 @@ public class MapLevelTests : GameTest
     }
 
     [Fact]
+    public void HeartsAreFullAgainOnceTheWaitHasPassed()
+    {
+        for (int i = 0; i < LivesManager.MaxLives; i++) LivesManager.TakeLive();
+        Assert.Equal(0, LivesManager.GetLivesLeft());
+        PlayerPrefs.SetInt(Keys.ZeroLivesStamp, PlayerPrefs.GetInt(Keys.ZeroLivesStamp) - LivesManager.RefillSeconds);
+        LoadMap();
+
+        Engine.Click("Level 1");
+        Engine.RunSeconds(1);
+        Engine.Click("LoseHeartPanel/Button - Act");
+        Engine.Frames(2);
+
+        Assert.Equal(MatchThreeTwoScene.Name, SceneManager.GetActiveScene().name);
+        Assert.Equal(LivesManager.MaxLives - 1, LivesManager.GetLivesLeft());
+    }
+
+    [Fact]
     public void ANewWinOpensTheNextLevelAndTheAvatarFliesThere()
     {
         PlayerPrefs.SetInt("mlc", 2);

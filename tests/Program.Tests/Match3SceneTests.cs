@@ -28,6 +28,33 @@ public class Match3SceneTests : Match3Test
     }
 
     [Fact]
+    public void RetryWithNoHeartsOffersTheRefillAndClosingGoesBackToPause()
+    {
+        PlayerPrefs.SetInt("livesused", LivesManager.MaxLives - 1);
+        PlayerPrefs.SetInt("cur", 100);
+        StartLevel(2);
+        MatchThreeTwo.GameHandler game = MatchThreeTwo.GameHandler.instance;
+        Engine.Click("Button - Pause");
+        Engine.RunSeconds(1);
+        foreach (string button in new[] { "PauseGamePanel/Button - Retry", "LoseHeartPanel/Button - Act", "FillHeartsPanel/Button - Exit", "LoseHeartPanel/Button - Exit" })
+        {
+            Engine.Click(button);
+            Engine.RunSeconds(1);
+        }
+        Assert.Same(PauseGamePanel.instance, MenuPanel.CurrentlyIn);
+        Assert.Same(game, MatchThreeTwo.GameHandler.instance);
+
+        foreach (string button in new[] { "PauseGamePanel/Button - Retry", "LoseHeartPanel/Button - Act", "FillHeartsPanel/Button - Buy" })
+        {
+            Engine.Click(button);
+            Engine.RunSeconds(1);
+        }
+        Assert.NotSame(game, MatchThreeTwo.GameHandler.instance);
+        Assert.Equal(60, PlayerPrefs.GetInt("cur"));
+        Assert.Equal(LivesManager.MaxLives - 1, LivesManager.GetLivesLeft());
+    }
+
+    [Fact]
     public void ReferencesWarmTheEffectPoolAndDressTheNoMovesBalls()
     {
         StartLevel(1);

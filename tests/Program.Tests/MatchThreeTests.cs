@@ -111,6 +111,8 @@ public class MatchThreeTests : Match3Test
         Assert.Equal(1, PlayerPrefs.GetInt("looscou"));
 
         Engine.Click("Button - Retry");
+        Engine.RunSeconds(1);
+        Engine.Click("LoseHeartPanel/Button - Act");
         Engine.RunSeconds(3);
         Assert.Equal(0, GameHandler.instance.MovesUsed);
         Assert.True(GameHandler.instance.CanClick);
