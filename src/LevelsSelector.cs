@@ -52,12 +52,15 @@ public static class LevelsSelector
         MatchThreeTwo.GameHandler.LevelNumber = levelNumber;
         MatchThreeTwo.GameHandler.FileLevel = fileLevel;
         MatchThreeTwo.GameHandler.RepeatCount = repeatCount;
+        int crowns = EventStartLevelWithBoost.IsOpen() ? EventStartLevelWithBoost.GetProgress() : 0;
+        MatchThreeTwo.GameHandler.BoostData = new MatchThreeTwo.StartGameBoostData { Count = crowns };
         if (ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.BlockBlastTwo)
         {
             BlockBlastTwo.GameHandler.LevelJson = json;
             BlockBlastTwo.GameHandler.LevelNumber = levelNumber;
             BlockBlastTwo.GameHandler.FileLevel = fileLevel;
             BlockBlastTwo.GameHandler.RepeatCount = repeatCount;
+            BlockBlastTwo.GameHandler.BoostData = new BlockBlastTwo.StartGameBoostData { Count = crowns };
         }
 
         LevelsMapData.BeforeSceneChange();

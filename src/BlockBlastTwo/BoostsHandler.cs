@@ -60,17 +60,22 @@ namespace BlockBlastTwo
             CounterByReferance counter = new CounterByReferance();
             if (!target.GetIsBoost())
             {
-                PlayObjectBaseLogic.PlayObjectType main = type == BoostType.BOMB ? PlayObjectBaseLogic.PlayObjectType.BOMB
-                    : type == BoostType.COLOR_DESTROY ? PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY
-                    : RandomManager.GetRandom(0, 2) == 1 ? PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL;
-                target.DestroySelfDisableEffect(true, false);
-                PlayObjectBaseLogic boost = Board.instance.CommonCreateNewPlayObject(tile, main, type == BoostType.COLOR_DESTROY ? target.SubType : PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false);
-                boost.OnShowCreationEffect(counter);
+                CreateBoost(tile, type, counter);
             }
             TasksManager.CreateTask(false, counter).AddAction(() =>
             {
                 GameHandler.instance.StartLogic(new List<Tile> { tile }, true);
             });
+        }
+
+        public static void CreateBoost(Tile tile, BoostType type, CounterByReferance counter)
+        {
+            PlayObjectBaseLogic target = tile.GetTouchableObject(true);
+            PlayObjectBaseLogic.PlayObjectType main = type == BoostType.BOMB ? PlayObjectBaseLogic.PlayObjectType.BOMB
+                : type == BoostType.COLOR_DESTROY ? PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY
+                : RandomManager.GetRandom(0, 2) == 1 ? PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL;
+            target.DestroySelfDisableEffect(true, false);
+            Board.instance.CommonCreateNewPlayObject(tile, main, type == BoostType.COLOR_DESTROY ? target.SubType : PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false).OnShowCreationEffect(counter);
         }
     }
 }

@@ -89,6 +89,7 @@ namespace BlockBlastTwo
     /// </summary>
     public class StartGameBoostData
     {
+        public int Count;
     }
 
     /// <summary>

@@ -85,6 +85,7 @@ namespace BlockBlastTwo
             Time.timeScale = 1;
             LogicCount = 0;
             instance = this;
+            OnCreateGameFinish += CreateStartBoosts;
             if (AdmobAdsImp.instance != null)
             {
                 AdmobAdsImp.instance.ShowBanner();
@@ -154,6 +155,18 @@ namespace BlockBlastTwo
                 AnalyticsHandler.instance.OnLevelStarted(FileLevel);
             }
 
+        }
+
+        private void CreateStartBoosts()
+        {
+            List<Tile> tiles = Board.instance.GetTilesAllColors(true);
+            for (int i = 1; BoostData != null && i <= BoostData.Count && tiles.Count > 0; i++)
+            {
+                Tile tile = tiles[RandomManager.GetRandom(0, tiles.Count)];
+                tiles.Remove(tile);
+                BoostsHandler.CreateBoost(tile, (BoostsHandler.BoostType)i, new CounterByReferance());
+            }
+            BoostData = null;
         }
 
         private void CacheEffects()

@@ -63,13 +63,7 @@ namespace MatchThreeTwo
             PlayObjectBaseLogic boost = target;
             if (!target.GetIsBoost())
             {
-                PlayObjectBaseLogic.PlayObjectType main = type == BoostType.Bomb ? PlayObjectBaseLogic.PlayObjectType.BOMB
-                    : type == BoostType.ColorDestroy ? PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY
-                    : RandomManager.GetRandom(0, 2) == 1 ? PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL;
-                target.DestroySelfDisableEffect(true, false);
-                boost = Board.instance.CommonCreateNewPlayObject(tile, main, type == BoostType.ColorDestroy ? PlayObjectBaseLogic.PlayObjectColor.NON : target.SubType, false, true, 0, false);
-                boost.HitSubType = target.SubType;
-                boost.OnShowCreationEffect(counter);
+                boost = CreateBoost(tile, type, counter);
             }
             boost.forceHitOnFinishMatch = true;
             TasksManager.CreateTask(false, counter).AddAction(() => {
@@ -77,6 +71,19 @@ namespace MatchThreeTwo
                 GameHandler.instance.ChangedTiles.Add(tile);
                 GameHandler.instance.StartLogic(null, true);
             });
+        }
+
+        public static PlayObjectBaseLogic CreateBoost(Tile tile, BoostType type, CounterByReferance counter)
+        {
+            PlayObjectBaseLogic target = tile.GetTouchableObject(true);
+            PlayObjectBaseLogic.PlayObjectType main = type == BoostType.Bomb ? PlayObjectBaseLogic.PlayObjectType.BOMB
+                : type == BoostType.ColorDestroy ? PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY
+                : RandomManager.GetRandom(0, 2) == 1 ? PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL;
+            target.DestroySelfDisableEffect(true, false);
+            PlayObjectBaseLogic boost = Board.instance.CommonCreateNewPlayObject(tile, main, type == BoostType.ColorDestroy ? PlayObjectBaseLogic.PlayObjectColor.NON : target.SubType, false, true, 0, false);
+            boost.HitSubType = target.SubType;
+            boost.OnShowCreationEffect(counter);
+            return boost;
         }
     }
 }

@@ -61,6 +61,7 @@ namespace MatchThreeTwo
     /// </summary>
     public class StartGameBoostData
     {
+        public int Count;
     }
 
     /// <summary>

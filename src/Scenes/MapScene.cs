@@ -86,15 +86,15 @@ public static class MapScene
     {
         Transform pop = SceneBuilder.UI("BottomBarPop", canvas, false).transform;
         pop.gameObject.AddComponent<BottomBarPop>();
-        for (int i = 1; i <= 3; i++)
-        {
-            SceneBuilder.Image("ingame" + i, pop);
-        }
         Transform crowns = SceneBuilder.UI("CrownParent", pop).transform;
         foreach (string c in new[] { "A", "B", "C" })
         {
             SceneBuilder.Image("CrownIcon" + c, crowns, "crown");
-            SceneBuilder.Image("CrownBoost" + c, crowns, "crown_boost");
+            Transform boosts = SceneBuilder.Image("CrownBoost" + c, crowns, "crown_boost").transform;
+            for (int i = 1; i <= "ABC".IndexOf(c) + 1; i++)
+            {
+                SceneBuilder.Image("ingame" + i, boosts);
+            }
         }
         SceneBuilder.Image("CrownBar_fill", crowns, "bar").type = Image.Type.Filled;
 

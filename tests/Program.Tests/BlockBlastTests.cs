@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BlockBlastTwo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,6 +26,23 @@ public class BlockBlastTests : BlockBlastTest
         Assert.True(BoardIsFull());
         Assert.True(Game.CanClick);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ThreeCrownsStartALevelFromTheMapWithAMissileABombAndAColourBomb()
+    {
+        PlayerPrefs.SetInt("startBOOSTPiS", EventStartLevelWithBoost.GetEventID());
+        PlayerPrefs.SetInt("startBOOSTProg", 3);
+        LoadMap();
+        Common.instance.HeartsActive = false;
+        Engine.Click("Level 1");
+        Engine.RunSeconds(3);
+
+        List<string> boosts = Board.instance.GetTilesAllBoosts().ConvertAll(t => t.GetMainObject().MainType.ToString());
+        Assert.Equal(3, boosts.Count);
+        Assert.Contains("BOMB", boosts);
+        Assert.Contains("COLOR_DESTROY", boosts);
+        Assert.Contains(boosts, b => b.StartsWith("MISSLE"));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +18,9 @@ public class CrownTests : Match3Test
         Engine.Frames(3);
         Assert.True(BottomBarPop.instance.gameObject.activeSelf);
         Assert.False(BottomBarPop.AddedCrownProgress);
-        Engine.RunSeconds(6);
+        Engine.RunSeconds(3);
+        Assert.Equal("missile", Engine.FindActive("CrownBoostA/ingame1").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Engine.RunSeconds(3);
         Assert.False(BottomBarPop.instance.gameObject.activeSelf);
         Engine.Click("Button - Crown");
         Engine.RunSeconds(1);
@@ -28,5 +31,21 @@ public class CrownTests : Match3Test
         Engine.Click("NoMovesPanel/Button - Exit");
         Engine.RunSeconds(1);
         Assert.Equal(0, EventStartLevelWithBoost.GetProgress());
+    }
+
+    [Fact]
+    public void TwoCrownsStartALevelFromTheMapWithAMissileAndABomb()
+    {
+        PlayerPrefs.SetInt("startBOOSTPiS", EventStartLevelWithBoost.GetEventID());
+        PlayerPrefs.SetInt("startBOOSTProg", 2);
+        LoadMap();
+        Common.instance.HeartsActive = false;
+        Engine.Click("Level 1");
+        Engine.RunSeconds(3);
+
+        List<string> boosts = MatchThreeTwo.Board.instance.GetTilesAllBoosts().ConvertAll(t => t.GetMainObject().MainType.ToString());
+        Assert.Equal(2, boosts.Count);
+        Assert.Contains("BOMB", boosts);
+        Assert.Contains(boosts, b => b.StartsWith("MISSLE"));
     }
 }
