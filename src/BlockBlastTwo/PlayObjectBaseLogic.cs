@@ -6,11 +6,12 @@ namespace BlockBlastTwo
     /// <summary>
     /// The logic of one piece: a cube of a colour, a boost (a missile clears its row or column, a
     /// bomb the 3x3 around it, a colour bomb every cube of its colour and the boosts it made) or a
-    /// toy, which no hit breaks and which is collected when it reaches the bottom.
+    /// toy, which no hit breaks and which is collected when it reaches the bottom, or a jail, which
+    /// holds the cube under it until a hit on its tile breaks it.
     /// </summary>
     public class PlayObjectBaseLogic
     {
-        public enum PlayObjectType { NON, NORMAL_CUBE, MISSLE_HORIZONTAL, MISSLE_VERTICAL, BOMB, COLOR_DESTROY, TOY }
+        public enum PlayObjectType { NON, NORMAL_CUBE, MISSLE_HORIZONTAL, MISSLE_VERTICAL, BOMB, COLOR_DESTROY, TOY, JAIL }
         public enum PlayObjectColor { NON, RED, GREEN, BLUE, YELLOW, PURPLE }
 
         public static int FakeHitCount;

@@ -84,7 +84,7 @@ namespace BlockBlastTwo
 
         public bool IsJail()
         {
-            return false;
+            return ObjectsInTile.Exists(o => o.MainType == PlayObjectBaseLogic.PlayObjectType.JAIL);
         }
 
         public Vector3 GetPosition()
@@ -109,7 +109,7 @@ namespace BlockBlastTwo
 
         public PlayObjectBaseLogic GetMainObject()
         {
-            return ObjectsInTile.Count > 0 ? ObjectsInTile[0] : null;
+            return ObjectsInTile.Find(o => o.MainType != PlayObjectBaseLogic.PlayObjectType.JAIL);
         }
 
         public PlayObjectBaseLogic GetTouchableObject(bool userClicked)
@@ -119,7 +119,7 @@ namespace BlockBlastTwo
 
         public PlayObjectBaseLogic GetFallDownObject()
         {
-            return GetMainObject();
+            return IsJail() ? null : GetMainObject();
         }
 
         public bool CanUseForShuffle()
@@ -169,11 +169,12 @@ namespace BlockBlastTwo
             Action act = () =>
             {
                 HitTreeData data = pendingHitData;
+                bool jailed = IsJail();
                 pendingHitData = null;
                 pendingDelay = 0;
                 for (int i = ObjectsInTile.Count - 1; i >= 0; i--)
                 {
-                    if (ObjectsInTile[i].GetCanBeHit())
+                    if (ObjectsInTile[i].GetCanBeHit() && (!jailed || ObjectsInTile[i].MainType == PlayObjectBaseLogic.PlayObjectType.JAIL))
                     {
                         ObjectsInTile[i].OnHit(data);
                     }
