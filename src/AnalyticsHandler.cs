@@ -14,12 +14,14 @@ public class AnalyticsHandler : MonoBehaviour
     public static string DatabaseURL = SimpleJSON.JSONNode.Parse(Resources.Load<TextAsset>("settings").text)["DatabaseURL"].Value;
 
     const string AndroidIdKey = "andid";
+    const string Day1Level10Key = "d1l10";
 
     public bool IAPActive = true;
 
     void Awake()
     {
         instance = this;
+        if (!PlayerPrefs.HasKey(Keys.InstallTime)) PlayerPrefs.SetInt(Keys.InstallTime, GetTimeStamp());
     }
 
     public bool IsIAPActive()
@@ -34,6 +36,8 @@ public class AnalyticsHandler : MonoBehaviour
 
     public void TrySendDay1Level10Event()
     {
+        if (PlayerPrefs.GetInt(Keys.MaxLevelCompleded) != 10 || PlayerPrefs.HasKey(Day1Level10Key) || GetTimeStamp() - PlayerPrefs.GetInt(Keys.InstallTime) >= 86400) return;
+        PlayerPrefs.SetInt(Day1Level10Key, 1);
         Debug.Log("Analytics: day 1 level 10");
     }
 

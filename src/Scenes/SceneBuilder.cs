@@ -170,6 +170,7 @@ public static class SceneBuilder
             services.AddComponent<ApplovinAdsImp>();
             services.AddComponent<AnalyticsHandler>();
             services.AddComponent<IAPMobile>();
+            services.AddComponent<IAPController>();
         }
         return managers;
     }

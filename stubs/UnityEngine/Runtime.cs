@@ -1,5 +1,5 @@
 // Stand-in for Unity's runtime services and plain components: Debug, Application, PlayerPrefs (saved to a
-// file), Resources (the output's Resources/ folder), Camera, Screen, Input, and the art, sound and text
+// file), Resources (the output's Assets/Resources/ folder), Camera, Screen, Input, and the art, sound and text
 // components as blank placeholders that keep their values.
 using System;
 using System.Collections.Generic;
@@ -77,7 +77,7 @@ namespace UnityEngine
 
     public static partial class Resources
     {
-        static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+        static string Root => Path.Combine(Application.dataPath, "Resources");
         public static Object Load(string path) => LoadText(path);
         public static Object Load(string path, Type type) => typeof(TextAsset).IsAssignableFrom(type) || type == typeof(Object) ? LoadText(path) : Placeholder(path, type);
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
@@ -202,7 +202,7 @@ namespace UnityEngine
         public bool mute, loop, playOnAwake;
         public readonly List<string> Played = new List<string>();
         public bool isPlaying { get; private set; }
-        public void Play() { if (clip != null && !mute) { Played.Add(clip.name); isPlaying = true; } }
+        public void Play() { if (clip != null) { if (!mute) Played.Add(clip.name); isPlaying = true; } }
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1);
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null && !mute) Played.Add(c.name); }

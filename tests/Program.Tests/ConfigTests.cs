@@ -4,7 +4,15 @@ using Xunit;
 
 public class ConfigTests : GameTest
 {
+    static readonly string Config = Path.Combine(Application.dataPath, "Resources", "game_config.txt");
+    readonly string shipped = File.ReadAllText(Config);
     string root;
+
+    public override void Dispose()
+    {
+        File.WriteAllText(Config, shipped);
+        base.Dispose();
+    }
 
     void LoadBuilder()
     {
@@ -19,7 +27,7 @@ public class ConfigTests : GameTest
     {
         config.SaveConfig();
         config.LoadConfig();
-        return File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "game_config.txt"));
+        return File.ReadAllText(Config);
     }
 
     [Fact]
@@ -42,7 +50,7 @@ public class ConfigTests : GameTest
     }
 
     [Fact]
-    public void SaveWritesTheProjectsConfigAndLoadCopiesItToResources()
+    public void SaveWritesTheProjectsConfigAndLoadCopiesItForTheGameScene()
     {
         LoadBuilder();
         Assert.Equal("{}", Saved(BaseGameConfig.instance));
@@ -53,6 +61,9 @@ public class ConfigTests : GameTest
         match.BorderType = 3;
         match.TileColorMultiply = 0.75f;
         Assert.Equal("{\"bt\":\"2\",\"br\":\"3\",\"tcm\":\"0.75\"}", Saved(match));
+        Engine.LoadScene(MatchThreeTwoScene.Name);
+        Engine.Frame();
+        Assert.Equal(0.75f, ((MathThreeTwoGameConfig)BaseGameConfig.instance).TileColorMultiply);
 
         BlockBlastTwoGameConfig blast = Add<BlockBlastTwoGameConfig>();
         blast.ColorDestroyArmGraphicID = 4;

@@ -30,7 +30,7 @@ public abstract class GameTest : IDisposable
         Engine.Frame();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.Reset();
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);

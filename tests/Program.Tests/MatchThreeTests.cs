@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using MatchThreeTwo;
 using UnityEngine;
 using Xunit;
@@ -148,6 +150,33 @@ public class MatchThreeTests : Match3Test
 
         StartLevel(1);
         Assert.False(TutorialInGamePanel.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheDay1Level10EventIsLoggedOnceWhenLevel10IsFirstWonOnTheInstallDay()
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        int Win(int level)
+        {
+            StartLevel(Level(OneMove, 2, Objective(10001, 3)), level);
+            Drag(3, 0, 2, 0);
+            return log.ToString().Split("Analytics: day 1 level 10").Length - 1;
+        }
+        try
+        {
+            Assert.Equal(0, Win(3));
+            Assert.Equal(1, Win(10));
+            Assert.Equal(1, Win(10));
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.SetInt(Keys.InstallTime, AnalyticsHandler.GetTimeStamp() - 86400);
+            Assert.Equal(1, Win(10));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
     }
 
     static GameHandler Game => GameHandler.instance;
