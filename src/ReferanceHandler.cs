@@ -124,6 +124,18 @@ public class ReferanceHandler : MonoBehaviour
 		return instance.internalGet(prefab);
 	}
 
+	public static bool IsPooled(GameObject item)
+	{
+		foreach (List<GameObject> items in instance.Pool.Values)
+		{
+			if (items.Contains(item))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	/// <summary>
 	/// Returns the newest inactive instance, or instantiates a new one when all are active.
 	/// </summary>

@@ -29,11 +29,15 @@ public static class BlockBlastTwoScene
         refs.ItemExplodePartical.AddComponent<ParticleSystem>();
         refs.ItemExplodePartical.AddComponent<ExplodeEffect>();
         refs.expBig = Sprite("expBig", prefabs, "ExplodeBig");
+        refs.expBig.AddComponent<TimedEffect>();
         refs.HorizontalRocketEffect = Sprite("HorizontalRocketEffect", prefabs, "RocketHorizontal");
+        refs.HorizontalRocketEffect.AddComponent<TimedEffect>();
         refs.VerticalRocketEffect = Sprite("VerticalRocketEffect", prefabs, "RocketVertical");
+        refs.VerticalRocketEffect.AddComponent<TimedEffect>();
         refs.BoostsNearEffect = SceneBuilder.Create("BoostsNearEffect", prefabs);
         refs.BoostsNearEffect.AddComponent<ParticleSystem>();
         refs.EndGameBoostCreationEffect = Sprite("EndGameBoostCreationEffect", prefabs, "Sparkle");
+        refs.EndGameBoostCreationEffect.AddComponent<TimedEffect>();
         refs.EndGameBoostTrailEffect = SceneBuilder.Create("EndGameBoostTrailEffect", prefabs);
         refs.EndGameBoostTrailEffect.AddComponent<CurveLerp>();
         refs.EndGameBoostTrailEffect.AddComponent<TrailRenderer>();

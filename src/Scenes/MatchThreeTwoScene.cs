@@ -41,11 +41,13 @@ public static class MatchThreeTwoScene
             refs.Balls[i] = Resources.Load<UnityEngine.Sprite>("MatchThree2/Ball" + i);
         }
         refs.TwoBombsEffect = Sprite("TwoBombsEffect", prefabs, "TwoBombs");
+        refs.TwoBombsEffect.AddComponent<TimedEffect>();
         refs.RocketEffect = Sprite("RocketEffect", prefabs, "Stripe");
         refs.RocketEffect.AddComponent<StripesEffect>();
         refs.BoostsNearEffect = SceneBuilder.Create("BoostsNearEffect", prefabs);
         refs.BoostsNearEffect.AddComponent<ParticleSystem>();
         refs.EndGameBoostCreationEffect = Sprite("EndGameBoostCreationEffect", prefabs, "Sparkle");
+        refs.EndGameBoostCreationEffect.AddComponent<TimedEffect>();
         refs.EndGameBoostTrailEffect = SceneBuilder.Create("EndGameBoostTrailEffect", prefabs);
         refs.EndGameBoostTrailEffect.AddComponent<CurveLerp>();
         refs.EndGameBoostTrailEffect.AddComponent<TrailRenderer>();

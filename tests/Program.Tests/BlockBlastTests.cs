@@ -120,6 +120,19 @@ public class BlockBlastTests : BlockBlastTest
     }
 
     [Fact]
+    public void TheEndGameMissilesEffectsGoAwayAndThePoolIsReused()
+    {
+        StartLevel(Level(With(3, 0, 3, 1), 16, Objective(10000 + Purple, 2)), 2);
+
+        Tap(3, 0, 30);
+
+        Assert.Equal("Level complete!", Label("GameOverPanel/Text - Title"));
+        Assert.DoesNotContain("RocketEffect(Clone)", Engine.Dump());
+        Assert.DoesNotContain("EndGameBoostCreationEffect(Clone)", Engine.Dump());
+        Assert.InRange(System.Linq.Enumerable.Count(Object.FindObjectsOfType<SpriteRenderer>(true), r => r.name == "EndGameBoostCreationEffect(Clone)"), 1, 10);
+    }
+
+    [Fact]
     public void OutOfMovesShowsTheNoMovesPanelToBuyMovesOrGiveUp()
     {
         PlayerPrefs.SetInt(Keys.Currency, 60);

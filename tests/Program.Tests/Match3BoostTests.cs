@@ -200,6 +200,19 @@ public class Match3BoostTests : Match3Test
     }
 
     [Fact]
+    public void TwoBombsAndTheEndGameEffectsGoAwayAndThePoolIsReused()
+    {
+        StartLevel(Level((x, y) => y == 4 && (x == 4 || x == 5) ? -(int)Type.BOMB : Pattern(x, y), 12, Objective(1, 15)));
+
+        Drag(4, 4, 5, 4);
+
+        Assert.True(GameOverPanel.instnace.gameObject.activeSelf);
+        Assert.DoesNotContain("TwoBombsEffect(Clone)", Engine.Dump());
+        Assert.DoesNotContain("EndGameBoostCreationEffect(Clone)", Engine.Dump());
+        Assert.InRange(Object.FindObjectsOfType<SpriteRenderer>(true).Count(r => r.name == "EndGameBoostCreationEffect(Clone)"), 1, 10);
+    }
+
+    [Fact]
     public void InGameBoostersActOnTheTappedTileAndAreUsedUp()
     {
         PlayerPrefs.SetInt(OverRideEvents.instance == null ? "prsbost2" : OverRideEvents.instance.GetBoostPKey(2), 1);
