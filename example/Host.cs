@@ -19,17 +19,13 @@ static class Host
         int sceneArg = options.IndexOf("--scene");
         string sceneName = sceneArg >= 0 ? options[sceneArg + 1] : SceneSetups.Map;
         if (sceneArg >= 0) options.RemoveRange(sceneArg, 2);
-        int level = options.IndexOf("--level");
-        string levelNumber = level >= 0 ? options[level + 1] : null;
-        if (level >= 0) options.RemoveRange(level, 2);
         if (options.Count > 0) GameSettings.CurrentGameType = Enum.Parse<ProjectSelector.GameType>(options[0], true);
 
         Engine.RealTime = true;
         SceneSetups.RegisterAll();
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene " + scene.name + ", mode " + Common.GAME_MODE + "]");
         Engine.Frame(); // the splash frame before the first scene
-        if (levelNumber != null) StartLevel(int.Parse(levelNumber));
-        else Engine.LoadScene(sceneName);
+        Engine.LoadScene(sceneName);
         Engine.Frame();
 
         string line;
@@ -62,15 +58,6 @@ static class Host
         PlayerPrefs.Save();
         server?.Dispose();
         return 0;
-    }
-
-    /// <summary>Starts MatchThreeTwo level n as the map does: the level's statics, then its scene.</summary>
-    static void StartLevel(int n)
-    {
-        MatchThreeTwo.GameHandler.LevelJson = SimpleJSON.JSONNode.Parse(Resources.Load<TextAsset>("Levels/MatchThreeTwo/" + n).text).AsObject;
-        MatchThreeTwo.GameHandler.LevelNumber = MatchThreeTwo.GameHandler.FileLevel = n;
-        MatchThreeTwo.GameHandler.RepeatCount = 0;
-        Engine.LoadScene(MatchThreeTwoScene.Name);
     }
 
     static string Unquote(string s) => s.Trim().Trim('"');

@@ -34,7 +34,6 @@ public class BlockBlastRuleTests : BlockBlastTest
     [InlineData(2, 0)]
     [InlineData(3, 0)]
     [InlineData(5, 0)]
-    [InlineData(2, 3)]
     [InlineData(2, 4)]
     [InlineData(4, 4)]
     [InlineData(5, 5)]

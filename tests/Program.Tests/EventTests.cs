@@ -27,7 +27,7 @@ public class EventTests : GameTest
         Engine.RunSeconds(31);
     }
 
-    public new void Dispose() { server?.Dispose(); base.Dispose(); }
+    public override void Dispose() { server?.Dispose(); base.Dispose(); }
 
     static void WaitFor(Func<bool> done)
     {

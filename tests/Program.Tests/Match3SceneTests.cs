@@ -12,6 +12,7 @@ public class Match3SceneTests : Match3Test
         // Cells in the order the scene lays them: x + 3y.
         Transform blue = cells[2].transform, red = cells[5].transform;
         Assert.True(TutorialInGamePanel.instance.showed);
+        Assert.False(UIStartObjectivesPanel.instance.gameObject.activeSelf);
         Assert.True(grid.parent.Find("Finger").gameObject.activeSelf);
 
         // The loop restarts from the first layout, so watch one pass: swap, then clear with a tick.

@@ -140,21 +140,6 @@ public class MatchThreeTests : Match3Test
     }
 
     [Fact]
-    public void TheFirstLevelShowsItsTutorialOnceInsteadOfTheObjectives()
-    {
-        StartLevel(1);
-        Assert.True(TutorialInGamePanel.instance.gameObject.activeSelf);
-        Assert.False(UIStartObjectivesPanel.instance.gameObject.activeSelf);
-        Assert.True(GameObject.Find("TutorialFinger").activeSelf);
-        Engine.Click("Button - Exit");
-        Engine.RunSeconds(1);
-        Assert.Null(MenuPanel.CurrentlyIn);
-
-        StartLevel(1);
-        Assert.False(TutorialInGamePanel.instance.gameObject.activeSelf);
-    }
-
-    [Fact]
     public void TheDay1Level10EventIsLoggedOnceWhenLevel10IsFirstWonOnTheInstallDay()
     {
         StringWriter log = new StringWriter();

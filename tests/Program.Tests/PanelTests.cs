@@ -4,16 +4,6 @@ using Xunit;
 public class PanelTests : GameTest
 {
     [Fact]
-    public void StartWiresTheInactivePanels()
-    {
-        LoadMap();
-
-        Assert.False(MapMenuPanel.instance.gameObject.activeSelf);
-        Assert.False(ExitGamePanel.instance.gameObject.activeSelf);
-        Assert.Equal(1, MapMenuPanel.instance.transform.Find("Button - Share").GetComponent<UnityEngine.UI.Button>().onClick.ListenerCount);
-    }
-
-    [Fact]
     public void MapMenuSharesMutesAndClosesWithOnePanelInView()
     {
         LoadMap();

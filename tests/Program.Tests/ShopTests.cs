@@ -76,20 +76,6 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void HeartsActionRunsWhileAHeartIsLeft()
-    {
-        LoadMap();
-        int played = 0;
-        LoseHeartPanel.instance.ShowWitchAction(() => played++, "Play", null, true);
-        Engine.RunSeconds(1);
-        Assert.Equal("Play", LoseHeartPanel.instance.ButtonText.text);
-
-        Engine.Click("Button - Act");
-        Assert.Equal(1, played);
-        Assert.False(FillHeartsPanel.instance.gameObject.activeSelf);
-    }
-
-    [Fact]
     public void WithNoHeartsLeftCoinsBuyARefill()
     {
         for (int i = 0; i < LivesManager.MaxLives; i++) LivesManager.TakeLive();

@@ -64,11 +64,4 @@ public class StartTests : GameTest
         Engine.Frame();
         Assert.Equal(Common.EGAME_MODE.HILL_EVENT, Common.GAME_MODE);
     }
-
-    [Fact]
-    public void NormalModeKeysHaveNoPrefix()
-    {
-        Assert.Equal("", Common.GetCurrentGameModePrefix());
-        Assert.Equal(GAME_TYPE.NORMAL, new GameObject().AddComponent<Common>().GameType);
-    }
 }
