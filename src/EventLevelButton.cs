@@ -13,13 +13,8 @@ public class EventLevelButton : MonoBehaviour
     public Text StarsText;
     public Button Button;
 
-    public int Slot { get; private set; }
-    public int LevelId { get; private set; }
-
     public void SetLevel(int slot, int levelId, Sprite background, string title, Func<int, int> getStars, Action onClick)
     {
-        Slot = slot;
-        LevelId = levelId;
         Background.sprite = background ?? ReferanceHandler.instance.EventLevelButtonActive;
         LevelText.text = title ?? levelId.ToString();
         StarsText.text = getStars(slot).ToString();

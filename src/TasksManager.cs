@@ -88,14 +88,7 @@ public class Task
     {
         foreach (Action action in actions)
         {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            action();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Reflection;
 using MatchThreeTwo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -67,12 +66,13 @@ public static class MatchThreeTwoScene
         board.TilePrefab = tile.gameObject;
 
         GameHandler game = SceneBuilder.Create<GameHandler>("GameHandler");
-        Set(game, "ShuffleMessage", SceneBuilder.Text("ShuffleMessage", canvas, "Shuffle!").gameObject);
-        Set(game, "tutorialFinger", Sprite("TutorialFinger", null, "Finger"));
+        GameObject shuffleMessage = SceneBuilder.Text("ShuffleMessage", canvas, "Shuffle!").gameObject, tutorialFinger = Sprite("TutorialFinger", null, "Finger");
+        SceneBuilder.Inspector(game, "ShuffleMessage", shuffleMessage);
+        SceneBuilder.Inspector(game, "tutorialFinger", tutorialFinger);
         game.EndGameItemsParticels = SceneBuilder.Create("EndGameItemsParticels", canvas);
         game.EndGameItemsParticels.AddComponent<ParticleSystem>();
         game.TapToSkipEndGameBoostButton = SceneBuilder.Button("Button - TapToSkip", canvas, () => GameHandler.instance.TapToSkipEndGameBoostOnClick()).gameObject;
-        foreach (GameObject hidden in new[] { Get(game, "ShuffleMessage"), Get(game, "tutorialFinger"), game.EndGameItemsParticels, game.TapToSkipEndGameBoostButton })
+        foreach (GameObject hidden in new[] { shuffleMessage, tutorialFinger, game.EndGameItemsParticels, game.TapToSkipEndGameBoostButton })
         {
             hidden.SetActive(false);
         }
@@ -117,18 +117,5 @@ public static class MatchThreeTwoScene
             renderer.sprite = Resources.Load<UnityEngine.Sprite>("MatchThree2/" + art);
         }
         return go;
-    }
-
-    /// <summary>
-    /// Sets a private inspector field.
-    /// </summary>
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static GameObject Get(object target, string field)
-    {
-        return (GameObject)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 }
