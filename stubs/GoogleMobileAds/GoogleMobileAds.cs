@@ -7,8 +7,7 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        public static string AppId { get; private set; }
-        public static void Initialize(string appId) => AppId = appId;
+        public static void Initialize(string appId) { }
     }
 
     public class AdRequest
@@ -24,11 +23,11 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize SmartBanner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message { get; set; }
+        public string Message { get; }
     }
 
     public class Reward : EventArgs
@@ -52,12 +51,10 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : AdBase
     {
-        public string AdUnitId { get; }
-        public bool IsShown { get; private set; }
-        public BannerView(string adUnitId, AdSize size, AdPosition position) { AdUnitId = adUnitId; }
-        public void LoadAd(AdRequest request) { Load(); IsShown = true; }
-        public void Show() { IsShown = true; Debug.Log("Banner shown"); }
-        public void Hide() => IsShown = false;
+        public BannerView(string adUnitId, AdSize size, AdPosition position) { }
+        public void LoadAd(AdRequest request) => Load();
+        public void Show() => Debug.Log("Banner shown");
+        public void Hide() { }
         /// <summary>A smart banner's height on a 1080x1920 screen.</summary>
         public float GetHeightInPixels() => 168f;
     }
@@ -65,8 +62,7 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd : AdBase
     {
         public static int ShownCount;
-        public string AdUnitId { get; }
-        public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) => Load();
         public void Show()
         {

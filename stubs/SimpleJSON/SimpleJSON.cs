@@ -17,9 +17,7 @@ namespace SimpleJSON
 
         public JSONClass AsObject => this as JSONClass;
         public JSONArray AsArray => this as JSONArray;
-        public int AsInt { get => int.TryParse(Value, out int v) ? v : 0; set => Value = value.ToString(); }
-        public float AsFloat => float.TryParse(Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : 0;
-        public bool AsBool => bool.TryParse(Value, out bool v) ? v : AsInt != 0;
+        public int AsInt => int.TryParse(Value, out int v) ? v : 0;
 
         public static implicit operator JSONNode(string s) => new JSONData(s);
         public static implicit operator string(JSONNode n) => n?.Value;
@@ -73,7 +71,6 @@ namespace SimpleJSON
             set => items[index] = new(items[index].Key, value);
         }
         public override void Add(string key, JSONNode item) => this[key] = item;
-        public IEnumerable<string> Keys => items.Select(p => p.Key);
         public override string ToString() => "{" + string.Join(",", items.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value.ToString())) + "}";
     }
 
@@ -88,10 +85,5 @@ namespace SimpleJSON
         }
         public override void Add(string key, JSONNode item) => items.Add(item);
         public override string ToString() => "[" + string.Join(",", items) + "]";
-    }
-
-    public static partial class JSON
-    {
-        public static JSONNode Parse(string text) => JSONNode.Parse(text);
     }
 }

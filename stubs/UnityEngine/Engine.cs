@@ -12,34 +12,23 @@ namespace UnityEngine
 {
     public static partial class Time
     {
-        public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup;
+        public static float time, deltaTime, unscaledTime, unscaledDeltaTime;
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
         public static int frameCount;
     }
 
     public partial class YieldInstruction { }
     public sealed partial class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
-    public sealed partial class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float s) { seconds = s; } }
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
     public sealed partial class WaitForFixedUpdate : YieldInstruction { }
-    public abstract partial class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
     }
 
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal float resumeAt;
@@ -75,10 +64,9 @@ namespace UnityEngine
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         }
 
-        internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
+        internal class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
         public static void RegisterScene(string name, Action setup) => scenes[name] = setup;
-        public static bool HasScene(string name) => scenes.ContainsKey(name);
 
         /// <summary>Destroys every object, DontDestroyOnLoad ones included; the clock goes on, as in one run of the player.</summary>
         public static void Reset()
@@ -132,14 +120,14 @@ namespace UnityEngine
             }
             Time.frameCount++;
             Time.unscaledDeltaTime = 1f / 60f; Time.deltaTime = Time.timeScale / 60f;
-            Time.time += Time.deltaTime; Time.unscaledTime += Time.unscaledDeltaTime; Time.realtimeSinceStartup += Time.unscaledDeltaTime;
+            Time.time += Time.deltaTime; Time.unscaledTime += Time.unscaledDeltaTime;
             Input.BeginFrame();
             while (mainThread.TryDequeue(out Action a)) Guard(a);
             RunStarts();
             foreach (Invocation inv in invokes.ToArray())
             {
                 if (!invokes.Contains(inv) || Time.time < inv.at) continue;
-                if (inv.rate > 0) inv.at += inv.rate; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.owner, FindMethod(inv.owner.GetType(), inv.method, 0), null);
             }
             foreach (MonoBehaviour b in Behaviours()) if (b.started && b.onEnabled) Message(b, "Update");
@@ -296,7 +284,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = owner, routine = routine };
+            Coroutine c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -313,7 +301,6 @@ namespace UnityEngine
             switch (w)
             {
                 case WaitForSeconds _: return Time.time >= c.resumeAt;
-                case WaitForSecondsRealtime _: return Time.unscaledTime >= c.resumeAt;
                 case Coroutine o: return o.done;
                 case AsyncOperation a: return a.isDone;
                 default: return Time.frameCount >= c.readyFrame;
@@ -346,7 +333,6 @@ namespace UnityEngine
                 c.wait = y;
                 c.readyFrame = Time.frameCount + 1;
                 if (y is WaitForSeconds ws) c.resumeAt = Time.time + ws.seconds;
-                if (y is WaitForSecondsRealtime wr) c.resumeAt = Time.unscaledTime + wr.seconds;
                 return;
             }
         }
@@ -394,7 +380,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            GameObject g = new GameObject(src.name, src.transform is RectTransform) { tag = src.tag, layer = src.layer };
+            GameObject g = new GameObject(src.name, src.transform is RectTransform) { tag = src.tag };
             g.SetActiveSilently(src.activeSelf);
             map[src] = g;
             map[src.transform] = g.transform;

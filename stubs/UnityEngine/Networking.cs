@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
-        public void AddField(string name, int value) => AddField(name, value.ToString());
     }
 }
 
@@ -33,9 +32,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
 
         UnityWebRequest(string url, WWWForm form) { this.url = url; this.form = form; }
         public static UnityWebRequest Post(string url, WWWForm form) => new UnityWebRequest(url, form);
@@ -54,7 +50,7 @@ namespace UnityEngine.Networking
                     r = t.Result.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
                     if (r != Result.Success) err = "HTTP/1.1 " + code;
                 }
-                Engine.Post(() => { result = r; error = err; responseCode = code; downloadHandler.text = text; op.isDone = true; });
+                Engine.Post(() => { result = r; error = err; downloadHandler.text = text; op.isDone = true; });
             });
             return op;
         }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public static partial class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
         public static void LogError(object message) { Engine.Errors.Add(message?.ToString()); Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception e) => Engine.LogException(e);
     }
@@ -51,10 +50,8 @@ namespace UnityEngine
         static void Set(string key, object v) { Values[key] = JsonSerializer.SerializeToElement(v); dirty = true; }
 
         public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : def;
-        public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : def;
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : def;
         public static void SetInt(string key, int v) => Set(key, v);
-        public static void SetFloat(string key, float v) => Set(key, v);
         public static void SetString(string key, string v) => Set(key, v);
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) dirty = true; }
@@ -104,8 +101,8 @@ namespace UnityEngine
 
     public partial class Texture2D : Object
     {
-        public int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public int width;
+        public Texture2D(int width, int height) { this.width = width; }
     }
 
     /// <summary>Blank art: a name and a size in pixels (100 pixels a unit).</summary>
@@ -113,25 +110,21 @@ namespace UnityEngine
     {
         public Rect rect;
         public float pixelsPerUnit = 100;
-        public Texture2D texture;
         public Sprite(string name, float width, float height)
         {
-            this.name = name; rect = new Rect(0, 0, width, height); texture = new Texture2D((int)width, (int)height) { name = name };
+            this.name = name; rect = new Rect(0, 0, width, height);
         }
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
     }
 
     public partial class Material : Object
     {
-        public Color color = Color.white;
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Material() { }
-        public Material(Material m) { name = m.name; color = m.color; foreach (var kv in m.floats) floats[kv.Key] = kv.Value; }
-        public void SetFloat(string n, float v) => floats[n] = v;
-        public float GetFloat(string n) => floats.TryGetValue(n, out float v) ? v : 0;
+        public Material(Material m) { name = m.name; }
+        public void SetFloat(string n, float v) { }
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
     public partial class Font : Object
     {
         public readonly HashSet<char> cached = new HashSet<char>();
@@ -142,21 +135,19 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         Material mat, shared;
-        public Material sharedMaterial { get => shared ??= new Material(); set { shared = value; mat = null; } }
+        public Material sharedMaterial => shared ??= new Material();
         public Material material { get => mat ??= new Material(sharedMaterial); set => mat = value; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum SpriteDrawMode { Simple, Tiled }
     public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
         public SpriteDrawMode drawMode;
         public Vector2 size;
-        public bool flipX, flipY;
         public override Bounds bounds
         {
             get
@@ -181,13 +172,9 @@ namespace UnityEngine
 
     public partial class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => Play(true);
-        public void Play(bool withChildren) => isPlaying = true;
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) => isPlaying = false;
+        public void Play(bool withChildren) { }
+        public void Stop(bool withChildren) { }
         public void Clear() { }
-        public void Clear(bool withChildren) { }
     }
 
     public partial class TrailRenderer : Renderer { public void Clear() { } }
@@ -198,13 +185,9 @@ namespace UnityEngine
     public partial class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
-        public bool mute, loop, playOnAwake;
+        public bool mute, loop;
         public readonly List<string> Played = new List<string>();
-        public bool isPlaying { get; private set; }
-        public void Play() { if (clip != null) { if (!mute) Played.Add(clip.name); isPlaying = true; } }
-        public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1);
+        public void Play() { if (clip != null && !mute) Played.Add(clip.name); }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null && !mute) Played.Add(c.name); }
     }
 
@@ -216,10 +199,8 @@ namespace UnityEngine
     /// <summary>Orthographic camera over a 1080x1920 screen.</summary>
     public partial class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
+        public float nearClipPlane = 0.3f;
 
         /// <summary>The first enabled camera tagged MainCamera; one is made in the scene when none exists.</summary>
         public static Camera main
@@ -233,8 +214,6 @@ namespace UnityEngine
             }
         }
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {

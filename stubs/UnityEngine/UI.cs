@@ -14,9 +14,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
-        public void RemoveListener(UnityAction a) => calls.Remove(a);
         public void RemoveAllListeners() => calls.Clear();
-        public int ListenerCount => calls.Count;
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
@@ -24,7 +22,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 v) { foreach (UnityAction<T0> a in calls.ToArray()) a(v); }
     }
@@ -37,23 +34,18 @@ namespace UnityEngine.UI
     public partial class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public partial class Text : Graphic
     {
         public string text = "";
-        public Font font;
-        public int fontSize = 14;
     }
 
     public partial class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Filled }
         public Sprite sprite;
         public Type type;
-        public bool preserveAspect;
         float fill = 1;
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
@@ -72,29 +64,22 @@ namespace UnityEngine.UI
     public partial class InputField : Selectable
     {
         public partial class SubmitEvent : UnityEvent<string> { }
-        public partial class OnChangeEvent : UnityEvent<string> { }
         string value = "";
-        public int characterLimit;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public bool isFocused { get; private set; }
         public string text
         {
             get => value;
-            set { string v = value ?? ""; if (v == this.value) return; this.value = v; onValueChanged.Invoke(v); }
+            set => this.value = value ?? "";
         }
-        public void Select() => isFocused = true;
-        public void ActivateInputField() => isFocused = true;
+        public void Select() { }
         /// <summary>Host API: the player types a text and ends the edit.</summary>
-        public void EndEdit(string typed) { text = typed; isFocused = false; onEndEdit.Invoke(this.value); }
+        public void EndEdit(string typed) { text = typed; onEndEdit.Invoke(this.value); }
     }
 
     public partial class ScrollRect : MonoBehaviour
     {
         public RectTransform content, viewport;
-        public bool horizontal, vertical = true;
-        float h, v = 1;
-        public float horizontalNormalizedPosition { get => h; set => h = Mathf.Clamp01(value); }
+        float v = 1;
         public float verticalNormalizedPosition { get => v; set => v = Mathf.Clamp01(value); }
     }
 }
@@ -104,10 +89,9 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public bool isLoaded => !string.IsNullOrEmpty(name);
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static partial class SceneManager
     {
