@@ -187,7 +187,8 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute, loop;
         public readonly List<string> Played = new List<string>();
-        public void Play() { if (clip != null && !mute) Played.Add(clip.name); }
+        public bool isPlaying { get; private set; }
+        public void Play() { if (clip != null) { if (!mute) Played.Add(clip.name); isPlaying = true; } }
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null && !mute) Played.Add(c.name); }
     }
 
