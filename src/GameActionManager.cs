@@ -16,7 +16,11 @@ public class GameActionManager : MonoBehaviour
     void Awake()
     {
         topScoreLevelLeft = Common.GAME_MODE == Common.EGAME_MODE.TOP_SCORE_WEB_EVENT;
-        if (topScoreLevelLeft) Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
+        if (topScoreLevelLeft)
+        {
+            Common.GAME_MODE = Common.EGAME_MODE.NORMAL;
+            LevelsMapData.MaxLevelWhenLeft = -1;
+        }
     }
 
     void Start()

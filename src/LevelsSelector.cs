@@ -27,11 +27,12 @@ public static class LevelsSelector
     }
 
     /// <summary>
-    /// levelNumber keys the saved progress of the current mode; fileLevel names the level file; closing the prompt reopens panel.
+    /// levelNumber keys the saved progress of the current mode; fileLevel names the level file; closing the prompt reopens panel;
+    /// beforeLoad runs only when the level really starts.
     /// </summary>
-    public static void StartLevel(int levelNumber, int fileLevel, MenuPanel panel = null)
+    public static void StartLevel(int levelNumber, int fileLevel, MenuPanel panel = null, Action beforeLoad = null)
     {
-        Action start = () => Load(levelNumber, fileLevel);
+        Action start = () => { beforeLoad?.Invoke(); Load(levelNumber, fileLevel); };
         if (Common.IsHeartsActive())
         {
             LoseHeartPanel.instance.ShowWitchAction(start, "Play", panel, true);

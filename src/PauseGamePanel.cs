@@ -18,7 +18,8 @@ public class PauseGamePanel : MenuPanel, IManageStart
     {
         instance = this;
         transform.Find("Button - Exit").GetComponent<Button>().onClick.AddListener(OnClickClosePanel);
-        transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => LevelsSelector.StartLevel(MatchThreeTwo.GameHandler.LevelNumber, MatchThreeTwo.GameHandler.FileLevel, this));
+        transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => LevelsSelector.StartLevel(MatchThreeTwo.GameHandler.LevelNumber, MatchThreeTwo.GameHandler.FileLevel, this,
+            ProjectSelector.instance.CurrentGameType == ProjectSelector.GameType.BlockBlastTwo ? BlockBlastTwo.GameHandler.instance.OnRestart : MatchThreeTwo.GameHandler.instance.OnRestart));
         transform.Find("Button - Map").GetComponent<Button>().onClick.AddListener(() => SceneManager.LoadScene(OverRideEvents.instance.GetMapSceneName()));
     }
 

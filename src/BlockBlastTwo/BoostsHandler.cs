@@ -48,7 +48,7 @@ namespace BlockBlastTwo
             BoostType type = BoostActive;
             BoostActive = BoostType.NON;
             PlayObjectBaseLogic target = tile.GetTouchableObject(true);
-            if (target == null)
+            if (target == null || tile.IsJail())
             {
                 GameHandler.instance.CanClick = true;
                 BottomPanel.instance.Refresh();

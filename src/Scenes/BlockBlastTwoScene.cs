@@ -70,8 +70,7 @@ public static class BlockBlastTwoScene
         SceneBuilder.Text("Text - Title", SceneBuilder.Panel<UIStartObjectivesPanel>("UIStartObjectivesPanel", canvas).transform, "Objectives");
         SceneBuilder.Text("Text - Tutorial", SceneBuilder.Panel<TutorialInGamePanel>("TutorialInGamePanel", canvas, "Button - Exit").transform,
             "Tap two or more touching cubes of a colour to clear them.");
-        PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
-        pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());
+        SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
         SceneBuilder.Button("Button - Pause", canvas, () => GameHandler.instance.OnClickPause());
         ShopPanels.Build(canvas);
         SceneBuilder.Text("Text - Message", SceneBuilder.UI("BeforeBoostsMessage", canvas, false).AddComponent<BeforeBoostsMessage>().transform, "Bonus!");

@@ -96,8 +96,7 @@ public static class MatchThreeTwoScene
         SceneBuilder.TutorialHand(tutorial.transform);
         SceneBuilder.Text("Text - Tutorial", tutorial.transform,
             "Drag a piece onto a neighbour to swap them: three or more of a colour in a line clear.");
-        PauseGamePanel pause = SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
-        pause.transform.Find("Button - Retry").GetComponent<Button>().onClick.AddListener(() => GameHandler.instance.OnRestart());
+        SceneBuilder.Panel<PauseGamePanel>("PauseGamePanel", canvas, "Button - Exit", "Button - Retry", "Button - Map");
         SceneBuilder.Button("Button - Pause", canvas, () => PauseGamePanel.instance.OnClickMenu());
         ShopPanels.Build(canvas);
         SceneBuilder.Text("Text - Message", SceneBuilder.UI("BeforeBoostsMessage", canvas, false).AddComponent<BeforeBoostsMessage>().transform, "Bonus!");

@@ -1,4 +1,5 @@
 using BlockBlastTwo;
+using UnityEngine;
 using Xunit;
 using Type = BlockBlastTwo.PlayObjectBaseLogic.PlayObjectType;
 
@@ -31,6 +32,18 @@ public class BlockBlastJailTests : BlockBlastTest
         Assert.Equal(2, LevelObjectives.instance.AnalizedObjectives[0].Left);
         Assert.Equal(1, Game.MovesUsed);
         Assert.True(BoardIsFull());
+
+        PlayerPrefs.SetInt(OverRideEvents.instance.GetBoostPKey(2), 1);
+        Engine.Click("Button - Boost2");
+        Tap(6, 1);
+        Assert.Equal(1, BoostsHandler.GetCount(BoostsHandler.BoostType.BOMB));
+        Assert.Empty(Board.instance.GetTilesAllBoosts());
+
+        BoostsHandler.CreateBoost(At(7, 7), BoostsHandler.BoostType.COLOR_DESTROY, new CounterByReferance());
+        BoostsHandler.CreateBoost(At(7, 8), BoostsHandler.BoostType.BOMB, new CounterByReferance());
+        Tap(7, 7, 6);
+        Assert.Empty(Board.instance.GetTilesAllBoosts());
+        Assert.True(Game.CanClick);
     }
 
     [Fact]

@@ -131,9 +131,10 @@ public class EventTests : GameTest
     public void AMapLoadedAfterATopScoreLevelReopensItsPanelOverNormalProgress()
     {
         Common.GAME_MODE = Common.EGAME_MODE.TOP_SCORE_WEB_EVENT;
-        PlayerPrefs.SetInt("mlc_TOP_SCORE_WEB_EVENT", 1);
+        PlayerPrefs.SetInt("mlc_TOP_SCORE_WEB_EVENT", 4);
+        LevelsMapData.MaxLevelWhenLeft = 4;
         LoadMap();
-        Engine.Frame();
+        Engine.RunSeconds(3);
         Assert.True(Engine.FindActive("EventTopScoreWebPanel") != null);
         Assert.Equal(Common.EGAME_MODE.TOP_SCORE_WEB_EVENT, Common.GAME_MODE);
         Assert.True(Engine.FindActive("Level 6").GetComponent<Button>().interactable);
@@ -141,6 +142,7 @@ public class EventTests : GameTest
         Engine.Click("Button - CloseTopScore");
         Assert.Equal(Common.EGAME_MODE.NORMAL, Common.GAME_MODE);
         Assert.Null(Engine.FindActive("EventTopScoreWebPanel"));
+        Assert.True(Engine.FindActive("Level 6").GetComponent<Button>().interactable);
     }
 
     [Fact]

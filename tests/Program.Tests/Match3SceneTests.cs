@@ -35,6 +35,7 @@ public class Match3SceneTests : Match3Test
         PlayerPrefs.SetInt("cur", 100);
         StartLevel(2);
         MatchThreeTwo.GameHandler game = MatchThreeTwo.GameHandler.instance;
+        game.MovesUsed = 7;
         Engine.Click("Button - Pause");
         Engine.RunSeconds(1);
         foreach (string button in new[] { "PauseGamePanel/Button - Retry", "LoseHeartPanel/Button - Act", "FillHeartsPanel/Button - Exit", "LoseHeartPanel/Button - Exit" })
@@ -44,6 +45,7 @@ public class Match3SceneTests : Match3Test
         }
         Assert.Same(PauseGamePanel.instance, MenuPanel.CurrentlyIn);
         Assert.Same(game, MatchThreeTwo.GameHandler.instance);
+        Assert.Equal(0, PlayerPrefs.GetInt("looscou"));
 
         foreach (string button in new[] { "PauseGamePanel/Button - Retry", "LoseHeartPanel/Button - Act", "FillHeartsPanel/Button - Buy" })
         {
@@ -52,6 +54,7 @@ public class Match3SceneTests : Match3Test
         }
         Assert.NotSame(game, MatchThreeTwo.GameHandler.instance);
         Assert.Equal(60, PlayerPrefs.GetInt("cur"));
+        Assert.Equal(1, PlayerPrefs.GetInt("looscou"));
         Assert.Equal(LivesManager.MaxLives - 1, LivesManager.GetLivesLeft());
     }
 
