@@ -110,9 +110,9 @@ namespace BlockBlastTwo
             return Where(t => Mathf.Abs(t.GetY() - y) <= halfWidth);
         }
 
-        public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color)
+        public List<Tile> GetTilesOfColor(PlayObjectBaseLogic.PlayObjectColor color, bool freeOnly)
         {
-            return Where(t => t.GetMainObject() != null && t.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE && t.GetMainObject().SubType == color);
+            return Where(t => t.GetMainObject() != null && t.GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE && t.GetMainObject().SubType == color && !(freeOnly && t.IsJail()));
         }
 
         public List<Tile> GetTilesAllColors(bool freeOnly)

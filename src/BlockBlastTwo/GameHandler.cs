@@ -907,7 +907,7 @@ namespace BlockBlastTwo
                         {
                             enlargeAndFade = true;
                             colorDestroyCreateBoostType = PlayObjectBaseLogic.PlayObjectType.BOMB;
-                            tilesToHit = Board.instance.GetTilesOfColor(colorDestroTile.GetMainObject().SubType).FindAll(t => !t.IsJail());
+                            tilesToHit = Board.instance.GetTilesOfColor(colorDestroTile.GetMainObject().SubType, true);
                             if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                             {
                                 PlayObjectBaseLogic swapPo = tileClicked.GetMainObject();
@@ -920,7 +920,7 @@ namespace BlockBlastTwo
                         {
                             enlargeAndFade = true;
                             colorDestroyCreateBoostType = PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL;
-                            tilesToHit = Board.instance.GetTilesOfColor(colorDestroTile.GetMainObject().SubType).FindAll(t => !t.IsJail());
+                            tilesToHit = Board.instance.GetTilesOfColor(colorDestroTile.GetMainObject().SubType, true);
                             if (tileClicked.GetMainObject().MainType != PlayObjectBaseLogic.PlayObjectType.COLOR_DESTROY)
                             {
                                 PlayObjectBaseLogic swapPo = tileClicked.GetMainObject();

@@ -74,7 +74,7 @@ namespace BlockBlastTwo
                 case PlayObjectType.BOMB:
                     return Board.instance.GetAroundTiles(CurrentTile, 1);
                 case PlayObjectType.COLOR_DESTROY:
-                    List<Tile> tiles = Board.instance.GetTilesOfColor(SubType);
+                    List<Tile> tiles = Board.instance.GetTilesOfColor(SubType, false);
                     tiles.AddRange(Board.instance.GetAllTiles().FindAll(t => t.GetMainObject() != null && t.GetMainObject().flagForColorDestroy == this));
                     tiles.Insert(0, CurrentTile);
                     return tiles;

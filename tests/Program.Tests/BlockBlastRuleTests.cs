@@ -42,7 +42,7 @@ public class BlockBlastRuleTests : BlockBlastTest
     public void EachBoostAndCombinationClearsItsArea(int a, int b)
     {
         StartLevel(Level((x, y) => y == 4 && x == 4 ? -a : y == 4 && x == 5 && b > 0 ? -b : Pattern(x, y), 20, Many));
-        List<(int, int)> colour = Board.instance.GetTilesOfColor(Piece(4, 4).SubType).Select(t => (t.GetX(), t.GetY())).ToList();
+        List<(int, int)> colour = Board.instance.GetTilesOfColor(Piece(4, 4).SubType, false).Select(t => (t.GetX(), t.GetY())).ToList();
         var hits = RecordHits();
 
         Tap(4, 4, 5);
