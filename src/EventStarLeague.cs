@@ -12,10 +12,11 @@ public class EventStarLeague : MonoBehaviour
     private static EventStarLeague instance;
    
     /// <summary>
-    /// Stars whose send failed are added up here and sent again from Update.
+    /// Stars whose send failed, or that wait for an unclaimed league result, are added up here and
+    /// sent again from Update.
     /// </summary>
-    private int notSentDelta = 0;
-    private int sendDelay = 5;
+    private static int notSentDelta = 0;
+    private static int sendDelay = 5;
     private const int minLevelReq = 5;
     public static int CurrentDataIndex = 0;
     private static int tempDataIndex = 0;
@@ -48,15 +49,10 @@ public class EventStarLeague : MonoBehaviour
     }
 
     /// <summary>
-    /// The first failure after a clean state sets the retry delay back to 5 seconds; each retry
-    /// then adds 5 seconds more.
+    /// A reply sets the retry delay back to 5 seconds; each retry then adds 5 seconds more.
     /// </summary>
     private void OnError(int delta)
     {
-        if (notSentDelta == 0)
-        {
-            sendDelay = 5;
-        }
          notSentDelta += delta;
     }
 
@@ -66,8 +62,9 @@ public class EventStarLeague : MonoBehaviour
         {
             sendDelay += 5;
             LastSendTime = Time.time;
-            SendStarDelta(notSentDelta);
+            int delta = notSentDelta;
             notSentDelta = 0;
+            SendStarDelta(delta);
         }
     }
 
@@ -124,13 +121,17 @@ public class EventStarLeague : MonoBehaviour
 
     /// <summary>
     /// Sends nothing until the level requirement is met or while an earlier league result is still
-    /// unclaimed; LastSendTime is set in any case so polling waits.
+    /// unclaimed (its stars wait with the unsent ones); LastSendTime is set in any case so polling waits.
     /// </summary>
     public static void SendStarDelta(int delta)
     {
         LastSendTime = Time.time;
         if (!IsLevelReached()||LastLeagueResult!=null)
         {
+            if (LastLeagueResult != null)
+            {
+                notSentDelta += delta;
+            }
             return;
         }
         // CurrentDataIndex goes to 0 while a request is pending (the map button shows the sync
@@ -399,6 +400,7 @@ public class EventStarLeague : MonoBehaviour
 
     private static void ParseIncomeData(string raw_data)
     {
+        sendDelay = 5;
         try
         {
             // State is cleared first, so a reply that fails halfway leaves partial data and

@@ -157,7 +157,8 @@ public class EventStarLeaguePanel : MenuPanel, IManageStart {
 
 	/// <summary>
 	/// Consumes the stored last result: it is cleared before the null check, so a second call
-	/// returns false. Returns true only when a result was shown.
+	/// returns false. Returns true only when a result was shown. A result whose day has no chart
+	/// is left unclaimed, so the next reply that lists that day stores it again.
 	/// </summary>
 	public bool TryShowLastReward(bool show) {
 		LeagueResult rs = EventStarLeague.LastLeagueResult;
@@ -165,11 +166,14 @@ public class EventStarLeaguePanel : MenuPanel, IManageStart {
 		if (rs == null) {
 			return false;
 		}
+		LeagueData data = EventStarLeague.GetChartData(rs.dayID);
+		if (data == null) {
+			return false;
+		}
 		if (show) {
 			Show();
 		}
 		OldChartParent.SetActive(true);
-		LeagueData data = EventStarLeague.GetChartData(rs.dayID);
 
 		int local_pos_index = 0;
 		int leagueIndex = rs.leagueIndex;
@@ -182,6 +186,7 @@ public class EventStarLeaguePanel : MenuPanel, IManageStart {
 			GameObject item = null;
 			if (old_itemsPool.Count > i) {
 				item = old_itemsPool[i];
+				item.transform.SetAsLastSibling();
 			}
 			else {
 				item = Instantiate(old_row_prefab);

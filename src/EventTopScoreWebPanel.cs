@@ -107,8 +107,7 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
                     data.yesterdayIDS = new string[5];
                 }
 
-                // Throws when IDX is 11 or more; no winner list at all makes RefreshUI throw
-                // later.
+                // Throws when IDX is 11 or more.
                 data.yesterdayIDS[idx - 6] = aID;
             }
         }
@@ -172,10 +171,10 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
         Counter.text = resetTimeTravel.ToString("dd/MM/yyyy"); 
 
         bool won = false;
-        for (int i = 0; i < lastDataRecieved.yesterdayIDS.Length; i++)
+        for (int i = 0; lastDataRecieved.yesterdayIDS != null && i < lastDataRecieved.yesterdayIDS.Length; i++)
         {
             // The player won yesterday when the device's Android ID is among the winner IDs.
-            if (lastDataRecieved.yesterdayIDS[i].Equals(AnalyticsHandler.instance.GetAndroidId()))
+            if (AnalyticsHandler.instance.GetAndroidId().Equals(lastDataRecieved.yesterdayIDS[i]))
             {
                 won = true;
             }

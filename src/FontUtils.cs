@@ -20,7 +20,7 @@ public static class FontUtils
         {
             // Requests glyphs one at a time so each frame adds a single character to the font
             // texture.
-            theFont.RequestCharactersInTexture(glyphs[i].ToString());
+            theFont.RequestCharactersInTexture(glyphs[i].ToString(), fontSize, style);
             yield return null;
         }
     }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using SimpleJSON;
 using System.IO;
+using System.Globalization;
 
 public class MathThreeTwoGameConfig : BaseGameConfig
 {
@@ -17,7 +18,7 @@ public class MathThreeTwoGameConfig : BaseGameConfig
         BoosterType = int.Parse(configJson["bt"].Value);
 		// "br" and "tcm" default to 1 when absent, so older config files still load.
 		BorderType = (configJson["br"].Value == string.Empty ? 1 : int.Parse(configJson["br"].Value));
-        TileColorMultiply = (configJson["tcm"].Value == string.Empty ? 1 : float.Parse(configJson["tcm"].Value));
+        TileColorMultiply = (configJson["tcm"].Value == string.Empty ? 1 : float.Parse(configJson["tcm"].Value, CultureInfo.InvariantCulture));
     }
 
     public override void ReplaceAssetsConfig()
@@ -32,9 +33,7 @@ public class MathThreeTwoGameConfig : BaseGameConfig
         JSONClass jsonClass = new JSONClass();
         jsonClass.Add("bt", BoosterType.ToString());
 		jsonClass.Add("br", BorderType.ToString());
-        // The float is written with the current culture, so parsing it under a different culture
-        // can fail or misread.
-        jsonClass.Add("tcm", TileColorMultiply.ToString());
+        jsonClass.Add("tcm", TileColorMultiply.ToString(CultureInfo.InvariantCulture));
         WritingToFile(ProjectSelector.instance.ProjectId, jsonClass.ToString());
     }
 

@@ -20,8 +20,8 @@ public class MenuPanel : MonoBehaviour {
 	{
 
         // Calls made while a slide is running are dropped rather than queued, so a quick second
-        // Show or Hide has no effect.
-        if (IsMoving) {
+        // Show or Hide has no effect; so is a Show of the panel already in view.
+        if (IsMoving || (IsIn && CurrentlyIn == this)) {
             return;
         }
         gameObject.SetActive(true);

@@ -126,6 +126,8 @@ public class TutorialAnimItem : MonoBehaviour
         {
             Cache();
         }
+        // The tile is back at its start before its markers are parented to it again.
+        this.transform.position = positionStart;
         if (vt != null)
         {
             vt.gameObject.SetActive(false);
@@ -150,8 +152,6 @@ public class TutorialAnimItem : MonoBehaviour
         {
             this.GetComponent<Text>().text = this.strR;
         }
-
-        this.transform.position = positionStart;
 
         this.transform.name = namee;
     }
@@ -221,7 +221,8 @@ public class TutorialAnimItem : MonoBehaviour
         // Duration scales with distance in grid steps: a 2-cell move takes 0.2 * 2 = 0.4 seconds.
         float multiply = Vector3.Distance(fromPos,toPos) / TutorialAnimManager.OneDistance;
 
-        while (normalize < 1)
+        // A tile already in its target cell (multiply 0) does not move.
+        while (normalize < 1 && multiply > 0)
         {
             normalize = (Time.time - startTime) / (0.2f * multiply);
             // Clamped so the last frame lands exactly on the target positions before the loop

@@ -128,7 +128,7 @@ namespace UnityEngine
     public partial class Font : Object
     {
         public readonly HashSet<char> cached = new HashSet<char>();
-        public void RequestCharactersInTexture(string chars) { foreach (char c in chars) cached.Add(c); }
+        public void RequestCharactersInTexture(string chars, int size = 0, FontStyle style = FontStyle.Normal) { foreach (char c in chars) cached.Add(c); }
     }
 
     public partial class Renderer : Component

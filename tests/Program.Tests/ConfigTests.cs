@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -60,7 +61,10 @@ public class ConfigTests : GameTest
         match.BoosterType = 2;
         match.BorderType = 3;
         match.TileColorMultiply = 0.75f;
+        // Saved on a machine that writes decimal commas, read on one that writes points.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Assert.Equal("{\"bt\":\"2\",\"br\":\"3\",\"tcm\":\"0.75\"}", Saved(match));
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.LoadScene(MatchThreeTwoScene.Name);
         Engine.Frame();
         Assert.Equal(0.75f, ((MathThreeTwoGameConfig)BaseGameConfig.instance).TileColorMultiply);

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,6 +23,8 @@ public class EventTests : GameTest
         server = new GameServer.LeagueServer(AnalyticsHandler.DatabaseURL, () => now);
         EventStarLeague.LastLeagueResult = null;
         EventStarLeague.CurrentDataIndex = 0;
+        typeof(EventStarLeague).GetField("notSentDelta", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        typeof(EventStarLeague).GetField("sendDelay", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 5);
         PlayerPrefs.SetInt("mlc", 5);
         // The league polls at most every 30 seconds of play.
         Engine.RunSeconds(31);
@@ -71,9 +74,20 @@ public class EventTests : GameTest
         EventStarLeague.SendStarDelta(4);
         WaitFor(() => EventStarLeague.CurrentDataIndex == 2);
 
+        // Stars won in a level while a result waits are sent from the next map; a result whose day
+        // has no chart is not shown.
+        EventStarLeague.LastLeagueResult = new LeagueResult { dayID = 1, leagueIndex = 1 };
+        EventStarLeague.SendStarDelta(3);
+        LoadMap();
+        Engine.RunSeconds(1);
+        Assert.True(MenuPanel.CurrentlyIn == null);
+        WaitFor(() => EventStarLeague.CurrentDataIndex == 3);
+        Assert.Equal(7, EventStarLeague.GetChartData().players_data[0].star_count);
+        Assert.Empty(Engine.Errors);
+
         now = now.AddDays(1);
         EventStarLeague.SendStarDelta(0);
-        WaitFor(() => EventStarLeague.CurrentDataIndex == 3);
+        WaitFor(() => EventStarLeague.CurrentDataIndex == 4);
         Engine.RunSeconds(1.5f);
 
         // The start-up action shows last league's chart; the prize comes once the panel is in.
@@ -84,7 +98,7 @@ public class EventTests : GameTest
 
         Engine.Click("EventStarLeaguePanel/Button - Exit");
         Engine.RunSeconds(1);
-        WaitFor(() => EventStarLeague.CurrentDataIndex == 4);
+        WaitFor(() => EventStarLeague.CurrentDataIndex == 5);
         Engine.Click("Button - League");
         Engine.RunSeconds(1);
         Assert.Null(EventStarLeague.LastLeagueResult);
@@ -117,6 +131,10 @@ public class EventTests : GameTest
         Assert.False(chest.interactable);
         Engine.Click("Button - ClosePrize");
         Assert.False(PrizePanel.instance.gameObject.activeSelf);
+
+        // A reply with no winners for yesterday still sets up the holders.
+        EventTopScoreWebPanel.NewDataHandle(new[] { "", "[" + string.Join(",", Enumerable.Range(0, 6).Select(i => $"{{\"IDX\":\"{i}\",\"SCORE\":\"{(i == 0 ? day : 7)}\",\"AID\":\"\"}}")) + "]" });
+        Assert.Equal("Top Score:\n7", TextOf("Holder1/TopScore-Text"));
 
         // A holder starts its level, keyed by its slot in the event's progress.
         Engine.Click("Holder2");
