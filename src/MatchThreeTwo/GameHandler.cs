@@ -664,12 +664,12 @@ namespace MatchThreeTwo {
                 }
 
                 // When both pieces have the same colour, the special piece is given a different
-                // existing colour instead. This loop never ends if the only existing colour is the
-                // special piece's own colour.
+                // existing colour instead, if the board has one within 20 tries.
                 if (colorHitter != null && colorHitter.CanBeUsedForShapesMatch() && colorReceiver != null && IsSpecialBoost(colorReceiver)) {
                     if (colorReceiver.SubType == colorHitter.SubType) {
                         PlayObjectBaseLogic.PlayObjectColor c = GetRandomColorExsiting();
-                        while (c == colorReceiver.SubType) {
+                        int magikFuse = 20;
+                        while (c == colorReceiver.SubType && magikFuse-- > 0) {
                             c = GetRandomColorExsiting();
                         }
                         colorReceiver.HitSubType = c;
@@ -3915,8 +3915,9 @@ namespace MatchThreeTwo {
             }
 
             // Spends every remaining move: each one flies an effect from the move counter to a
-            // random cube, 0.15 s apart, and turns that cube into a missile.
-            if (MovesUsed < MaxMoves) {
+            // random cube, 0.15 s apart, and turns that cube into a missile. With no free cube
+            // left, the win is recorded.
+            if (MovesUsed < MaxMoves && Board.instance.GetTilesAllColors(true).Count > 0) {
                 CounterByReferance boostACounter = new CounterByReferance();
                 boostACounter.counter++;
                 TasksManager.CreateTask(false, null).AddAction(() => {
@@ -3998,6 +3999,8 @@ namespace MatchThreeTwo {
                                 });
 
                             }
+                        } else {
+                            tileAndType.Add(randomTile, RandomManager.GetRandom(0, 2) == 1 ? PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL);
                         }
 
 
@@ -4025,8 +4028,7 @@ namespace MatchThreeTwo {
 
                 TasksManager.CreateTask(false, boostBCounter).AddAction(() => {
                     ChangedTiles.Clear();
-                    // The last missile created is fired, with its forced hit flag set. When no
-                    // missile was created, MissleTile is null here.
+                    // The last missile created is fired, with its forced hit flag set.
                     ChangedTiles.Add(MissleTile);
                     MissleTile.GetMainObject().forceHitOnFinishMatch = true;
                     StartLogic(null, true);
@@ -4034,7 +4036,7 @@ namespace MatchThreeTwo {
 
                 });
             } else {
-                // No moves left, so the speed-up from the skip button is undone.
+                // No moves or cubes left, so the speed-up from the skip button is undone.
                 TapToSkipEndGameBoostButton.SetActive(false);
                 if (!BotActive) {
                     Time.timeScale = 1;

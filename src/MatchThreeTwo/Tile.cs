@@ -180,10 +180,9 @@ namespace MatchThreeTwo
         public void SetGraphicsSS()
         {
             // Turns the local position into a cell index, taking 80 units per cell and shifting by
-            // 4. Example: x = -280 gives (int)-3.5 = -3, plus 4 is 1. The cast truncates toward
-            // zero.
-            int xFixed = (int)(transform.localPosition.x / 80f)+4;
-            int yFixed = (int)(transform.localPosition.y / 80f) + 4;
+            // 4. Example: x = -280 gives floor(-3.5) = -4, plus 4 is 0.
+            int xFixed = (int)Math.Floor(transform.localPosition.x / 80f)+4;
+            int yFixed = (int)Math.Floor(transform.localPosition.y / 80f) + 4;
             bool isBlack = xFixed % 2 == 0 && yFixed % 2 == 0 || xFixed % 2 == 1 && yFixed % 2 == 1;
             Color col = isBlack ? BlockBlast.ReferanceHandler.instance.TileColors[0] : BlockBlast.ReferanceHandler.instance.TileColors[1];
             TileImage.color = col;
@@ -192,8 +191,8 @@ namespace MatchThreeTwo
 
         public void SetGraphicsWC()
         {
-            int xFixed = (int)(transform.localPosition.x / 80f) + 4;
-            int yFixed = (int)(transform.localPosition.y / 80f) + 4;
+            int xFixed = (int)Math.Floor(transform.localPosition.x / 80f) + 4;
+            int yFixed = (int)Math.Floor(transform.localPosition.y / 80f) + 4;
             bool isBlack = xFixed % 2 == 0 && yFixed % 2 == 0 || xFixed % 2 == 1 && yFixed % 2 == 1;
             Color col = isBlack ? WebCreatorGraphicPool.instance.TileColors[0] : WebCreatorGraphicPool.instance.TileColors[1];
             TileImage.color = col;
@@ -1100,6 +1099,7 @@ namespace MatchThreeTwo
         {
             int notNeed = 0;
             int easeNeed = 0;
+            bool columnCounted = false;
             for (int i = 0; i < ObjectsInTile.Count; i++)
             {
                 bool alreadyCounted = ObjectsInTile[i].MyFakeHitCount == PlayObjectBaseLogic.FakeHitCount;
@@ -1123,10 +1123,9 @@ namespace MatchThreeTwo
                     }
                 }
 
-                // Toys and helicopters above in this column count as progress. This is checked
-                // once per uncounted piece in this tile and is not stamped, so they can be added
-                // more than once.
-                var column = Board.instance.GetRowX(GetX());
+                // Toys and helicopters above in this column count as progress, once per call.
+                var column = columnCounted ? new List<Tile>() : Board.instance.GetRowX(GetX());
+                columnCounted = true;
                 foreach (var item in column)
                 {
                     if (item.GetY() > GetY())

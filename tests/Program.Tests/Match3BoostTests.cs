@@ -89,6 +89,12 @@ public class Match3BoostTests : Match3Test
         Assert.True(ofColour.Count(p => p.CurrentTile == null) >= 3);
         Assert.True(BoardIsFull());
         Assert.True(Game.CanClick);
+
+        // Every cube has the switch's own colour: no other colour to give it.
+        StartLevel(Level((x, y) => y > 0 ? -(int)Type.WALL_E : x == 2 ? -(int)Type.COLOR_SWITCH : x < 4 ? 1 : -(int)Type.WALL_E, 20, Objective(1, 999)));
+        Piece(2, 0).SubType = Color.RED;
+        Drag(2, 0, 3, 0);
+        Assert.Equal(1, Game.MovesUsed);
     }
 
     [Fact]
@@ -197,6 +203,19 @@ public class Match3BoostTests : Match3Test
         Assert.Equal(1, Time.timeScale);
         Assert.Empty(Board.instance.GetTilesAllBoosts());
         Assert.Empty(Engine.Errors);
+
+        // A bot's win spends the moves left the same way.
+        StartLevel(Level(OneMove, 4, Objective(10001, 3)));
+        Game.BotActive = true;
+        Engine.Drag("Tile_3_0", "Tile_2_0");
+        Engine.RunSeconds(20);
+        Assert.Equal(4, Game.MovesUsed);
+        Assert.Empty(Engine.Errors);
+
+        // Walls above a row with no cube left after the win: no cube to turn into a missile.
+        StartLevel(Level((x, y) => y > 0 ? -(int)Type.WALL_E : x == 4 || x == 5 ? -(int)Type.MISSLE_HORIZONTAL : OneMove(x, y), 4, Objective(10001, 4)));
+        Drag(4, 0, 5, 0);
+        Assert.True(GameOverPanel.instnace.gameObject.activeSelf);
     }
 
     [Fact]
