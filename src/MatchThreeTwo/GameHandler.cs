@@ -3917,7 +3917,8 @@ namespace MatchThreeTwo {
             // Spends every remaining move: each one flies an effect from the move counter to a
             // random cube, 0.15 s apart, and turns that cube into a missile. With no free cube
             // left, the win is recorded.
-            if (MovesUsed < MaxMoves && Board.instance.GetTilesAllColors(true).Count > 0) {
+            List<Tile> allColors = Board.instance.GetTilesAllColors(true);
+            if (MovesUsed < MaxMoves && allColors.Count > 0) {
                 CounterByReferance boostACounter = new CounterByReferance();
                 boostACounter.counter++;
                 TasksManager.CreateTask(false, null).AddAction(() => {
@@ -3928,7 +3929,6 @@ namespace MatchThreeTwo {
 
 
                 int currentMoves = MaxMoves - MovesUsed;
-                List<Tile> allColors = Board.instance.GetTilesAllColors(true);
                 List<Tile> allChanged = new List<Tile>();
                 Tile MissleTile = null;
                 CounterByReferance boostBCounter = new CounterByReferance();
