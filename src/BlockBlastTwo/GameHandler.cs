@@ -2011,8 +2011,8 @@ namespace BlockBlastTwo
 
                 for(int i = 0; i < StarsUI.Length; i++)
                 {
-                    // A star animates only in the same call where the score passes its threshold.
-                    if(stars[i] >= lastScore && ScoreMade > stars[i])
+                    // A star animates only in the same call where the score reaches its threshold.
+                    if(stars[i] > lastScore && ScoreMade >= stars[i])
                     {
                         StartCoroutine(AnimateStars(StarsUI[i]));
                     }

@@ -880,16 +880,15 @@ namespace BubbleShooter
                 optionsD.Add(options[i],new List<List<LevelBuilderGridCell>>());
                 for (int j = 0; j < direcions.Count; j++)
                 {
-                    // For each offset f, n1 = hm-f-1 cells go in the first direction and n2 = f-1
-                    // in the second, plus the centre. For hm=4 and f=0 that is 1+3+0 = 4 cells,
-                    // which is kept. For f=1 it is 1+2+0 = 3, which fails the length check and is
-                    // dropped.
+                    // For each offset f, n1 = hm-f-1 cells go in the first direction and n2 = f
+                    // in the second, plus the centre, so every line of hm cells through the centre
+                    // is tried.
                     for (int hm = options[i], f = 0; f < hm; f++)
                     {
                         RandomLevelFunctions first = direcions[j][0];
                         RandomLevelFunctions second = direcions[j][1];
                         int n1 = hm - f - 1;
-                        int n2 = f - 1;
+                        int n2 = f;
 
                         List<LevelBuilderGridCell> list = new List<LevelBuilderGridCell>();
                         list.Add(center);

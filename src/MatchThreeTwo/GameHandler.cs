@@ -3232,9 +3232,9 @@ namespace MatchThreeTwo {
                 TopBar.SetScoreBarFill(ScoreMade / (TargetScore * 1.5f));
                 int[] scores = GetStarsScore();
                 for (int i = 0; i < StarsUI.Length; i++) {
-                    // A star animates only when the score moves past its threshold on this call.
-                    if (scores[i] >= startingScore) {
-                        if (ScoreMade > scores[i]) {
+                    // A star animates only when the score reaches its threshold on this call.
+                    if (scores[i] > startingScore) {
+                        if (ScoreMade >= scores[i]) {
                             StartCoroutine(AnimateStars(StarsUI[i]));
                         }
                     }
