@@ -7,8 +7,8 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
     public override void SetUpConfig()
     {
         // Throws if Resources has no game_config text asset or "cdagi" is missing or not a number.
-        TextAsset historyText = Resources.Load("game_config") as TextAsset;
-        JSONNode jsonData = JSONNode.Parse(historyText.text);
+        TextAsset configText = Resources.Load("game_config") as TextAsset;
+        JSONNode jsonData = JSONNode.Parse(configText.text);
         JSONClass configJson = jsonData.AsObject;
         ColorDestroyArmGraphicID = int.Parse(configJson["cdagi"].Value);
     }
@@ -23,11 +23,11 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
 
     public override void SaveConfig()
     {
-        JSONClass boards = new JSONClass();
-        boards.Add("cdagi", ColorDestroyArmGraphicID.ToString());
+        JSONClass jsonClass = new JSONClass();
+        jsonClass.Add("cdagi", ColorDestroyArmGraphicID.ToString());
 
         // Only "cdagi" is stored, as a string, to {ProjectId}game_config.txt under ProjectsData.
-        WritingToFile(ProjectSelector.instance.ProjectId, boards.ToString());
+        WritingToFile(ProjectSelector.instance.ProjectId, jsonClass.ToString());
     }
 
     public override void LoadConfig()

@@ -10,8 +10,8 @@ public class BubbleShooterGameConfig : BaseGameConfig
     /// </summary>
     public override void SetUpConfig()
     {
-        TextAsset historyText = Resources.Load("game_config") as TextAsset;
-        JSONNode jsonData = JSONNode.Parse(historyText.text);
+        TextAsset configText = Resources.Load("game_config") as TextAsset;
+        JSONNode jsonData = JSONNode.Parse(configText.text);
         JSONClass configJson = jsonData.AsObject;
     }
 

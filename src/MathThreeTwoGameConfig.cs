@@ -10,8 +10,8 @@ public class MathThreeTwoGameConfig : BaseGameConfig
     public float TileColorMultiply;
     public override void SetUpConfig()
     {
-        TextAsset historyText = Resources.Load("game_config") as TextAsset;
-        JSONNode jsonData = JSONNode.Parse(historyText.text);
+        TextAsset configText = Resources.Load("game_config") as TextAsset;
+        JSONNode jsonData = JSONNode.Parse(configText.text);
         JSONClass configJson = jsonData.AsObject;
 
         // "bt" is required; an empty or missing value makes int.Parse throw.
