@@ -15,10 +15,9 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
 
     public override void ReplaceAssetsConfig()
     {
-        bool tagFile = true;
         // Copies color_arm{ID}.png over color_arm.png in the project textures; the result is not
         // checked.
-        tagFile = MovePNGFiles("color_arm" + ColorDestroyArmGraphicID, SaveAndReadFromFile.GetRootProjectPath() + "/blockblasttwo/color_destroy_arm/", Application.dataPath + "/BlockBlast2/Textures/color_arm");
+        MovePNGFiles("color_arm" + ColorDestroyArmGraphicID, SaveAndReadFromFile.GetRootProjectPath() + "/blockblasttwo/color_destroy_arm/", Application.dataPath + "/BlockBlast2/Textures/color_arm");
     }
 
     public override void SaveConfig()
@@ -54,8 +53,7 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
         {
             string fileName = "game_config.txt";
             //source  
-            string sourcePath = ""
-                +  Application.dataPath + "/Resources/";
+            string sourcePath = Application.dataPath + "/Resources/";
             string SourceFile = GetPath() + GetFile(projectId);
             //destination         
             string destinationFile = sourcePath + fileName;
@@ -89,13 +87,12 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
         {
             string fileName = sourceFileName + ".png";
             //source  
-            string sourcePath = "" + sourceFolderPath;
+            string sourcePath = sourceFolderPath;
             //destination 
             string destinationFile = destenationFilePath + ".png";
             string SourceFile = sourcePath + fileName;
-            string destinationFile_ = "" + destinationFile;
             // Returns false when the copy fails, e.g. the source png does not exist.
-            System.IO.File.Copy(SourceFile, destinationFile_, true);
+            System.IO.File.Copy(SourceFile, destinationFile, true);
             return true;
         }
         catch (System.Exception ex)

@@ -17,7 +17,6 @@ public class BubbleShooterGameConfig : BaseGameConfig
 
     public override void ReplaceAssetsConfig()
     {
-        bool tagFile = true;
     }
 
     public override void SaveConfig()
@@ -50,8 +49,7 @@ public class BubbleShooterGameConfig : BaseGameConfig
         {
             string fileName = "game_config.txt";
             //source  
-            string sourcePath = ""
-                + Application.dataPath + "/Resources/";
+            string sourcePath = Application.dataPath + "/Resources/";
             string SourceFile = GetPath() + GetFile(projectId);
             //destination         
             string destinationFile = sourcePath + fileName;
@@ -85,13 +83,12 @@ public class BubbleShooterGameConfig : BaseGameConfig
         {
             string fileName = sourceFileName + ".png";
             //source  
-            string sourcePath = "" + sourceFolderPath;
+            string sourcePath = sourceFolderPath;
             //destination 
             string destinationFile = destenationFilePath + ".png";
             string SourceFile = sourcePath + fileName;
-            string destinationFile_ = "" + destinationFile;
             // Returns false when the copy fails, e.g. the source png does not exist.
-            System.IO.File.Copy(SourceFile, destinationFile_, true);
+            System.IO.File.Copy(SourceFile, destinationFile, true);
             return true;
         }
         catch (System.Exception ex)

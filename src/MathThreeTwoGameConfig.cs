@@ -23,9 +23,8 @@ public class MathThreeTwoGameConfig : BaseGameConfig
 
     public override void ReplaceAssetsConfig()
     {
-        bool tagFile = true;
         // Copies boards_tiles/{BorderType}.png over MatchThree2/Textures/border.png.
-        tagFile = MovePNGFiles(BorderType.ToString(), SaveAndReadFromFile.GetRootProjectPath() + "/boards_tiles/", Application.dataPath + "/MatchThree2/Textures/border");
+        MovePNGFiles(BorderType.ToString(), SaveAndReadFromFile.GetRootProjectPath() + "/boards_tiles/", Application.dataPath + "/MatchThree2/Textures/border");
     }
 
     public override void SaveConfig()
@@ -60,8 +59,7 @@ public class MathThreeTwoGameConfig : BaseGameConfig
         {
             string fileName = "game_config.txt";
             //source  
-            string sourcePath = ""
-                + Application.dataPath + "/Resources/";
+            string sourcePath = Application.dataPath + "/Resources/";
             string SourceFile = GetPath() + GetFile(projectId);
             //destination         
             string destinationFile = sourcePath + fileName;
@@ -95,13 +93,12 @@ public class MathThreeTwoGameConfig : BaseGameConfig
         {
             string fileName = sourceFileName + ".png";
             //source  
-            string sourcePath = "" +  sourceFolderPath;
+            string sourcePath = sourceFolderPath;
             //destination 
             string destinationFile = destenationFilePath + ".png";
             string SourceFile = sourcePath + fileName;
-            string destinationFile_ = "" + destinationFile;
             // Returns false when the copy fails, e.g. the source png does not exist.
-            System.IO.File.Copy(SourceFile, destinationFile_, true);
+            System.IO.File.Copy(SourceFile, destinationFile, true);
             return true;
         }
         catch (System.Exception ex)
