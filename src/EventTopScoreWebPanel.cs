@@ -83,7 +83,7 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
 
                 // Five level numbers are taken from the cached list, starting at dayID * 5, so
                 // each day has its own fixed set.
-                data.levelIds = RandomLevelsNumbers.GetLevelsNumbers(5, (int)(data.dayID) * 5, 1).ToArray();
+                data.levelIds = RandomLevelsNumbers.GetLevelsNumbers(5, data.dayID * 5, 1).ToArray();
             }
             else
             if (idx > 0 && idx < 6)
