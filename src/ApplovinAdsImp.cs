@@ -4,14 +4,15 @@ using UnityEngine;
 public class ApplovinAdsImp : IAdsDataBase
 {
 	/// <summary>
-	/// Pair A retries interstitial caching and pair B rewarded caching after load failures.
+	/// The inter fields retry interstitial caching and the reward fields rewarded caching after load
+	/// failures.
 	/// </summary>
-	private Action actionA;
-	private float actionAtime;
-	private float actionAforceDelayTime;
-	private Action actionB;
-	private float actionBtime;
-	private float actionBforceDelayTime;
+	private Action interRetry;
+	private float interFailTime;
+	private float interRetryTime;
+	private Action rewardRetry;
+	private float rewardFailTime;
+	private float rewardRetryTime;
 
 	private void Start()
 	{
@@ -62,17 +63,17 @@ public class ApplovinAdsImp : IAdsDataBase
 		}
 		// A retry runs 120 seconds after the failure and at least 5 seconds after the previous
 		// retry.
-		if (actionA != null && Time.time - actionAtime > 120 && Time.time - actionAforceDelayTime>5)
+		if (interRetry != null && Time.time - interFailTime > 120 && Time.time - interRetryTime>5)
 		{
-			actionA();
-			actionA = null;
-			actionAforceDelayTime = Time.time;
+			interRetry();
+			interRetry = null;
+			interRetryTime = Time.time;
 		}
-		if (actionB != null && Time.time - actionBtime > 120 && Time.time - actionBforceDelayTime > 5)
+		if (rewardRetry != null && Time.time - rewardFailTime > 120 && Time.time - rewardRetryTime > 5)
 		{
-			actionB();
-			actionB = null;
-			actionBforceDelayTime = Time.time;
+			rewardRetry();
+			rewardRetry = null;
+			rewardRetryTime = Time.time;
 		}
 	}
 
@@ -88,8 +89,8 @@ public class ApplovinAdsImp : IAdsDataBase
 		if (ev.Contains("LOADINTERFAILED"))
 		{
 			// Only the latest failure time is kept; a new failure pushes the retry back.
-			actionA = CacheInter;
-			actionAtime = Time.time;
+			interRetry = CacheInter;
+			interFailTime = Time.time;
 		}
 		if (ev.Contains("HIDDENINTER"))
 		{
@@ -97,8 +98,8 @@ public class ApplovinAdsImp : IAdsDataBase
 		}
 		if (ev.Contains("LOADREWARDEDFAILED"))
 		{
-			actionB = CacheReward;
-			actionBtime = Time.time;
+			rewardRetry = CacheReward;
+			rewardFailTime = Time.time;
 		}
 		if (ev.Contains("HIDDENREWARDED"))
 		{
