@@ -233,33 +233,33 @@ public class EventStarLeague : MonoBehaviour
   
     /// <summary>
     /// Places 1 to 3 get coins, 25 per league level, doubled for 2nd place and quadrupled for 1st:
-    /// league 4, 1st place gives 400. Places 4 to change get wand boosters. Others get null.
+    /// league 4, 1st place gives 400. Places 4 to lastWandPlace get wand boosters. Others get null.
     /// </summary>
     public static SinglePrize GetPrize(int leagueIndex, int position)
     {
-        bool firstFive = position <= 3;
+        bool topThree = position <= 3;
 
         // Formula gives 10, 15, 20, 25 for leagues 1 to 4, the same values the branches below set.
-        int change = 10 + (leagueIndex - 1) * 5;
+        int lastWandPlace = 10 + (leagueIndex - 1) * 5;
 
         if (leagueIndex == 2)
         {
-            change = 15;
+            lastWandPlace = 15;
         }
         if (leagueIndex == 3)
         {
-            change = 20;
+            lastWandPlace = 20;
         }
         if (leagueIndex == 4)
         {
-            change = 25;
+            lastWandPlace = 25;
         }
 
-        bool upOne = position > 3 && position <= change;
+        bool getsWand = position > 3 && position <= lastWandPlace;
 
         SinglePrize ret = null;
 
-        if (firstFive)
+        if (topThree)
         {
             int coins = 25 * leagueIndex;
 
@@ -283,7 +283,7 @@ public class EventStarLeague : MonoBehaviour
                 }
             };
         }
-        else if (upOne)
+        else if (getsWand)
         {
             int wand_id = 3;
 
