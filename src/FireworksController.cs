@@ -14,14 +14,14 @@ public class FireworksController : MonoBehaviour {
 	/// Loops forever: delay, show with sound, hide, then restart with a new random delay of 0 to 1
 	/// second until the object is disabled.
 	/// </summary>
-	IEnumerator EffectsC(GameObject obj, float delay) {
+	IEnumerator EffectsC(GameObject effect, float delay) {
 		yield return new WaitForSeconds(delay);
-		obj.SetActive(true);
+		effect.SetActive(true);
 		Audio.instance.playSound("Firework", 0.05f);
 		yield return new WaitForSeconds(effectDuration);
-		obj.SetActive(false);
+		effect.SetActive(false);
 		yield return new WaitForSeconds(0.1f);
-		StartCoroutine(EffectsC(obj, Random.Range(0f, 1f)));
+		StartCoroutine(EffectsC(effect, Random.Range(0f, 1f)));
 	}
 
 }

@@ -74,14 +74,14 @@ public class ReferanceHandler : MonoBehaviour
         {
             for (int i = 0; i < 30; i++)
             {
-                ExplodeEffect temp = ReferanceHandler.Get(instance.ExplodeEffect).GetComponent<ExplodeEffect>();
+                ExplodeEffect effect = ReferanceHandler.Get(instance.ExplodeEffect).GetComponent<ExplodeEffect>();
                 // Everything is kept active until the loop ends, otherwise Get would hand back the
                 // same inactive object each pass.
-                temp.gameObject.SetActive(true);
-                temp.transform.position = base.transform.position;
-                temp.transform.localScale = base.transform.lossyScale;
-                temp.ShowEffect(null, true);
-                list.Add(temp.gameObject);
+                effect.gameObject.SetActive(true);
+                effect.transform.position = base.transform.position;
+                effect.transform.localScale = base.transform.lossyScale;
+                effect.ShowEffect(null, true);
+                list.Add(effect.gameObject);
 
                 GameObject bubble = ReferanceHandler.Get(instance.BubbleExplode);
                 bubble.gameObject.SetActive(true);
