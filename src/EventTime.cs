@@ -172,10 +172,10 @@ public class EventTime
             day++;
         }
 
-        DateTime now1 = DateTime.Now;
-        DateTime dt = new DateTime(now1.Year, now1.Month, now1.Day, 23, 59, 59);
+        DateTime now = DateTime.Now;
+        DateTime dt = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
         dt = dt.AddDays(day);
-        int seconds = (int)dt.Subtract(now1).TotalSeconds;
+        int seconds = (int)dt.Subtract(now).TotalSeconds;
         return seconds;
     }
 
@@ -186,20 +186,20 @@ public class EventTime
             return 0;
         }
         int wd = (int)DateTime.Now.DayOfWeek;
-        DateTime now = DateTime.Now;
+        DateTime startDate = DateTime.Now;
         int day = 0;
         // When today is already the start day the loop never runs and the target is 00:00:01
         // today, which is in the past, so the result is negative.
-        while ((int)now.DayOfWeek != eventDayStart)
+        while ((int)startDate.DayOfWeek != eventDayStart)
         {
-            now = now.AddDays(1);
+            startDate = startDate.AddDays(1);
             day++;
         }
 
-        DateTime now1 = DateTime.Now;
-        DateTime dt = new DateTime(now1.Year, now1.Month, now1.Day, 0, 0, 1);
+        DateTime now = DateTime.Now;
+        DateTime dt = new DateTime(now.Year, now.Month, now.Day, 0, 0, 1);
         dt = dt.AddDays(day);
-        int seconds = (int)dt.Subtract(now1).TotalSeconds;
+        int seconds = (int)dt.Subtract(now).TotalSeconds;
         return seconds;
     }
 
@@ -211,7 +211,7 @@ public class EventTime
     public int GetEventId()
     {
         DateTime dt = DateTime.Now;
-        DateTime dt1 = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
+        DateTime dayEnd = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
 
         if (forceOff)
         {
@@ -221,7 +221,7 @@ public class EventTime
 
         if (forceOn)
         {
-            return (int)(dt1.Subtract(new DateTime(1970, 1, 1)).TotalDays);
+            return (int)(dayEnd.Subtract(new DateTime(1970, 1, 1)).TotalDays);
         }
 
         int day = 0;
@@ -233,7 +233,7 @@ public class EventTime
             day++;
         }
 
-        dt1 = dt1.AddDays(day);
-        return (int)(dt1.Subtract(new DateTime(1970, 1, 1)).TotalDays);
+        dayEnd = dayEnd.AddDays(day);
+        return (int)(dayEnd.Subtract(new DateTime(1970, 1, 1)).TotalDays);
     }
 }
