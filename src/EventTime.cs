@@ -175,8 +175,7 @@ public class EventTime
         DateTime now = DateTime.Now;
         DateTime dt = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
         dt = dt.AddDays(day);
-        int seconds = (int)dt.Subtract(now).TotalSeconds;
-        return seconds;
+        return (int)dt.Subtract(now).TotalSeconds;
     }
 
     public int GetSecondsToStart()
@@ -199,8 +198,7 @@ public class EventTime
         DateTime now = DateTime.Now;
         DateTime dt = new DateTime(now.Year, now.Month, now.Day, 0, 0, 1);
         dt = dt.AddDays(day);
-        int seconds = (int)dt.Subtract(now).TotalSeconds;
-        return seconds;
+        return (int)dt.Subtract(now).TotalSeconds;
     }
 
     /// <summary>
