@@ -154,8 +154,8 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
 
         // With no saved day the default is the received day, so the first sync does not reset
         // progress.
-        int testLastDay = PlayerPrefs.GetInt(eventPref + "LASTD", lastDataRecieved.dayID);
-        if(testLastDay != lastDataRecieved.dayID)
+        int savedLastDay = PlayerPrefs.GetInt(eventPref + "LASTD", lastDataRecieved.dayID);
+        if(savedLastDay != lastDataRecieved.dayID)
         {
             ResetProgress();
         }
@@ -164,11 +164,11 @@ public class EventTopScoreWebPanel : MonoBehaviour, IManageStart
 
         DateTime refernce = new DateTime(1970, 1, 1);
         // The day ID counts days since 1970-01-01 and is shown as that date.
-        DateTime resetTimeTravel = new DateTime(refernce.Ticks + new TimeSpan(lastDataRecieved.dayID,
+        DateTime dayDate = new DateTime(refernce.Ticks + new TimeSpan(lastDataRecieved.dayID,
             0, 0, 0).Ticks);
 
 
-        Counter.text = resetTimeTravel.ToString("dd/MM/yyyy"); 
+        Counter.text = dayDate.ToString("dd/MM/yyyy"); 
 
         bool won = false;
         for (int i = 0; lastDataRecieved.yesterdayIDS != null && i < lastDataRecieved.yesterdayIDS.Length; i++)
