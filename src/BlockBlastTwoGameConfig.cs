@@ -7,27 +7,26 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
     public override void SetUpConfig()
     {
         // Throws if Resources has no game_config text asset or "cdagi" is missing or not a number.
-        TextAsset historyText = Resources.Load("game_config") as TextAsset;
-        JSONNode jsonData = JSONNode.Parse(historyText.text);
+        TextAsset configText = Resources.Load("game_config") as TextAsset;
+        JSONNode jsonData = JSONNode.Parse(configText.text);
         JSONClass configJson = jsonData.AsObject;
         ColorDestroyArmGraphicID = int.Parse(configJson["cdagi"].Value);
     }
 
     public override void ReplaceAssetsConfig()
     {
-        bool tagFile = true;
         // Copies color_arm{ID}.png over color_arm.png in the project textures; the result is not
         // checked.
-        tagFile = MovePNGFiles("color_arm" + ColorDestroyArmGraphicID, SaveAndReadFromFile.GetRootProjectPath() + "/blockblasttwo/color_destroy_arm/", Application.dataPath + "/BlockBlast2/Textures/color_arm");
+        MovePNGFiles("color_arm" + ColorDestroyArmGraphicID, SaveAndReadFromFile.GetRootProjectPath() + "/blockblasttwo/color_destroy_arm/", Application.dataPath + "/BlockBlast2/Textures/color_arm");
     }
 
     public override void SaveConfig()
     {
-        JSONClass boards = new JSONClass();
-        boards.Add("cdagi", ColorDestroyArmGraphicID.ToString());
+        JSONClass jsonClass = new JSONClass();
+        jsonClass.Add("cdagi", ColorDestroyArmGraphicID.ToString());
 
         // Only "cdagi" is stored, as a string, to {ProjectId}game_config.txt under ProjectsData.
-        WritingToFile(ProjectSelector.instance.ProjectId, boards.ToString());
+        WritingToFile(ProjectSelector.instance.ProjectId, jsonClass.ToString());
     }
 
     public override void LoadConfig()
@@ -54,8 +53,7 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
         {
             string fileName = "game_config.txt";
             //source  
-            string sourcePath = ""
-                +  Application.dataPath + "/Resources/";
+            string sourcePath = Application.dataPath + "/Resources/";
             string SourceFile = GetPath() + GetFile(projectId);
             //destination         
             string destinationFile = sourcePath + fileName;
@@ -89,13 +87,12 @@ public class BlockBlastTwoGameConfig : BaseGameConfig {
         {
             string fileName = sourceFileName + ".png";
             //source  
-            string sourcePath = "" + sourceFolderPath;
+            string sourcePath = sourceFolderPath;
             //destination 
             string destinationFile = destenationFilePath + ".png";
             string SourceFile = sourcePath + fileName;
-            string destinationFile_ = "" + destinationFile;
             // Returns false when the copy fails, e.g. the source png does not exist.
-            System.IO.File.Copy(SourceFile, destinationFile_, true);
+            System.IO.File.Copy(SourceFile, destinationFile, true);
             return true;
         }
         catch (System.Exception ex)
