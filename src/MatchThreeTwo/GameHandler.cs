@@ -303,12 +303,12 @@ namespace MatchThreeTwo {
         /// </summary>
         private void SetUpBars() {
             RectTransform parent = GameObject.Find("Canvas").GetComponent<RectTransform>();
-            GameObject topBar = ((GameObject)GameObject.Instantiate<GameObject>(UICreator.GetTopBar()));
+            GameObject topBar = GameObject.Instantiate<GameObject>(UICreator.GetTopBar());
             topBar.transform.SetParent(parent);
             topBar.transform.localScale = Vector3.one;
             topBar.transform.localPosition = new Vector3(0, parent.sizeDelta.y * 0.5f, 0);
 
-            GameObject bottomBar = ((GameObject)GameObject.Instantiate<GameObject>(UICreator.GetBottomBar()));
+            GameObject bottomBar = GameObject.Instantiate<GameObject>(UICreator.GetBottomBar());
             bottomBar.transform.SetParent(parent);
             bottomBar.transform.localScale = Vector3.one;
             bottomBar.transform.localPosition = new Vector3(0, -parent.sizeDelta.y * 0.5f, 0);
@@ -2343,7 +2343,7 @@ namespace MatchThreeTwo {
 
                     for (int i = 0; i < actions.Count; i++) {
                         if (actions[i].type == PlayObjectMovePhase.ActionType.move) {
-                            ui.transform.localPosition = actions[i].pos+(Vector3.up*Board.instance.GetTileSize()*((1f)+(((float)++raiseX[ui.objectLogic.CurrentTile.GetX()])*0.5f)));
+                            ui.transform.localPosition = actions[i].pos+(Vector3.up*Board.instance.GetTileSize()*((1f)+((++raiseX[ui.objectLogic.CurrentTile.GetX()])*0.5f)));
                             break;
                         }
                     }
@@ -2405,7 +2405,7 @@ namespace MatchThreeTwo {
         public void ReadLevelJson(string leveljson = "null") {
 
             if(leveljson != "null") {
-                LevelJson = (SimpleJSON.JSONClass)SimpleJSON.JSONNode.Parse(leveljson).AsObject;
+                LevelJson = SimpleJSON.JSONNode.Parse(leveljson).AsObject;
             }
 
             //this is general settings from db
@@ -2440,7 +2440,7 @@ namespace MatchThreeTwo {
 
 
             float promidityFactor = moves / promidity;
-            int promidityScore = (int)((float)score * promidityFactor);
+            int promidityScore = (int)(score * promidityFactor);
 
             MaxColor = int.Parse(json["colors"].Value);
             MaxMoves = (int)moves - (2*RepeatCount);
@@ -2753,7 +2753,7 @@ namespace MatchThreeTwo {
                             B = tilesToSwap[bIndex].GetMainObject();
                         }
 
-                        tmp_ShuffleReferances.Add((ShuffleReferance)new ShuffleReferance() { A = A, B = B });
+                        tmp_ShuffleReferances.Add(new ShuffleReferance() { A = A, B = B });
                         tilesToSwap.RemoveAt(bIndex);
                         tilesToSwap.RemoveAt(0);
                     }

@@ -186,7 +186,7 @@ namespace MatchThreeTwo
             bool isBlack = xFixed % 2 == 0 && yFixed % 2 == 0 || xFixed % 2 == 1 && yFixed % 2 == 1;
             Color col = isBlack ? BlockBlast.ReferanceHandler.instance.TileColors[0] : BlockBlast.ReferanceHandler.instance.TileColors[1];
             TileImage.color = col;
-            (TileImage as SpriteRenderer).GetComponentsInChildren<SpriteRenderer>()[1].color =BlockBlast.ReferanceHandler.instance.BoarderColor;
+            TileImage.GetComponentsInChildren<SpriteRenderer>()[1].color =BlockBlast.ReferanceHandler.instance.BoarderColor;
         }
 
         public void SetGraphicsWC()
