@@ -378,9 +378,7 @@ namespace MatchThreeTwo {
 
             bool shouldEase = m.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE && m.Main!=PlayObjectBaseLogic.PlayObjectType.BOX && m.Main!=PlayObjectBaseLogic.PlayObjectType.TOY;
 
-            PlayObjectBaseLogic r = Board.instance.CommonCreateNewPlayObject(tile,m.Main, m.Sub, false, shouldEase, 0, false);
-
-            return r;
+            return Board.instance.CommonCreateNewPlayObject(tile,m.Main, m.Sub, false, shouldEase, 0, false);
         }
 
         public void OnTouchDownTileOld(Tile tile) {
@@ -2924,8 +2922,7 @@ namespace MatchThreeTwo {
             }
 
             int randomIndex = random ? RandomManager.GetRandom(0, hints[maxKey].Count) : 0;
-            Hint h = hints[maxKey][randomIndex];
-            return h;
+            return hints[maxKey][randomIndex];
         }
 
         public Dictionary<int, List<Hint>> GetAllHints() {

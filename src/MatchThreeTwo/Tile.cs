@@ -583,9 +583,7 @@ namespace MatchThreeTwo
 
         public PlayObject GetUnFallingObject()
         {
-            PlayObject obj = null;
-            
-            return obj;
+            return null;
         }
 
         public PlayObject GetSpreading()
@@ -664,8 +662,7 @@ namespace MatchThreeTwo
             {
                 return false;
             }
-            bool can = true;
-            return can;
+            return true;
         }
 
         public bool CanUseForSpreading()
