@@ -260,8 +260,8 @@ namespace MatchThreeTwo {
         /// </summary>
         private void ShuffleOnStart() {
             
-            for(int i=0;i<9;i++) {
-                for(int j = 0; j<9; j++) {
+            for(int i=0;i<Board.Size;i++) {
+                for(int j = 0; j<Board.Size; j++) {
                     Tile tile = Board.instance.BoardTiles[i][j];
                     if(tile.CanUseForShuffle()) {
                         List<Tile> list = tile.IsMatchThree();
@@ -895,8 +895,8 @@ namespace MatchThreeTwo {
                     }
 
                     // Scans the fixed 9x9 grid.
-                    for (int i = 0; i < 9; i++) {
-                        for (int j = 0; j < 9; j++) {
+                    for (int i = 0; i < Board.Size; i++) {
+                        for (int j = 0; j < Board.Size; j++) {
                             PlayObjectBaseLogic obj = Board.GetTile(i, j, false).GetMainObject();
                             if (obj != null && obj.forceHitOnFinishMatch) {
                                 if (!forceObjs.Contains(obj)) {
@@ -1915,7 +1915,7 @@ namespace MatchThreeTwo {
                 Tile tile = d.tile;
                 float delay = root.childrens[i].GetDelay();
                 if (overrideDelay) {
-                    delay = Vector3.Distance(new Vector3(tile.GetX(), tile.GetY()), new Vector3(tileClicked.GetX(), tileClicked.GetY())) * 0.05f;
+                    delay = Vector3.Distance(new Vector3(tile.GetX(), tile.GetY()), new Vector3(tileClicked.GetX(), tileClicked.GetY())) * HitTreeData.DelayPerTile;
                 }
 
                 bool isNew = tile.SetDirectHitData(root.childrens[i], delay);
@@ -2679,8 +2679,8 @@ namespace MatchThreeTwo {
                 matchThreeTiles.Clear();
 
 
-                for (int i = 0; i < 9; i++) {
-                    for (int j = 0; j < 9; j++) {
+                for (int i = 0; i < Board.Size; i++) {
+                    for (int j = 0; j < Board.Size; j++) {
                         Tile t = Board.instance.BoardTiles[i][j];
 
                         if (t.CanUseForShuffle()) {
@@ -2929,8 +2929,8 @@ namespace MatchThreeTwo {
             Dictionary<int, List<Hint>> rt = new Dictionary<int, List<Hint>>();
             List<Tile> touchableTiles = new List<Tile>();
 
-            for (int i = 0; i < 9; i++) {
-                for (int j = 0; j < 9; j++) {
+            for (int i = 0; i < Board.Size; i++) {
+                for (int j = 0; j < Board.Size; j++) {
                     Tile t = Board.instance.BoardTiles[i][j];
                     PlayObjectBaseLogic p = t.GetTouchableObject(true);
                     if (p != null) {
