@@ -285,15 +285,15 @@ namespace MatchThreeTwo {
         /// </summary>
         private void CacheEffects() {
             //to prevent micro lags at the start of the game
-            List<GameObject> ej = new List<GameObject>();
+            List<GameObject> effects = new List<GameObject>();
             for (int i = 0; i < 30; i++) {
                 GameObject g = ReferanceHandler.Get(ReferanceHandler.instance.ItemExplodePartical);
                 g.transform.position = transform.position;
                 g.SetActive(true);
-                ej.Add(g);
+                effects.Add(g);
             }
-            for (int i = 0; i < ej.Count; i++) {
-                ej[i].SetActive(false);
+            for (int i = 0; i < effects.Count; i++) {
+                effects[i].SetActive(false);
             }
         }
 
@@ -335,31 +335,31 @@ namespace MatchThreeTwo {
         /// back to any colour in range.
         /// </summary>
         public PlayObjectBaseLogic.PlayObjectColor GetRandomColorExsiting() {
-            List<PlayObjectBaseLogic.PlayObjectColor> c = new List<PlayObjectBaseLogic.PlayObjectColor>();
+            List<PlayObjectBaseLogic.PlayObjectColor> colors = new List<PlayObjectBaseLogic.PlayObjectColor>();
 
             for (int i = 0; i < Board.instance.BoardTiles.Count; i++) {
                 for (int j = 0; j < Board.instance.BoardTiles[i].Count; j++) {
                     if (Board.instance.BoardTiles[i][j].GetMainObject() != null) {
 
                         if (Board.instance.BoardTiles[i][j].GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE) {
-                            PlayObjectBaseLogic.PlayObjectColor c2 = Board.instance.BoardTiles[i][j].GetMainObject().SubType;
-                            if (!c.Contains(c2)) {
-                                c.Add(c2);
+                            PlayObjectBaseLogic.PlayObjectColor color = Board.instance.BoardTiles[i][j].GetMainObject().SubType;
+                            if (!colors.Contains(color)) {
+                                colors.Add(color);
                             }
-                            if (c.Count >= MaxColor) {
+                            if (colors.Count >= MaxColor) {
                                 break;
                             }
                         }
                     }
                 }
-                if (c.Count >= MaxColor) {
+                if (colors.Count >= MaxColor) {
                     break;
                 }
             }
-            if (c.Count == 0) {
-                c.Add((PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1));
+            if (colors.Count == 0) {
+                colors.Add((PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1));
             }
-            return c[RandomManager.GetRandom(0, c.Count)];
+            return colors[RandomManager.GetRandom(0, colors.Count)];
 
         }
 
@@ -1190,10 +1190,10 @@ namespace MatchThreeTwo {
         /// </summary>
         public void OnGameWin() {
             if (!BotActive) {
-                int ml = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
+                int maxLevel = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
                 // A reward is given only the first time a level above the saved highest level is
                 // beaten.
-                bool reward = ml < LevelNumber;
+                bool reward = maxLevel < LevelNumber;
                 // A loot box is given on every third level, only for a new best in normal mode.
                 bool lootBoxReward = LevelNumber % 3 == 0 && reward && Common.GAME_MODE == Common.EGAME_MODE.NORMAL;
                 if (reward) {
@@ -3702,8 +3702,8 @@ namespace MatchThreeTwo {
                     key--;
                 }
                 int objectIndex = UnityEngine.Random.Range(0, repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor].Count);
-                PlayObjectBaseLogic PlayObject = repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor][objectIndex];
-                PlayObject.SubType = potentialRandomPoolColor;
+                PlayObjectBaseLogic playObject = repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor][objectIndex];
+                playObject.SubType = potentialRandomPoolColor;
 
                 lastEaseMove = MovesUsed;
 

@@ -887,8 +887,8 @@ namespace MatchThreeTwo
                  // This expects pendingHitData.parent to be non-null.
                  if(pendingHitData.parent.hitData != null)
                  {
-                     PlayObjectBaseLogic hpo = pendingHitData.parent.hitData.playObject;
-                     ignoreHittingNeighbors = hpo.MainType == MatchThreeTwo.PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH;
+                     PlayObjectBaseLogic hitter = pendingHitData.parent.hitData.playObject;
+                     ignoreHittingNeighbors = hitter.MainType == MatchThreeTwo.PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH;
                  }
 
                  if (hitNeig && !ignoreHittingNeighbors)
@@ -1094,7 +1094,7 @@ namespace MatchThreeTwo
         /// </summary>
         public int[] GetIsProgressObjectiveCompletion()
         {
-            int notNeed = 0;
+            int objectiveNeed = 0;
             int easeNeed = 0;
             bool columnCounted = false;
             for (int i = 0; i < ObjectsInTile.Count; i++)
@@ -1112,7 +1112,7 @@ namespace MatchThreeTwo
                 {
                     if (LevelObjectives.instance.IsObjective(ObjectsInTile[i]))
                     {
-                        notNeed++;
+                        objectiveNeed++;
                     }
                     if(ObjectsInTile[i].GetIsBlockerEase())
                     {
@@ -1132,7 +1132,7 @@ namespace MatchThreeTwo
                             if (col.MainType == PlayObjectBaseLogic.PlayObjectType.TOY 
                                 || col.MainType == PlayObjectBaseLogic.PlayObjectType.HELICOPTER)
                             {
-                                notNeed++;
+                                objectiveNeed++;
                             }
                         }
                     }
@@ -1171,7 +1171,7 @@ namespace MatchThreeTwo
                                 {
                                     if (LevelObjectives.instance.IsObjective(item))
                                     {
-                                        notNeed++;
+                                        objectiveNeed++;
                                     }
                                     if (item.GetIsBlockerEase())
                                     {
@@ -1184,7 +1184,7 @@ namespace MatchThreeTwo
                 }
             }
 
-            return new int[2] { notNeed, easeNeed };
+            return new int[2] { objectiveNeed, easeNeed };
         }
 
         /// <summary>
