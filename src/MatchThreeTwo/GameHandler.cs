@@ -260,8 +260,8 @@ namespace MatchThreeTwo {
         /// </summary>
         private void ShuffleOnStart() {
             
-            for(int i=0;i<9;i++) {
-                for(int j = 0; j<9; j++) {
+            for(int i=0;i<Board.Size;i++) {
+                for(int j = 0; j<Board.Size; j++) {
                     Tile tile = Board.instance.BoardTiles[i][j];
                     if(tile.CanUseForShuffle()) {
                         List<Tile> list = tile.IsMatchThree();
@@ -285,15 +285,15 @@ namespace MatchThreeTwo {
         /// </summary>
         private void CacheEffects() {
             //to prevent micro lags at the start of the game
-            List<GameObject> ej = new List<GameObject>();
+            List<GameObject> effects = new List<GameObject>();
             for (int i = 0; i < 30; i++) {
                 GameObject g = ReferanceHandler.Get(ReferanceHandler.instance.ItemExplodePartical);
                 g.transform.position = transform.position;
                 g.SetActive(true);
-                ej.Add(g);
+                effects.Add(g);
             }
-            for (int i = 0; i < ej.Count; i++) {
-                ej[i].SetActive(false);
+            for (int i = 0; i < effects.Count; i++) {
+                effects[i].SetActive(false);
             }
         }
 
@@ -303,12 +303,12 @@ namespace MatchThreeTwo {
         /// </summary>
         private void SetUpBars() {
             RectTransform parent = GameObject.Find("Canvas").GetComponent<RectTransform>();
-            GameObject topBar = ((GameObject)GameObject.Instantiate<GameObject>(UICreator.GetTopBar()));
+            GameObject topBar = GameObject.Instantiate<GameObject>(UICreator.GetTopBar());
             topBar.transform.SetParent(parent);
             topBar.transform.localScale = Vector3.one;
             topBar.transform.localPosition = new Vector3(0, parent.sizeDelta.y * 0.5f, 0);
 
-            GameObject bottomBar = ((GameObject)GameObject.Instantiate<GameObject>(UICreator.GetBottomBar()));
+            GameObject bottomBar = GameObject.Instantiate<GameObject>(UICreator.GetBottomBar());
             bottomBar.transform.SetParent(parent);
             bottomBar.transform.localScale = Vector3.one;
             bottomBar.transform.localPosition = new Vector3(0, -parent.sizeDelta.y * 0.5f, 0);
@@ -335,31 +335,31 @@ namespace MatchThreeTwo {
         /// back to any colour in range.
         /// </summary>
         public PlayObjectBaseLogic.PlayObjectColor GetRandomColorExsiting() {
-            List<PlayObjectBaseLogic.PlayObjectColor> c = new List<PlayObjectBaseLogic.PlayObjectColor>();
+            List<PlayObjectBaseLogic.PlayObjectColor> colors = new List<PlayObjectBaseLogic.PlayObjectColor>();
 
             for (int i = 0; i < Board.instance.BoardTiles.Count; i++) {
                 for (int j = 0; j < Board.instance.BoardTiles[i].Count; j++) {
                     if (Board.instance.BoardTiles[i][j].GetMainObject() != null) {
 
                         if (Board.instance.BoardTiles[i][j].GetMainObject().MainType == PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE) {
-                            PlayObjectBaseLogic.PlayObjectColor c2 = Board.instance.BoardTiles[i][j].GetMainObject().SubType;
-                            if (!c.Contains(c2)) {
-                                c.Add(c2);
+                            PlayObjectBaseLogic.PlayObjectColor color = Board.instance.BoardTiles[i][j].GetMainObject().SubType;
+                            if (!colors.Contains(color)) {
+                                colors.Add(color);
                             }
-                            if (c.Count >= MaxColor) {
+                            if (colors.Count >= MaxColor) {
                                 break;
                             }
                         }
                     }
                 }
-                if (c.Count >= MaxColor) {
+                if (colors.Count >= MaxColor) {
                     break;
                 }
             }
-            if (c.Count == 0) {
-                c.Add((PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1));
+            if (colors.Count == 0) {
+                colors.Add((PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1));
             }
-            return c[RandomManager.GetRandom(0, c.Count)];
+            return colors[RandomManager.GetRandom(0, colors.Count)];
 
         }
 
@@ -378,9 +378,7 @@ namespace MatchThreeTwo {
 
             bool shouldEase = m.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE && m.Main!=PlayObjectBaseLogic.PlayObjectType.BOX && m.Main!=PlayObjectBaseLogic.PlayObjectType.TOY;
 
-            PlayObjectBaseLogic r = Board.instance.CommonCreateNewPlayObject(tile,m.Main, m.Sub, false, shouldEase, 0, false);
-
-            return r;
+            return Board.instance.CommonCreateNewPlayObject(tile,m.Main, m.Sub, false, shouldEase, 0, false);
         }
 
         public void OnTouchDownTileOld(Tile tile) {
@@ -897,8 +895,8 @@ namespace MatchThreeTwo {
                     }
 
                     // Scans the fixed 9x9 grid.
-                    for (int i = 0; i < 9; i++) {
-                        for (int j = 0; j < 9; j++) {
+                    for (int i = 0; i < Board.Size; i++) {
+                        for (int j = 0; j < Board.Size; j++) {
                             PlayObjectBaseLogic obj = Board.GetTile(i, j, false).GetMainObject();
                             if (obj != null && obj.forceHitOnFinishMatch) {
                                 if (!forceObjs.Contains(obj)) {
@@ -1192,10 +1190,10 @@ namespace MatchThreeTwo {
         /// </summary>
         public void OnGameWin() {
             if (!BotActive) {
-                int ml = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
+                int maxLevel = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
                 // A reward is given only the first time a level above the saved highest level is
                 // beaten.
-                bool reward = ml < LevelNumber;
+                bool reward = maxLevel < LevelNumber;
                 // A loot box is given on every third level, only for a new best in normal mode.
                 bool lootBoxReward = LevelNumber % 3 == 0 && reward && Common.GAME_MODE == Common.EGAME_MODE.NORMAL;
                 if (reward) {
@@ -1917,7 +1915,7 @@ namespace MatchThreeTwo {
                 Tile tile = d.tile;
                 float delay = root.childrens[i].GetDelay();
                 if (overrideDelay) {
-                    delay = Vector3.Distance(new Vector3(tile.GetX(), tile.GetY()), new Vector3(tileClicked.GetX(), tileClicked.GetY())) * 0.05f;
+                    delay = Vector3.Distance(new Vector3(tile.GetX(), tile.GetY()), new Vector3(tileClicked.GetX(), tileClicked.GetY())) * HitTreeData.DelayPerTile;
                 }
 
                 bool isNew = tile.SetDirectHitData(root.childrens[i], delay);
@@ -2343,7 +2341,7 @@ namespace MatchThreeTwo {
 
                     for (int i = 0; i < actions.Count; i++) {
                         if (actions[i].type == PlayObjectMovePhase.ActionType.move) {
-                            ui.transform.localPosition = actions[i].pos+(Vector3.up*Board.instance.GetTileSize()*((1f)+(((float)++raiseX[ui.objectLogic.CurrentTile.GetX()])*0.5f)));
+                            ui.transform.localPosition = actions[i].pos+(Vector3.up*Board.instance.GetTileSize()*((1f)+((++raiseX[ui.objectLogic.CurrentTile.GetX()])*0.5f)));
                             break;
                         }
                     }
@@ -2405,7 +2403,7 @@ namespace MatchThreeTwo {
         public void ReadLevelJson(string leveljson = "null") {
 
             if(leveljson != "null") {
-                LevelJson = (SimpleJSON.JSONClass)SimpleJSON.JSONNode.Parse(leveljson).AsObject;
+                LevelJson = SimpleJSON.JSONNode.Parse(leveljson).AsObject;
             }
 
             //this is general settings from db
@@ -2440,7 +2438,7 @@ namespace MatchThreeTwo {
 
 
             float promidityFactor = moves / promidity;
-            int promidityScore = (int)((float)score * promidityFactor);
+            int promidityScore = (int)(score * promidityFactor);
 
             MaxColor = int.Parse(json["colors"].Value);
             MaxMoves = (int)moves - (2*RepeatCount);
@@ -2681,8 +2679,8 @@ namespace MatchThreeTwo {
                 matchThreeTiles.Clear();
 
 
-                for (int i = 0; i < 9; i++) {
-                    for (int j = 0; j < 9; j++) {
+                for (int i = 0; i < Board.Size; i++) {
+                    for (int j = 0; j < Board.Size; j++) {
                         Tile t = Board.instance.BoardTiles[i][j];
 
                         if (t.CanUseForShuffle()) {
@@ -2753,7 +2751,7 @@ namespace MatchThreeTwo {
                             B = tilesToSwap[bIndex].GetMainObject();
                         }
 
-                        tmp_ShuffleReferances.Add((ShuffleReferance)new ShuffleReferance() { A = A, B = B });
+                        tmp_ShuffleReferances.Add(new ShuffleReferance() { A = A, B = B });
                         tilesToSwap.RemoveAt(bIndex);
                         tilesToSwap.RemoveAt(0);
                     }
@@ -2924,16 +2922,15 @@ namespace MatchThreeTwo {
             }
 
             int randomIndex = random ? RandomManager.GetRandom(0, hints[maxKey].Count) : 0;
-            Hint h = hints[maxKey][randomIndex];
-            return h;
+            return hints[maxKey][randomIndex];
         }
 
         public Dictionary<int, List<Hint>> GetAllHints() {
             Dictionary<int, List<Hint>> rt = new Dictionary<int, List<Hint>>();
             List<Tile> touchableTiles = new List<Tile>();
 
-            for (int i = 0; i < 9; i++) {
-                for (int j = 0; j < 9; j++) {
+            for (int i = 0; i < Board.Size; i++) {
+                for (int j = 0; j < Board.Size; j++) {
                     Tile t = Board.instance.BoardTiles[i][j];
                     PlayObjectBaseLogic p = t.GetTouchableObject(true);
                     if (p != null) {
@@ -3705,8 +3702,8 @@ namespace MatchThreeTwo {
                     key--;
                 }
                 int objectIndex = UnityEngine.Random.Range(0, repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor].Count);
-                PlayObjectBaseLogic PlayObject = repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor][objectIndex];
-                PlayObject.SubType = potentialRandomPoolColor;
+                PlayObjectBaseLogic playObject = repeatFiveHintType[CLOSE_TO_HINT_MAX_LENGTH][potentialRandomPoolColor][objectIndex];
+                playObject.SubType = potentialRandomPoolColor;
 
                 lastEaseMove = MovesUsed;
 

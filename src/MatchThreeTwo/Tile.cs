@@ -186,7 +186,7 @@ namespace MatchThreeTwo
             bool isBlack = xFixed % 2 == 0 && yFixed % 2 == 0 || xFixed % 2 == 1 && yFixed % 2 == 1;
             Color col = isBlack ? BlockBlast.ReferanceHandler.instance.TileColors[0] : BlockBlast.ReferanceHandler.instance.TileColors[1];
             TileImage.color = col;
-            (TileImage as SpriteRenderer).GetComponentsInChildren<SpriteRenderer>()[1].color =BlockBlast.ReferanceHandler.instance.BoarderColor;
+            TileImage.GetComponentsInChildren<SpriteRenderer>()[1].color =BlockBlast.ReferanceHandler.instance.BoarderColor;
         }
 
         public void SetGraphicsWC()
@@ -583,9 +583,7 @@ namespace MatchThreeTwo
 
         public PlayObject GetUnFallingObject()
         {
-            PlayObject obj = null;
-            
-            return obj;
+            return null;
         }
 
         public PlayObject GetSpreading()
@@ -664,8 +662,7 @@ namespace MatchThreeTwo
             {
                 return false;
             }
-            bool can = true;
-            return can;
+            return true;
         }
 
         public bool CanUseForSpreading()
@@ -890,8 +887,8 @@ namespace MatchThreeTwo
                  // This expects pendingHitData.parent to be non-null.
                  if(pendingHitData.parent.hitData != null)
                  {
-                     PlayObjectBaseLogic hpo = pendingHitData.parent.hitData.playObject;
-                     ignoreHittingNeighbors = hpo.MainType == MatchThreeTwo.PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH;
+                     PlayObjectBaseLogic hitter = pendingHitData.parent.hitData.playObject;
+                     ignoreHittingNeighbors = hitter.MainType == MatchThreeTwo.PlayObjectBaseLogic.PlayObjectType.COLOR_SWITCH;
                  }
 
                  if (hitNeig && !ignoreHittingNeighbors)
@@ -1097,7 +1094,7 @@ namespace MatchThreeTwo
         /// </summary>
         public int[] GetIsProgressObjectiveCompletion()
         {
-            int notNeed = 0;
+            int objectiveNeed = 0;
             int easeNeed = 0;
             bool columnCounted = false;
             for (int i = 0; i < ObjectsInTile.Count; i++)
@@ -1115,7 +1112,7 @@ namespace MatchThreeTwo
                 {
                     if (LevelObjectives.instance.IsObjective(ObjectsInTile[i]))
                     {
-                        notNeed++;
+                        objectiveNeed++;
                     }
                     if(ObjectsInTile[i].GetIsBlockerEase())
                     {
@@ -1135,7 +1132,7 @@ namespace MatchThreeTwo
                             if (col.MainType == PlayObjectBaseLogic.PlayObjectType.TOY 
                                 || col.MainType == PlayObjectBaseLogic.PlayObjectType.HELICOPTER)
                             {
-                                notNeed++;
+                                objectiveNeed++;
                             }
                         }
                     }
@@ -1174,7 +1171,7 @@ namespace MatchThreeTwo
                                 {
                                     if (LevelObjectives.instance.IsObjective(item))
                                     {
-                                        notNeed++;
+                                        objectiveNeed++;
                                     }
                                     if (item.GetIsBlockerEase())
                                     {
@@ -1187,7 +1184,7 @@ namespace MatchThreeTwo
                 }
             }
 
-            return new int[2] { notNeed, easeNeed };
+            return new int[2] { objectiveNeed, easeNeed };
         }
 
         /// <summary>
