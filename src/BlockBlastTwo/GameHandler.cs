@@ -479,7 +479,7 @@ namespace BlockBlastTwo
 
                 for (int i = 0; i < actions.Count; i++)
                 {
-                    int i2 = i;
+                    int index = i;
                     int count = actions.Count;
                     Func<CounterByReferance, bool, List<Tile>, bool> action = actions[i];
                     bool shouldRepeat = false;
@@ -495,7 +495,7 @@ namespace BlockBlastTwo
                         // Only the last handler receives fallFinishCounter, after its initial hold
                         // has been dropped. Any work that handler adds to the counter delays the
                         // final stage.
-                        bool isLast = (i2 == count - 1);
+                        bool isLast = (index == count - 1);
                         if(isLast)
                         {
                             fallFinishCounter.counter--;
@@ -1046,11 +1046,11 @@ namespace BlockBlastTwo
                                 for (int i = 0; i < tilesToHit.Count; i++)
                                 {
 
-                                    PlayObjectBaseLogic.PlayObjectType boostType2 = PlayObjectBaseLogic.PlayObjectType.BOMB;
+                                    PlayObjectBaseLogic.PlayObjectType boostType = PlayObjectBaseLogic.PlayObjectType.BOMB;
                                     if (colorDestroyCreateBoostType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL)
                                     {
                                         bool up = RandomManager.GetRandom(0, 2) == 1;
-                                        boostType2 = (up) ? PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL;
+                                        boostType = (up) ? PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL;
                                     }
 
                                     PlayObjectBaseLogic recreatedPO = tilesToHit[i].GetMainObject();
@@ -1060,7 +1060,7 @@ namespace BlockBlastTwo
                                     // bomb or missile, and each new one is linked back to the
                                     // colour-destroy. The hit list then shrinks to the tapped tile
                                     // only, so firing the colour-destroy sets the chain off.
-                                    PlayObjectBaseLogic newBoostCreated = Board.instance.CommonCreateNewPlayObject(tilesToHit[i],boostType2, PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false);
+                                    PlayObjectBaseLogic newBoostCreated = Board.instance.CommonCreateNewPlayObject(tilesToHit[i],boostType, PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false);
                                     newBoostCreated.OnShowCreationEffect(counter);
                                     newBoostCreated.flagForColorDestroy = tileClicked.GetMainObject();
                                     // Boosts made by this conversion are not counted as collected
@@ -1217,7 +1217,7 @@ namespace BlockBlastTwo
                 if (rootTile.childrens.Count == 2)
                 {
                     bool hasColorDestroy = false;
-                    bool hasToyOrBoost = false;
+                    bool hasMissleOrBomb = false;
                     for (int i = 0; i < rootTile.childrens.Count; i++)
                     {
                         if (rootTile.childrens[i] != null 
@@ -1230,20 +1230,20 @@ namespace BlockBlastTwo
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.BOMB)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                         }
 
                     }
-                    if (hasToyOrBoost && hasColorDestroy)
+                    if (hasMissleOrBomb && hasColorDestroy)
                     {
                         for (int ht = 0; ht < hittedTiles.Count; ht++)
                         {
@@ -1349,10 +1349,10 @@ namespace BlockBlastTwo
 
             }
             int maxCompletedLevel = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
-            bool newLevel2 = maxCompletedLevel < LevelNumber;
+            bool newLevel = maxCompletedLevel < LevelNumber;
             // Destroyed boosts count toward the collect event only on levels not yet beaten, and
             // only when they were not made by a combo conversion or the end-game sequence.
-            if (collectableType != -1 && !dontSendItemCollectEvent && newLevel2)
+            if (collectableType != -1 && !dontSendItemCollectEvent && newLevel)
             {
                 EventCollectItems.AddProgress(collectableType);
             }
@@ -1841,11 +1841,11 @@ namespace BlockBlastTwo
                     {
                         Tile randomTile = allUsabelTiles[RandomManager.GetRandom(0, allUsabelTiles.Count)];
                         Tile currTile = allUsabelTiles[i];
-                        PlayObjectBaseLogic poCurrent = randomTile.GetMainObject();
-                        PlayObjectBaseLogic poOther = currTile.GetMainObject();
+                        PlayObjectBaseLogic poRandom = randomTile.GetMainObject();
+                        PlayObjectBaseLogic poCurrent = currTile.GetMainObject();
 
-                        poCurrent.SetTile(currTile);
-                        poOther.SetTile(randomTile);
+                        poRandom.SetTile(currTile);
+                        poCurrent.SetTile(randomTile);
                     }
                 } while (GetHint() == null);
 
@@ -2075,13 +2075,13 @@ namespace BlockBlastTwo
         public void CreateAddScoreText(Vector3 position, int amount)
         {
             float size = 0.1f;
-            GameObject gameObject = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText);
-            gameObject.SetActive(true);
+            GameObject scoreTextObject = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText);
+            scoreTextObject.SetActive(true);
             position = position + Vector3.forward;
-            gameObject.transform.position = position;
-            gameObject.transform.localScale = Vector3.one * size;
+            scoreTextObject.transform.position = position;
+            scoreTextObject.transform.localScale = Vector3.one * size;
 
-            TextMesh tm = gameObject.GetComponent<TextMesh>();
+            TextMesh tm = scoreTextObject.GetComponent<TextMesh>();
             tm.GetComponent<Renderer>().sortingOrder = 100;
 
             mLastColorIndex++;
@@ -2263,9 +2263,9 @@ namespace BlockBlastTwo
                 }
             }
 
-            for (int i1 = 0; i1 < newNormalCubesList.Count; i1++)
+            for (int i = 0; i < newNormalCubesList.Count; i++)
             {
-                nativeTypes.Add(newNormalCubesList[i1], newNormalCubesList[i1].SubType);
+                nativeTypes.Add(newNormalCubesList[i], newNormalCubesList[i].SubType);
             }
 
             // Every colour is tried on all new cubes together. A colour is noted when it would
@@ -2293,23 +2293,23 @@ namespace BlockBlastTwo
 
                     if (realTiles.Count >= 5)
                     {
-                        bool maxedByWallConnection = false;
+                        bool toyInRow = false;
 
                         // A 5–6 group that shares a row with a toy is listed separately and gets
                         // priority.
                         if (realTiles.Count == 5 || realTiles.Count == 6)
                         {
-                            for (int t = 0; t < realTiles.Count && !maxedByWallConnection; t++)
+                            for (int t = 0; t < realTiles.Count && !toyInRow; t++)
                             {
                                 List<Tile> allInRowTiles = Board.instance.GetRowY(realTiles[t].GetY(), 0);
-                                for (int _a = 0; _a < allInRowTiles.Count && !maxedByWallConnection; _a++)
+                                for (int _a = 0; _a < allInRowTiles.Count && !toyInRow; _a++)
                                 {
-                                    for (int _b = 0; _b < allInRowTiles[_a].ObjectsInTile.Count && !maxedByWallConnection; _b++)
+                                    for (int _b = 0; _b < allInRowTiles[_a].ObjectsInTile.Count && !toyInRow; _b++)
                                     {
                                         if (allInRowTiles[_a].ObjectsInTile[_b].MainType == PlayObjectBaseLogic.PlayObjectType.TOY)
                                         {
                                             matchColorsWithToy.Add(currentColor);
-                                            maxedByWallConnection = true;
+                                            toyInRow = true;
                                         }
                                     }
                                 }
@@ -2613,9 +2613,9 @@ namespace BlockBlastTwo
                                     projectileFX.transform.position = MovesText.transform.position;
                                     projectileFX.SetActive(true);
 
-                                    GameObject projectileFX2 = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
-                                    projectileFX2.transform.position = MovesText.transform.position;
-                                    CurveLerp cl = projectileFX2.GetComponent<CurveLerp>();
+                                    GameObject trailFX = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
+                                    trailFX.transform.position = MovesText.transform.position;
+                                    CurveLerp cl = trailFX.GetComponent<CurveLerp>();
                                     cl.bendMultiplyP = 0.5f;
                                     cl.bendMultiplyN = -1;
                                     cl.duration = 0.9f;
@@ -2623,8 +2623,8 @@ namespace BlockBlastTwo
                                     {
                                         effectCounter.counter--;
                                     });
-                                    projectileFX2.SetActive(true);
-                                    TrailRenderer renderTrail = projectileFX2.GetComponent<TrailRenderer>();
+                                    trailFX.SetActive(true);
+                                    TrailRenderer renderTrail = trailFX.GetComponent<TrailRenderer>();
                                     renderTrail.Clear();
 
                                     // Moves are spent as each projectile is launched. In bot mode
@@ -2705,19 +2705,19 @@ namespace BlockBlastTwo
 
         public static List<Tile> CombineTiles(List<Tile> lista, List<Tile> listb)
         {
-            List<Tile> finalCombineain = new List<Tile>();
+            List<Tile> tilesToAdd = new List<Tile>();
 
             for (int i = 0; i < listb.Count; i++)
             {
-                if (!lista.Contains(listb[i]) && !finalCombineain.Contains(listb[i]))
+                if (!lista.Contains(listb[i]) && !tilesToAdd.Contains(listb[i]))
                 {
-                    finalCombineain.Add(listb[i]);
+                    tilesToAdd.Add(listb[i]);
                 }
             }
 
-            for (int i = 0; i < finalCombineain.Count; i++)
+            for (int i = 0; i < tilesToAdd.Count; i++)
             {
-                lista.Add(finalCombineain[i]);
+                lista.Add(tilesToAdd[i]);
             }
             return lista;
         }
