@@ -1647,7 +1647,7 @@ namespace BlockBlastTwo
             float levelMoves = (int.Parse(json["moves"].Value) + HardnessLevel * 3);
             int levelScore = (int.Parse(json["score"].Value));
             float multiply = levelMoves / basicBoardTilesCount;
-            int scoreForAll3Stars = (int)((float)levelScore * multiply);
+            int scoreForAll3Stars = (int)(levelScore * multiply);
             MaxColor = int.Parse(json["colors"].Value);
             // Each repeat removes 3 moves. In the event modes the result is then cut to 70%, so 30
             // becomes 21.
@@ -2006,7 +2006,7 @@ namespace BlockBlastTwo
             {
                 // The bar is full at 150% of the target, which puts the third star at 80% of the
                 // bar.
-                TopBar.SetScoreBarFill((float)ScoreMade / (TargetScore * 1.5f));
+                TopBar.SetScoreBarFill(ScoreMade / (TargetScore * 1.5f));
                 int[] stars = GetStarsScore();
 
                 for(int i = 0; i < StarsUI.Length; i++)
@@ -2065,9 +2065,9 @@ namespace BlockBlastTwo
         public int[] GetStarsScore()
         {
             int[] stars = new int[]{
-                (int)((float)TargetScore * 0.3f),
-                (int)((float)TargetScore * 0.7f),
-                (int)((float)TargetScore * 1.2f)
+                (int)(TargetScore * 0.3f),
+                (int)(TargetScore * 0.7f),
+                (int)(TargetScore * 1.2f)
             };
             return stars;
         }
