@@ -265,8 +265,7 @@ namespace BlockBlastTwo
                 main.Sub = (PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1);
             }
             bool overrideGlobalColor = main.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE ;
-            PlayObjectBaseLogic newCube = Board.instance.CommonCreateNewPlayObject(tile, main.Main, main.Sub, false, overrideGlobalColor, 0, false);
-            return newCube;
+            return Board.instance.CommonCreateNewPlayObject(tile, main.Main, main.Sub, false, overrideGlobalColor, 0, false);
         }
 
         public void OnTouchDownTile(Tile tile)
@@ -2064,12 +2063,11 @@ namespace BlockBlastTwo
         /// </summary>
         public int[] GetStarsScore()
         {
-            int[] stars = new int[]{
+            return new int[]{
                 (int)(TargetScore * 0.3f),
                 (int)(TargetScore * 0.7f),
                 (int)(TargetScore * 1.2f)
             };
-            return stars;
         }
 
         public void CreateAddScoreText(Vector3 position, int amount)
