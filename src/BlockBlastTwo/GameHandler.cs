@@ -1294,7 +1294,7 @@ namespace BlockBlastTwo
                 float delay = root.childrens[i].GetDelay();
                 if(overrideDelay)
                 {
-                    delay = Vector2.Distance(new Vector2(tile.GetX(), tile.GetY()), new Vector2(tileClicked.GetX(), tileClicked.GetY())) * 0.05f;
+                    delay = Vector2.Distance(new Vector2(tile.GetX(), tile.GetY()), new Vector2(tileClicked.GetX(), tileClicked.GetY())) * HitTreeData.DelayPerTile;
                 }
                 bool addToTilesList = tile.SetDirectHitData(root.childrens[i], delay);
                 if (addToTilesList)
@@ -1812,9 +1812,9 @@ namespace BlockBlastTwo
         {
             List<Tile> allUsabelTiles = new List<Tile>();
 
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.Size; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.Size; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (tile.CanUseForShuffle())
@@ -1928,9 +1928,9 @@ namespace BlockBlastTwo
                 }
             }
 
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.Size; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.Size; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (!tile.IsExist())
