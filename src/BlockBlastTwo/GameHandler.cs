@@ -265,8 +265,7 @@ namespace BlockBlastTwo
                 main.Sub = (PlayObjectBaseLogic.PlayObjectColor)(RandomManager.GetRandom(0, MaxColor) + 1);
             }
             bool overrideGlobalColor = main.Main != PlayObjectBaseLogic.PlayObjectType.NORMAL_CUBE ;
-            PlayObjectBaseLogic newCube = Board.instance.CommonCreateNewPlayObject(tile, main.Main, main.Sub, false, overrideGlobalColor, 0, false);
-            return newCube;
+            return Board.instance.CommonCreateNewPlayObject(tile, main.Main, main.Sub, false, overrideGlobalColor, 0, false);
         }
 
         public void OnTouchDownTile(Tile tile)
@@ -479,7 +478,7 @@ namespace BlockBlastTwo
 
                 for (int i = 0; i < actions.Count; i++)
                 {
-                    int i2 = i;
+                    int index = i;
                     int count = actions.Count;
                     Func<CounterByReferance, bool, List<Tile>, bool> action = actions[i];
                     bool shouldRepeat = false;
@@ -495,7 +494,7 @@ namespace BlockBlastTwo
                         // Only the last handler receives fallFinishCounter, after its initial hold
                         // has been dropped. Any work that handler adds to the counter delays the
                         // final stage.
-                        bool isLast = (i2 == count - 1);
+                        bool isLast = (index == count - 1);
                         if(isLast)
                         {
                             fallFinishCounter.counter--;
@@ -1046,11 +1045,11 @@ namespace BlockBlastTwo
                                 for (int i = 0; i < tilesToHit.Count; i++)
                                 {
 
-                                    PlayObjectBaseLogic.PlayObjectType boostType2 = PlayObjectBaseLogic.PlayObjectType.BOMB;
+                                    PlayObjectBaseLogic.PlayObjectType boostType = PlayObjectBaseLogic.PlayObjectType.BOMB;
                                     if (colorDestroyCreateBoostType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL)
                                     {
                                         bool up = RandomManager.GetRandom(0, 2) == 1;
-                                        boostType2 = (up) ? PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL;
+                                        boostType = (up) ? PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL : PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL;
                                     }
 
                                     PlayObjectBaseLogic recreatedPO = tilesToHit[i].GetMainObject();
@@ -1060,7 +1059,7 @@ namespace BlockBlastTwo
                                     // bomb or missile, and each new one is linked back to the
                                     // colour-destroy. The hit list then shrinks to the tapped tile
                                     // only, so firing the colour-destroy sets the chain off.
-                                    PlayObjectBaseLogic newBoostCreated = Board.instance.CommonCreateNewPlayObject(tilesToHit[i],boostType2, PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false);
+                                    PlayObjectBaseLogic newBoostCreated = Board.instance.CommonCreateNewPlayObject(tilesToHit[i],boostType, PlayObjectBaseLogic.PlayObjectColor.NON, false, true, 0, false);
                                     newBoostCreated.OnShowCreationEffect(counter);
                                     newBoostCreated.flagForColorDestroy = tileClicked.GetMainObject();
                                     // Boosts made by this conversion are not counted as collected
@@ -1217,7 +1216,7 @@ namespace BlockBlastTwo
                 if (rootTile.childrens.Count == 2)
                 {
                     bool hasColorDestroy = false;
-                    bool hasToyOrBoost = false;
+                    bool hasMissleOrBomb = false;
                     for (int i = 0; i < rootTile.childrens.Count; i++)
                     {
                         if (rootTile.childrens[i] != null 
@@ -1230,20 +1229,20 @@ namespace BlockBlastTwo
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.BOMB)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_HORIZONTAL)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                             if (rootTile.childrens[i].hitData.playObject.MainType == PlayObjectBaseLogic.PlayObjectType.MISSLE_VERTICAL)
                             {
-                                hasToyOrBoost = true;
+                                hasMissleOrBomb = true;
                             }
                         }
 
                     }
-                    if (hasToyOrBoost && hasColorDestroy)
+                    if (hasMissleOrBomb && hasColorDestroy)
                     {
                         for (int ht = 0; ht < hittedTiles.Count; ht++)
                         {
@@ -1295,7 +1294,7 @@ namespace BlockBlastTwo
                 float delay = root.childrens[i].GetDelay();
                 if(overrideDelay)
                 {
-                    delay = Vector2.Distance(new Vector2(tile.GetX(), tile.GetY()), new Vector2(tileClicked.GetX(), tileClicked.GetY())) * 0.05f;
+                    delay = Vector2.Distance(new Vector2(tile.GetX(), tile.GetY()), new Vector2(tileClicked.GetX(), tileClicked.GetY())) * HitTreeData.DelayPerTile;
                 }
                 bool addToTilesList = tile.SetDirectHitData(root.childrens[i], delay);
                 if (addToTilesList)
@@ -1349,10 +1348,10 @@ namespace BlockBlastTwo
 
             }
             int maxCompletedLevel = PlayerPrefs.GetInt("mlc" + Common.GetCurrentGameModePrefix());
-            bool newLevel2 = maxCompletedLevel < LevelNumber;
+            bool newLevel = maxCompletedLevel < LevelNumber;
             // Destroyed boosts count toward the collect event only on levels not yet beaten, and
             // only when they were not made by a combo conversion or the end-game sequence.
-            if (collectableType != -1 && !dontSendItemCollectEvent && newLevel2)
+            if (collectableType != -1 && !dontSendItemCollectEvent && newLevel)
             {
                 EventCollectItems.AddProgress(collectableType);
             }
@@ -1647,7 +1646,7 @@ namespace BlockBlastTwo
             float levelMoves = (int.Parse(json["moves"].Value) + HardnessLevel * 3);
             int levelScore = (int.Parse(json["score"].Value));
             float multiply = levelMoves / basicBoardTilesCount;
-            int scoreForAll3Stars = (int)((float)levelScore * multiply);
+            int scoreForAll3Stars = (int)(levelScore * multiply);
             MaxColor = int.Parse(json["colors"].Value);
             // Each repeat removes 3 moves. In the event modes the result is then cut to 70%, so 30
             // becomes 21.
@@ -1813,9 +1812,9 @@ namespace BlockBlastTwo
         {
             List<Tile> allUsabelTiles = new List<Tile>();
 
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.Size; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.Size; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (tile.CanUseForShuffle())
@@ -1841,11 +1840,11 @@ namespace BlockBlastTwo
                     {
                         Tile randomTile = allUsabelTiles[RandomManager.GetRandom(0, allUsabelTiles.Count)];
                         Tile currTile = allUsabelTiles[i];
-                        PlayObjectBaseLogic poCurrent = randomTile.GetMainObject();
-                        PlayObjectBaseLogic poOther = currTile.GetMainObject();
+                        PlayObjectBaseLogic poRandom = randomTile.GetMainObject();
+                        PlayObjectBaseLogic poCurrent = currTile.GetMainObject();
 
-                        poCurrent.SetTile(currTile);
-                        poOther.SetTile(randomTile);
+                        poRandom.SetTile(currTile);
+                        poCurrent.SetTile(randomTile);
                     }
                 } while (GetHint() == null);
 
@@ -1929,9 +1928,9 @@ namespace BlockBlastTwo
                 }
             }
 
-            for (int x = 0; x < 9; x++)
+            for (int x = 0; x < Board.Size; x++)
             {
-                for (int y = 0; y < 9; y++)
+                for (int y = 0; y < Board.Size; y++)
                 {
                     Tile tile = Board.instance.BoardTiles[x][y];
                     if (!tile.IsExist())
@@ -2006,7 +2005,7 @@ namespace BlockBlastTwo
             {
                 // The bar is full at 150% of the target, which puts the third star at 80% of the
                 // bar.
-                TopBar.SetScoreBarFill((float)ScoreMade / (TargetScore * 1.5f));
+                TopBar.SetScoreBarFill(ScoreMade / (TargetScore * 1.5f));
                 int[] stars = GetStarsScore();
 
                 for(int i = 0; i < StarsUI.Length; i++)
@@ -2064,24 +2063,23 @@ namespace BlockBlastTwo
         /// </summary>
         public int[] GetStarsScore()
         {
-            int[] stars = new int[]{
-                (int)((float)TargetScore * 0.3f),
-                (int)((float)TargetScore * 0.7f),
-                (int)((float)TargetScore * 1.2f)
+            return new int[]{
+                (int)(TargetScore * 0.3f),
+                (int)(TargetScore * 0.7f),
+                (int)(TargetScore * 1.2f)
             };
-            return stars;
         }
 
         public void CreateAddScoreText(Vector3 position, int amount)
         {
             float size = 0.1f;
-            GameObject gameObject = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText);
-            gameObject.SetActive(true);
+            GameObject scoreTextObject = ReferanceHandler.Get(ReferanceHandler.instance.ScoreText);
+            scoreTextObject.SetActive(true);
             position = position + Vector3.forward;
-            gameObject.transform.position = position;
-            gameObject.transform.localScale = Vector3.one * size;
+            scoreTextObject.transform.position = position;
+            scoreTextObject.transform.localScale = Vector3.one * size;
 
-            TextMesh tm = gameObject.GetComponent<TextMesh>();
+            TextMesh tm = scoreTextObject.GetComponent<TextMesh>();
             tm.GetComponent<Renderer>().sortingOrder = 100;
 
             mLastColorIndex++;
@@ -2263,9 +2261,9 @@ namespace BlockBlastTwo
                 }
             }
 
-            for (int i1 = 0; i1 < newNormalCubesList.Count; i1++)
+            for (int i = 0; i < newNormalCubesList.Count; i++)
             {
-                nativeTypes.Add(newNormalCubesList[i1], newNormalCubesList[i1].SubType);
+                nativeTypes.Add(newNormalCubesList[i], newNormalCubesList[i].SubType);
             }
 
             // Every colour is tried on all new cubes together. A colour is noted when it would
@@ -2293,23 +2291,23 @@ namespace BlockBlastTwo
 
                     if (realTiles.Count >= 5)
                     {
-                        bool maxedByWallConnection = false;
+                        bool toyInRow = false;
 
                         // A 5–6 group that shares a row with a toy is listed separately and gets
                         // priority.
                         if (realTiles.Count == 5 || realTiles.Count == 6)
                         {
-                            for (int t = 0; t < realTiles.Count && !maxedByWallConnection; t++)
+                            for (int t = 0; t < realTiles.Count && !toyInRow; t++)
                             {
                                 List<Tile> allInRowTiles = Board.instance.GetRowY(realTiles[t].GetY(), 0);
-                                for (int _a = 0; _a < allInRowTiles.Count && !maxedByWallConnection; _a++)
+                                for (int _a = 0; _a < allInRowTiles.Count && !toyInRow; _a++)
                                 {
-                                    for (int _b = 0; _b < allInRowTiles[_a].ObjectsInTile.Count && !maxedByWallConnection; _b++)
+                                    for (int _b = 0; _b < allInRowTiles[_a].ObjectsInTile.Count && !toyInRow; _b++)
                                     {
                                         if (allInRowTiles[_a].ObjectsInTile[_b].MainType == PlayObjectBaseLogic.PlayObjectType.TOY)
                                         {
                                             matchColorsWithToy.Add(currentColor);
-                                            maxedByWallConnection = true;
+                                            toyInRow = true;
                                         }
                                     }
                                 }
@@ -2613,9 +2611,9 @@ namespace BlockBlastTwo
                                     projectileFX.transform.position = MovesText.transform.position;
                                     projectileFX.SetActive(true);
 
-                                    GameObject projectileFX2 = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
-                                    projectileFX2.transform.position = MovesText.transform.position;
-                                    CurveLerp cl = projectileFX2.GetComponent<CurveLerp>();
+                                    GameObject trailFX = ReferanceHandler.Get(ReferanceHandler.instance.EndGameBoostTrailEffect);
+                                    trailFX.transform.position = MovesText.transform.position;
+                                    CurveLerp cl = trailFX.GetComponent<CurveLerp>();
                                     cl.bendMultiplyP = 0.5f;
                                     cl.bendMultiplyN = -1;
                                     cl.duration = 0.9f;
@@ -2623,8 +2621,8 @@ namespace BlockBlastTwo
                                     {
                                         effectCounter.counter--;
                                     });
-                                    projectileFX2.SetActive(true);
-                                    TrailRenderer renderTrail = projectileFX2.GetComponent<TrailRenderer>();
+                                    trailFX.SetActive(true);
+                                    TrailRenderer renderTrail = trailFX.GetComponent<TrailRenderer>();
                                     renderTrail.Clear();
 
                                     // Moves are spent as each projectile is launched. In bot mode
@@ -2705,19 +2703,19 @@ namespace BlockBlastTwo
 
         public static List<Tile> CombineTiles(List<Tile> lista, List<Tile> listb)
         {
-            List<Tile> finalCombineain = new List<Tile>();
+            List<Tile> tilesToAdd = new List<Tile>();
 
             for (int i = 0; i < listb.Count; i++)
             {
-                if (!lista.Contains(listb[i]) && !finalCombineain.Contains(listb[i]))
+                if (!lista.Contains(listb[i]) && !tilesToAdd.Contains(listb[i]))
                 {
-                    finalCombineain.Add(listb[i]);
+                    tilesToAdd.Add(listb[i]);
                 }
             }
 
-            for (int i = 0; i < finalCombineain.Count; i++)
+            for (int i = 0; i < tilesToAdd.Count; i++)
             {
-                lista.Add(finalCombineain[i]);
+                lista.Add(tilesToAdd[i]);
             }
             return lista;
         }
