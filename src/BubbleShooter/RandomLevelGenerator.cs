@@ -7,7 +7,7 @@ namespace BubbleShooter
 {
     using RandomLevelFunctions = Func<LevelBuilderGridCell, LevelBuilderGridCell>;
     using RandomLevelCellsList = List<Func<LevelBuilderGridCell, LevelBuilderGridCell>>;
-    using RandomLevelCellsTwoBonghiti = List<List<Func<LevelBuilderGridCell, LevelBuilderGridCell>>>;
+    using RandomLevelCellsLists = List<List<Func<LevelBuilderGridCell, LevelBuilderGridCell>>>;
     using RandomLevelElements = List<int> ;
    
     /// <summary>
@@ -89,7 +89,7 @@ namespace BubbleShooter
             }
         }
 
-        private RandomLevelCellsTwoBonghiti GetThreeCells = new RandomLevelCellsTwoBonghiti();
+        private RandomLevelCellsLists GetThreeCells = new RandomLevelCellsLists();
         private RandomLevelElements ElementsFullColorList = new RandomLevelElements();
         private RandomLevelElements ElementsLinesList = new RandomLevelElements();
         private RandomLevelElements ElementsSingleList = new RandomLevelElements();
@@ -860,7 +860,7 @@ namespace BubbleShooter
         private Dictionary<int, List<List<LevelBuilderGridCell>>> GetOptionsLines(LevelBuilderGridCell center)
         {
             Dictionary<int, List<List<LevelBuilderGridCell>>> optionsD = new Dictionary<int, List<List<LevelBuilderGridCell>>>();
-            RandomLevelCellsTwoBonghiti direcions = new RandomLevelCellsTwoBonghiti { new RandomLevelCellsList
+            RandomLevelCellsLists direcions = new RandomLevelCellsLists { new RandomLevelCellsList
                 {
                     LevelBuilderGridCell.GetUpLeftN, LevelBuilderGridCell.GetDownRightN
                 }, new RandomLevelCellsList
@@ -1474,7 +1474,7 @@ namespace BubbleShooter
         {
             List<List<LevelBuilderGridCell>> lines = new List<List<LevelBuilderGridCell>>();
            
-            RandomLevelCellsTwoBonghiti direcions = new RandomLevelCellsTwoBonghiti {  new RandomLevelCellsList
+            RandomLevelCellsLists direcions = new RandomLevelCellsLists {  new RandomLevelCellsList
                 {
                     LevelBuilderGridCell.GetUpLeftN, LevelBuilderGridCell.GetDownRightN
                 }, new RandomLevelCellsList
