@@ -288,12 +288,12 @@ namespace BubbleShooter
             {
                 // Each column skips a random 0..3 top rows, which gives the filled area a ragged
                 // top edge.
-                int modulu = UnityEngine.Random.Range(0, 4);      
+                int firstRow = UnityEngine.Random.Range(0, 4);      
                 for (int y = 0; y < LevelBuilderGrid.instance.AllCellsDic.Count; y++)
                 {
                     // Only rows 0..5 are filled here. ReflectBoard later copies them into the
                     // opposite half.
-                    if (y > 5 || y < modulu)
+                    if (y > 5 || y < firstRow)
                     {
                         continue;
                     }
@@ -486,7 +486,7 @@ namespace BubbleShooter
                     {
                         continue;
                     }
-                    int totalCols = LevelBuilderGrid.instance.AllCellsDic.Count;
+                    int totalRows = LevelBuilderGrid.instance.AllCellsDic.Count;
                     int mod = 1;
                     if (x % 2 == 1)
                     {
@@ -534,9 +534,9 @@ namespace BubbleShooter
                     // on the hex grid: with Count rows, an even column maps y to Count-1-y, and an
                     // odd column maps y to Count-y. For example, with 20 rows, cell (x=2, y=0) is
                     // copied to row 19.
-                    LevelBuilderGrid.instance.AllCellsDic[totalCols - (y + mod)][x].SetMainType(mainValue);
-                    LevelBuilderGrid.instance.AllCellsDic[totalCols - (y + mod)][x].SetBackType(cell.BackType);
-                    LevelBuilderGrid.instance.AllCellsDic[totalCols - (y + mod)][x].SetFrontType(cell.FrontType);
+                    LevelBuilderGrid.instance.AllCellsDic[totalRows - (y + mod)][x].SetMainType(mainValue);
+                    LevelBuilderGrid.instance.AllCellsDic[totalRows - (y + mod)][x].SetBackType(cell.BackType);
+                    LevelBuilderGrid.instance.AllCellsDic[totalRows - (y + mod)][x].SetFrontType(cell.FrontType);
                 }
             }
         }
@@ -754,7 +754,7 @@ namespace BubbleShooter
                         LevelBuilderGridCell chosen = all[j];
                         all.RemoveAt(j);
                         Dictionary<int, List<List<LevelBuilderGridCell>>> nD = GetOptionsLines(chosen);
-                        List<List<LevelBuilderGridCell>> options2 = new List<List<LevelBuilderGridCell>>();
+                        List<List<LevelBuilderGridCell>> validLines = new List<List<LevelBuilderGridCell>>();
                         foreach (int k in nD.Keys)
                         {
                             for (int j2 = 0; j2 < nD[k].Count; j2++)
@@ -825,15 +825,15 @@ namespace BubbleShooter
                                 {
                                     continue;
                                 }
-                                options2.Add(nD[k][j2]);
+                                validLines.Add(nD[k][j2]);
                             }
                         }
-                        if (options2.Count == 0)
+                        if (validLines.Count == 0)
                         {
                             continue;
                         }
                         // One valid line is chosen uniformly from all lengths and axes together.
-                        List<LevelBuilderGridCell> final = options2[UnityEngine.Random.Range(0, options2.Count)];
+                        List<LevelBuilderGridCell> final = validLines[UnityEngine.Random.Range(0, validLines.Count)];
                         for (int j2 = 0; j2 < final.Count; j2++)
                         {
                             if (backids.Contains(options[i]))
@@ -934,7 +934,7 @@ namespace BubbleShooter
         /// </summary>
         private void CreateChicks(int created,int recursiveCount,int maxCreate)
         {
-            List<LevelBuilderGridCell> overCharged = new List<LevelBuilderGridCell>();
+            List<LevelBuilderGridCell> candidates = new List<LevelBuilderGridCell>();
             for (int x = 0; x < LevelBuilderGrid.instance.AllCellsDic[0].Count; x++)
             {
                 for (int y = 0; y < LevelBuilderGrid.instance.AllCellsDic.Count; y++)
@@ -970,19 +970,19 @@ namespace BubbleShooter
                     {
                         continue;
                     }
-                    overCharged.Add(cell);
+                    candidates.Add(cell);
                 }
             }
-            for (int i = overCharged.Count - 1; i >= 0; i--)
+            for (int i = candidates.Count - 1; i >= 0; i--)
             {
                 // Range(0, 100) <= 5 gives each eligible ball a 6 in 100 chance per pass.
                 if (UnityEngine.Random.Range(0, 100) <= 5)
                 {
-                    if (i > overCharged.Count - 1 || i < 0 || created >= maxCreate)
+                    if (i > candidates.Count - 1 || i < 0 || created >= maxCreate)
                     {
                         continue;
                     }
-                    LevelBuilderGridCell temp = overCharged[i];
+                    LevelBuilderGridCell temp = candidates[i];
                     created++;
                     temp.SetFrontType(chicken);
                 }
@@ -998,7 +998,7 @@ namespace BubbleShooter
 
         private void CreateElemetnsSingle()
         {
-            List<LevelBuilderGridCell> overCharged = new List<LevelBuilderGridCell>();
+            List<LevelBuilderGridCell> candidates = new List<LevelBuilderGridCell>();
             for (int x = 0; x < LevelBuilderGrid.instance.AllCellsDic[0].Count; x++)
             {
                 for (int y = 0; y < LevelBuilderGrid.instance.AllCellsDic.Count; y++)
@@ -1020,7 +1020,7 @@ namespace BubbleShooter
                     {
                         continue;
                     }
-                    overCharged.Add(cell);
+                    candidates.Add(cell);
                 }
             }
             List<int> options = ElementsSingleList;
@@ -1040,20 +1040,20 @@ namespace BubbleShooter
                 {
                     chancePerBall = elementCPrecent;
                 }
-                for (int j = overCharged.Count - 1; j >= 0; j--)
+                for (int j = candidates.Count - 1; j >= 0; j--)
                 {
                     if (UnityEngine.Random.Range(0, 100) <= chancePerBall)
                     {
-                        // Guard on the index. Cells are not removed from overCharged in this
+                        // Guard on the index. Cells are not removed from candidates in this
                         // method, so one cell can receive several single elements.
-                        if (j > overCharged.Count - 1 || j < 0)
+                        if (j > candidates.Count - 1 || j < 0)
                         {
                             continue;
                         }
-                        LevelBuilderGridCell center = overCharged[j];
+                        LevelBuilderGridCell center = candidates[j];
                         if (options[i] == spinnersmall)
                         {
-                            List<LevelBuilderGridCell> options2 = new List<LevelBuilderGridCell>();
+                            List<LevelBuilderGridCell> partners = new List<LevelBuilderGridCell>();
                             for (int n = 0; n < center.Neighbors.Count; n++)
                             {
                                 // The spinner pairs the centre with a neighbour of a different
@@ -1061,16 +1061,16 @@ namespace BubbleShooter
                                 // a plain colour ball in rows 0..5.
                                 if (center.Neighbors[n] != null && center.Neighbors[n].MainType != center.MainType &&
                                     center.Neighbors[n].FrontType == 0 && center.FrontType == 0 &&
-                                    overCharged.Contains(center.Neighbors[n]))
+                                    candidates.Contains(center.Neighbors[n]))
                                 {
-                                    options2.Add(center.Neighbors[n]);
+                                    partners.Add(center.Neighbors[n]);
                                 }
                             }
-                            if (options2.Count == 0)
+                            if (partners.Count == 0)
                             {
                                 continue;
                             }
-                            LevelBuilderGridCell selected = options2[UnityEngine.Random.Range(0, options2.Count)];
+                            LevelBuilderGridCell selected = partners[UnityEngine.Random.Range(0, partners.Count)];
                             // The three back ids that mark a small spinner. Any id already used
                             // around either cell is removed, so neighbouring spinners end up with
                             // different ids and are not read as one group later.
@@ -1218,7 +1218,7 @@ namespace BubbleShooter
             {
                 return;
             }
-            List<LevelBuilderGridCell> overCharged = new List<LevelBuilderGridCell>();
+            List<LevelBuilderGridCell> candidates = new List<LevelBuilderGridCell>();
             for (int x = 0; x < LevelBuilderGrid.instance.AllCellsDic[0].Count; x++)
             {
                 for (int y = 0; y < LevelBuilderGrid.instance.AllCellsDic.Count; y++)
@@ -1240,7 +1240,7 @@ namespace BubbleShooter
                     {
                         continue;
                     }
-                    overCharged.Add(cell);
+                    candidates.Add(cell);
                 }
             }
             List<int> options = new List<int>()
@@ -1252,12 +1252,12 @@ namespace BubbleShooter
                 // The same percent is used for both missiles and bombs. Each hit removes the cell
                 // from the pool, so a cell gets at most one booster, and missiles get first pick.
                 float chancePerBall = boostsPrecent;
-                for (int j = overCharged.Count - 1; j >= 0; j--)
+                for (int j = candidates.Count - 1; j >= 0; j--)
                 {
                     if (UnityEngine.Random.Range(0, 100) <= chancePerBall)
                     {
-                        LevelBuilderGridCell temp = overCharged[j];
-                        overCharged.RemoveAt(j);
+                        LevelBuilderGridCell temp = candidates[j];
+                        candidates.RemoveAt(j);
                         if (backids.Contains(options[i]))
                         {
                             temp.SetBackType(options[i]);
@@ -1789,14 +1789,14 @@ namespace BubbleShooter
                     loop.Remove(lastCell);
                     firstOneConnection.SetFrontType(chain);
                     lastCell.SetFrontType(chain);
-                    // Walks the path from one end. Mario starts at 2 and is incremented before
-                    // each step, so steps with mario 3, 6, 9, ... keep their lock and the others
+                    // Walks the path from one end. stepCount starts at 2 and is incremented before
+                    // each step, so steps with stepCount 3, 6, 9, ... keep their lock and the others
                     // become chain. For example, a 6-cell path gives chain, chain, lock, chain,
-                    // chain, chain. Mario also caps the walk at about 1000 steps.
-                    int mario = 2;
-                    while (loop.Count > 1 && (lastCell != null && mario < 1000))
+                    // chain, chain. stepCount also caps the walk at about 1000 steps.
+                    int stepCount = 2;
+                    while (loop.Count > 1 && (lastCell != null && stepCount < 1000))
                     {
-                        mario += 1;
+                        stepCount += 1;
                         LevelBuilderGridCell find = null;
                         for (int j = 0; j < lastCell.Neighbors.Count; j++)
                         {
@@ -1810,7 +1810,7 @@ namespace BubbleShooter
                         {
                             lastCell = find;
                             loop.Remove(find);
-                            if (mario % 3 != 0)
+                            if (stepCount % 3 != 0)
                             {
                                 find.SetFrontType(chain);
                             }
