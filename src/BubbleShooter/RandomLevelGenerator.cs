@@ -348,14 +348,14 @@ namespace BubbleShooter
                             usedColors.Add(nList[i].MainType);
                         }
                     }
-                    int maxHRandoms = 0;
+                    int rerolls = 0;
                     // Range(2, 6) gives colours 2..5. After 50 rerolls the last pick is kept even
                     // if it is already used nearby, so adjacent clusters can still share a colour.
                     int randomColor = UnityEngine.Random.Range(2, maxColorAmounts + 2);
-                    while (usedColors.Contains(randomColor) && maxHRandoms < 50)
+                    while (usedColors.Contains(randomColor) && rerolls < 50)
                     {
                         randomColor = UnityEngine.Random.Range(2, maxColorAmounts + 2);
-                        maxHRandoms++;
+                        rerolls++;
                     }
                     // Colours all three cells of the cluster, the centre included.
                     for (int i = 0; i < rand.Count; i++)
@@ -1837,16 +1837,16 @@ namespace BubbleShooter
             int n = int.Parse(LevelBuilderHandler.instance.LevelInputField.text);
             n++;
             LevelBuilderHandler.instance.LevelInputField.text = n.ToString();
-            bool fromBuiltin = true;
+            bool fromSaved = true;
             string path = SaveAndReadFromFile.GetRootProjectPath() + "bubbleshooternew/random_levels/";
             string read = SaveAndReadFromFile.ReadFile(n, path, string.Empty);
             // A level already saved for n is loaded instead of generated. ReadFile returning the
             // literal string "null" is the marker for no saved file.
             if (read == "null")
             {
-                fromBuiltin = false;
+                fromSaved = false;
             }
-            if (fromBuiltin)
+            if (fromSaved)
             {
                 LevelBuilderHandler.instance.LoadLevel();
                 bool valid = LevelBuilderHandler.instance.isObjectsValid(true);
